@@ -1,0 +1,16 @@
+using NodaTime;
+using GallaNix.Common.Types;
+
+namespace GallaNix.Areas.SleepEditor.Controls
+{
+    public partial class SleepTagControl
+    {
+        /// <summary>
+        /// Builds the control from its XAML.
+        /// </summary>
+        public SleepTagControl()
+        {
+            InitializeComponent();
+        }
+    }
+}

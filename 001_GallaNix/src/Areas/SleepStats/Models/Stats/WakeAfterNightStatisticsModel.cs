@@ -1,0 +1,15 @@
+using GallaNix.Areas.SleepStats.Models.Stats.Base;
+using System;
+
+namespace GallaNix.Areas.SleepStats.Models.Stats
+{
+    /// <summary>
+    /// Holds a plain TimeSpan value with no norm, so it never shows a colour badge.
+    /// </summary>
+    public sealed class WakeAfterNightStatisticsModel : TimeSpanSleepStatisticBase
+    {
+        public WakeAfterNightStatisticsModel(string text, TimeSpan innerValue) : base(text, innerValue)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace XamarinForms.Core.XamlExtensions
+{
+    public class StaticResources
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace XamarinForms.Core.XamlExtensions
+{
+    public partial class XamlResource
+    {
+    }
+}
