@@ -3,7 +3,6 @@ using System.Linq;
 using GallaNix.DAL.Base;
 using Xamarin.Core.Infrastructure.Container;
 using SQLite;
-using GallaNix.DAL.Repositories.Interfaces;
 using Xamarin.Core.Interfaces;
 using GallaNix.DAL.Models.Billing;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GallaNix.DAL.Models.Children;
-using GallaNix.DAL.Repositories.Interfaces;
 using GallaNix.DAL.Base;
 using Xamarin.Core.Infrastructure.Container;
 using SQLite;

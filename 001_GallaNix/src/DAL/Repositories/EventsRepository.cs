@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GallaNix.DAL.Models.Events;
-using GallaNix.DAL.Repositories.Interfaces;
 using GallaNix.DAL.Base;
 using Xamarin.Core.Infrastructure.Container;
 using SQLite;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GallaNix.DAL.Base;
 using GallaNix.DAL.Models.Stats;
-using GallaNix.DAL.Repositories.Interfaces;
 using GallaNix.Infrastructure.Helpers;
 
 namespace GallaNix.DAL.Repositories

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Xamarin.Core.Infrastructure.Container;
 using SQLite;
-using GallaNix.DAL.Repositories.Interfaces;
 using GallaNix.DAL.Base;
 using GallaNix.DAL.Models.Norms;
 using Xamarin.Core.Interfaces;

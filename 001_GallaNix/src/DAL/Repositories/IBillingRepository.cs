@@ -1,0 +1,25 @@
+using GallaNix.DAL.Models.Billing;
+using SQLite;
+using System;
+
+namespace GallaNix.DAL.Repositories
+{
+    public interface IBillingRepository
+    {
+        void AddOrUpdate(PurchaseDb purchase);
+
+        void Remove(string productId);
+
+        PurchaseDb GetByProductId(string productId);
+
+        PurchaseDb GetPendingPurchase();
+
+        void ClearAll();
+
+        void ClearAll(int itemType);
+
+        PurchaseDb[] GetAll();
+
+        bool HasAny();
+    }
+}

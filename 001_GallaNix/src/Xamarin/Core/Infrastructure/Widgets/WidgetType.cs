@@ -1,0 +1,8 @@
+namespace Xamarin.Core.Infrastructure.Widgets
+{
+    public enum WidgetType
+    {
+        Small,
+        Wide
+    }
+}

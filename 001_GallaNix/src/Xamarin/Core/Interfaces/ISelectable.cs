@@ -1,0 +1,9 @@
+namespace Xamarin.Core.Interfaces
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+
+        void SetSelected(bool isSelected);
+    }
+}
