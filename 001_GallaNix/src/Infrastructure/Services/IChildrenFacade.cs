@@ -1,0 +1,20 @@
+using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Repositories;
+
+namespace GallaNix.Infrastructure.Services
+{
+    public interface IChildrenFacade
+    {
+        ChildItemDb[]? GetAll();
+
+        bool HasChildren();
+
+        ChildItemDb? FindFirstChild();
+
+        void SelectChild(ChildItemDb? itemDb);
+
+        void AddOrUpdate(ChildItemDb item);
+
+        void Remove(int childId);
+    }
+}

@@ -1,0 +1,52 @@
+using GallaNix.Areas.SleepList.Models;
+using GallaNix.Areas.SleepList.ViewModels.Items;
+using GallaNix.DAL.Models.Events;
+using GallaNix.DAL.Models.Sleeps;
+using GallaNix.DAL.Repositories.Criterias;
+using GallaNix.DAL.Repositories;
+using GallaNix.Infrastructure.Helpers;
+using GallaNix.Models.Enums;
+using GallaNix.Models;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+using Xamarin.Core.Extensions;
+using Xamarin.Core.Helpers;
+
+namespace GallaNix.Infrastructure.Services
+{
+    public interface ISleepFacade
+    {
+        SleepItemDb GetSleepWithoutEnd(SleepSearchCriteria criteria);
+
+        IDurationItem[] GenerateSleepList(SleepListCriteria criteria);
+
+        void AddOrUpdate(SleepItemDb sleep);
+
+        void Remove(SleepItemDb sleep);
+
+        void Remove(int sleepId);
+
+        void RemoveSleepsByChildId(int sleepId);
+
+        SleepFoodDb[] GetFoodsBySleep(int sleepId);
+
+        void AddOrUpdateEvent(SleepFoodDb foodToSave);
+
+        void AddOrUpdateSleepEvents(IEnumerable<SleepFoodDb> foodsToSave);
+
+        void RemoveSleepFood(IEnumerable<SleepFoodDb> foodsToRemove);
+
+        void RemoveSleepEventsForSleep(int sleepId);
+
+        bool HasEventsForDate(int sleepId, DateTime date);
+
+        int CalculateAverageSleepDurationFromLastMonth(bool isNight);
+
+        void UpdateSleepComment(int sleepId, string comment);
+
+        int? GetLastSleepPlace(bool isNight);
+
+        bool HasSleepsForChild(int childId);
+    }
+}
