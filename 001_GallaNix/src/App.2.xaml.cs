@@ -2,24 +2,13 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Core.Logging;
-using GallaNix.Views;
-using GallaNix.Views.Dream;
 using GallaNix.Infrastructure;
-using GallaNix.Infrastructure.Portability;
-using GallaNix.Infrastructure.Notification;
 using GallaNix.DAL.Repositories;
 using Xamarin.Core.Infrastructure.Container;
 using GallaNix.Infrastructure.Services;
 using Xamarin.Core.Interfaces;
 using GallaNix.Infrastructure.Settings;
-using GallaNix.Infrastructure.Errors;
 using Xamarin.Forms.Internals;
-using GallaNix.Models.Profiling;
-using GallaNix.ViewModels.Measurement;
-using GallaNix.ViewModels.Dialogs;
-using GallaNix.Models.Settings;
-using GallaNix.Views.Profiling;
 
 namespace GallaNix
 {
@@ -29,7 +18,7 @@ namespace GallaNix
         /// Records today's date as the last purchase check before anything else, so the date is
         /// saved even when the later store check throws. Errors never leave this method.
         /// </summary>
-        private static async Task CheckPurchasesAsync()
+        private async Task CheckPurchasesAsync()
         {
             try
             {

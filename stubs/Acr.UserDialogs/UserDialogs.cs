@@ -1,4 +1,4 @@
-// Stand-in for Acr.UserDialogs: UserDialogs.Instance and its date prompt.
+// Stand-in for Acr.UserDialogs: UserDialogs.Instance and its date and time prompts.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -42,6 +42,38 @@ namespace Acr.UserDialogs
                 : new DatePromptResult(false, config.SelectedDate ?? DateTime.Today);
             return Task.FromResult(result);
         }
+
+        /// <summary>
+        /// Answers for the coming time prompts, in order.
+        /// </summary>
+        public Queue<TimePromptResult> TimePromptAnswers { get; } = new Queue<TimePromptResult>();
+
+        /// <summary>
+        /// The time prompts shown, oldest first.
+        /// </summary>
+        public List<TimePromptConfig> TimePromptsShown { get; } = new List<TimePromptConfig>();
+
+        public Task<TimePromptResult> TimePromptAsync(TimePromptConfig config)
+        {
+            TimePromptsShown.Add(config);
+            var result = TimePromptAnswers.Count > 0
+                ? TimePromptAnswers.Dequeue()
+                : new TimePromptResult(false, config.SelectedTime ?? TimeSpan.Zero);
+            return Task.FromResult(result);
+        }
+    }
+
+    public class TimePromptResult
+    {
+        public TimePromptResult(bool ok, TimeSpan selectedTime)
+        {
+            Ok = ok;
+            SelectedTime = selectedTime;
+        }
+
+        public bool Ok { get; }
+
+        public TimeSpan SelectedTime { get; }
     }
 
     public class DatePromptResult
@@ -78,9 +110,6 @@ namespace Acr.UserDialogs
         public DateTime? MaximumDate { get; set; }
     }
 
-    /// <summary>
-    /// Only its defaults are set; the app shows no time prompt.
-    /// </summary>
     public class TimePromptConfig
     {
         public static string DefaultCancelText { get; set; } = "Cancel";
@@ -90,6 +119,14 @@ namespace Acr.UserDialogs
         public static bool? DefaultUse24HourClock { get; set; }
 
         public static iOSPickerStyle? DefaultiOSTimePickerStyle { get; set; }
+
+        public string Title { get; set; }
+
+        public string OkText { get; set; } = DefaultOkText;
+
+        public string CancelText { get; set; } = DefaultCancelText;
+
+        public TimeSpan? SelectedTime { get; set; }
     }
 
     public enum iOSPickerStyle

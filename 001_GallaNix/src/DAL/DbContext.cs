@@ -9,6 +9,7 @@ using GallaNix.DAL.Models.Stats;
 using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Settings;
 using GallaNix.Resources;
+using Plugin.InAppBilling;
 using SQLite;
 using Xamarin.Data.DAL;
 

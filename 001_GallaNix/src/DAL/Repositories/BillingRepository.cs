@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GallaNix.DAL.Base;
 using Xamarin.Core.Infrastructure.Container;
+using Plugin.InAppBilling;
 using SQLite;
 using Xamarin.Core.Interfaces;
 using GallaNix.DAL.Models.Billing;

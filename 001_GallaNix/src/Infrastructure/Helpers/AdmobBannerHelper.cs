@@ -5,7 +5,7 @@ namespace GallaNix.Infrastructure.Helpers
 {
     public static class AdmobBannerHelper
     {
-        public static void CheckBannerVisibility(AdvBanner banner)
+        public static void CheckBannerVisibility(this AdvBanner banner)
         {
             // The banner shows only in the free version and only while internet access is
             // available.

@@ -171,10 +171,10 @@ namespace GallaNix.Infrastructure.Helpers
         /// is above zero.
         /// </summary>
         public static TimeSpanSleepWithNormStatisticBase GetTotalSleepStatistic(
-            IEnumerable<IDurationItem> sleeps,
+            this IEnumerable<IDurationItem> sleeps,
             int ageInMonth,
-            SleepNormDb norm,
-            bool withColorBadges,
+            SleepNormDb norm = null,
+            bool withColorBadges = false,
             ICommand tapCommand = null)
         {
             TimeSpanSleepWithNormStatisticBase statistic = null;
@@ -197,7 +197,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// <summary>
         /// Sleep and wake together, with no norm comparison.
         /// </summary>
-        public static TotalSleepAndWakeStatistic GetTotalSleepAndWakeStatistic(IEnumerable<IDurationItem> sleeps)
+        public static TotalSleepAndWakeStatistic GetTotalSleepAndWakeStatistic(this IEnumerable<IDurationItem> sleeps)
         {
             TotalSleepAndWakeStatistic model = null;
 
@@ -214,10 +214,10 @@ namespace GallaNix.Infrastructure.Helpers
         /// Night sleep is compared against the norm for ageInMonth.
         /// </summary>
         public static NightSleepStatistic GetTotalNightSleepStatistic(
-            IEnumerable<IDurationItem> sleeps,
+            this IEnumerable<IDurationItem> sleeps,
             int ageInMonth,
-            SleepNormDb norm,
-            bool withColorBadges)
+            SleepNormDb norm = null,
+            bool withColorBadges = false)
         {
             NightSleepStatistic model = null;
 
@@ -235,7 +235,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static AverageNightSleepStatistic GetAverageNightSleepStatistic(IEnumerable<IDurationItem> sleeps)
+        public static AverageNightSleepStatistic GetAverageNightSleepStatistic(this IEnumerable<IDurationItem> sleeps)
         {
             AverageNightSleepStatistic model = null;
 
@@ -254,10 +254,10 @@ namespace GallaNix.Infrastructure.Helpers
         /// Day sleep is compared against the norm for ageInMonth.
         /// </summary>
         public static DaySleepStatistic GetTotalDaySleepStatistic(
-            IEnumerable<IDurationItem> sleeps,
+            this IEnumerable<IDurationItem> sleeps,
             int ageInMonth,
-            SleepNormDb norm,
-            bool withColorBadges)
+            SleepNormDb norm = null,
+            bool withColorBadges = false)
         {
             DaySleepStatistic model = null;
 
@@ -275,7 +275,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static AverageDaySleepStatisticModel GetAverageDaySleepStatistic(IEnumerable<IDurationItem> sleeps)
+        public static AverageDaySleepStatisticModel GetAverageDaySleepStatistic(this IEnumerable<IDurationItem> sleeps)
         {
             AverageDaySleepStatisticModel model = null;
 
@@ -295,7 +295,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// sleeps.
         /// </summary>
         public static DaySleepCountStatistic GetDaySleepCountStatistic(
-            IEnumerable<IDurationItem> durationItems,
+            this IEnumerable<IDurationItem> durationItems,
             int ageInMonth,
             SleepNormDb norm,
             bool withColorBadges)
@@ -337,10 +337,10 @@ namespace GallaNix.Infrastructure.Helpers
         /// figures.
         /// </summary>
         public static TotalWakeStatistic GetTotalWakeStatistic(
-            IEnumerable<IDurationItem> durationItems,
+            this IEnumerable<IDurationItem> durationItems,
             int ageInMonth, 
-            SleepNormDb norm, 
-            bool withColorBadges)
+            SleepNormDb norm = null, 
+            bool withColorBadges = false)
         {
             TotalWakeStatistic model = null;
 
@@ -358,7 +358,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static TotalNightWakeStatistic GetTotalNightWakeStatistic(IEnumerable<IDurationItem> durationItems)
+        public static TotalNightWakeStatistic GetTotalNightWakeStatistic(this IEnumerable<IDurationItem> durationItems)
         {
             TotalNightWakeStatistic model = null;
 
@@ -371,7 +371,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static AverageNightWakeStatistic GetAverageNightWakeStatistic(IEnumerable<IDurationItem> durationItems)
+        public static AverageNightWakeStatistic GetAverageNightWakeStatistic(this IEnumerable<IDurationItem> durationItems)
         {
             AverageNightWakeStatistic model = null;
 
@@ -384,7 +384,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static TotalDayWakeStatistic GetTotalDayWakeStatistic(IEnumerable<IDurationItem> durationItems)
+        public static TotalDayWakeStatistic GetTotalDayWakeStatistic(this IEnumerable<IDurationItem> durationItems)
         {
             TotalDayWakeStatistic model = null;
 
@@ -397,7 +397,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static AverageDayWakeStatistic GetAverageDayWakeStatistic(IEnumerable<IDurationItem> durationItems)
+        public static AverageDayWakeStatistic GetAverageDayWakeStatistic(this IEnumerable<IDurationItem> durationItems)
         {
             AverageDayWakeStatistic model = null;
 
@@ -413,7 +413,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// <summary>
         /// Reachable only through the type-based overload.
         /// </summary>
-        public static NightEventsCountStatistic GetNightEventsCountStatistic(IEnumerable<IDurationItem> durationItems)
+        public static NightEventsCountStatistic GetNightEventsCountStatistic(this IEnumerable<IDurationItem> durationItems)
         {
             NightEventsCountStatistic model = null;
 
@@ -429,7 +429,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// <summary>
         /// A wake of zero length before the night gives no figure.
         /// </summary>
-        public static WakeBeforeNightStatisticsModel GetWakeBeforeNightStatistics(IReadOnlyCollection<IDurationItem> durationItems)
+        public static WakeBeforeNightStatisticsModel GetWakeBeforeNightStatistics(this IReadOnlyCollection<IDurationItem> durationItems)
         {
             WakeBeforeNightStatisticsModel model = null;
 
@@ -447,7 +447,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// <summary>
         /// tapCommand is accepted but not passed on to the model.
         /// </summary>
-        public static WakeAfterNightStatisticsModel GetWakeAfterNightStatistics(IReadOnlyCollection<IDurationItem> durationItems, ICommand tapCommand = null)
+        public static WakeAfterNightStatisticsModel GetWakeAfterNightStatistics(this IReadOnlyCollection<IDurationItem> durationItems, ICommand tapCommand = null)
         {
             WakeAfterNightStatisticsModel model = null;
 
@@ -469,7 +469,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// Shows the clock time of the morning awakening, taken from the StartTime of the first day
         /// wake.
         /// </summary>
-        public static AwakeningTimeStatisticModel GetAwakeningTimeStatistics(IReadOnlyCollection<IDurationItem> durationItems)
+        public static AwakeningTimeStatisticModel GetAwakeningTimeStatistics(this IReadOnlyCollection<IDurationItem> durationItems)
         {
             AwakeningTimeStatisticModel model = null;
 
@@ -490,7 +490,7 @@ namespace GallaNix.Infrastructure.Helpers
             return model;
         }
 
-        public static NightSleepBeginStatisticModel GetNightSleepBeginStatistic(IReadOnlyCollection<IDurationItem> durationItems)
+        public static NightSleepBeginStatisticModel GetNightSleepBeginStatistic(this IReadOnlyCollection<IDurationItem> durationItems)
         {
             NightSleepBeginStatisticModel model = null;
 
@@ -511,7 +511,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// Index 1 means the second gap between day naps. A day with fewer naps gives zero, and no
         /// figure is built.
         /// </summary>
-        public static WakeBetween1And2DaySleepStatistic GetWakeBetween1And2DaySleepStatistic(IReadOnlyCollection<IDurationItem> durationItems)
+        public static WakeBetween1And2DaySleepStatistic GetWakeBetween1And2DaySleepStatistic(this IReadOnlyCollection<IDurationItem> durationItems)
         {
             WakeBetween1And2DaySleepStatistic model = null;
 
@@ -530,7 +530,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// Index 2 means the third gap, so it needs at least three naps. With fewer, no figure is
         /// built.
         /// </summary>
-        public static WakeBetween2And3DaySleepStatistic GetWakeBetween2And3DaySleepStatistic(IReadOnlyCollection<IDurationItem> durationItems)
+        public static WakeBetween2And3DaySleepStatistic GetWakeBetween2And3DaySleepStatistic(this IReadOnlyCollection<IDurationItem> durationItems)
         {
             WakeBetween2And3DaySleepStatistic model = null;
 

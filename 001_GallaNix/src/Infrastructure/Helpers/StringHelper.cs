@@ -88,7 +88,7 @@ namespace GallaNix.Infrastructure.Helpers
             return TextPluralHelper.GetPluralForm(weeks, LocalizedResources.Week_Nominative_1, LocalizedResources.Week_Nominative_2, LocalizedResources.Week_Nominative_5);
         }
 
-        public static string GetMonthDurationNominative(int value)
+        public static string GetMonthDurationNominative(this int value)
         {
             return TextPluralHelper.GetPluralForm(value, LocalizedResources.Month_Nominative_1, LocalizedResources.Month_Nominative_2, LocalizedResources.Month_Nominative_5);
         }
@@ -98,12 +98,12 @@ namespace GallaNix.Infrastructure.Helpers
             return TextPluralHelper.GetPluralForm(value, LocalizedResources.Month_Genitive_1, LocalizedResources.Month_Genitive_2, LocalizedResources.Month_Genitive_5);
         }
 
-        public static string GetYearDurationNominative(int value)
+        public static string GetYearDurationNominative(this int value)
         {
             return TextPluralHelper.GetPluralForm(value, LocalizedResources.Year_Nominative_1, LocalizedResources.Year_Nominative_2, LocalizedResources.Year_Nominative_5);
         }
 
-        public static string GetYearDurationGenitive(int year)
+        public static string GetYearDurationGenitive(this int year)
         {
             return TextPluralHelper.GetPluralForm(year, LocalizedResources.Year_Genitive_1, LocalizedResources.Year_Genitive_2, LocalizedResources.Year_Genitive_5);
         }
@@ -153,7 +153,7 @@ namespace GallaNix.Infrastructure.Helpers
         /// Unlike the span version, days are not folded in and the sign is kept, so -1 h 30 min
         /// gives "-1 ... -30 ..."; the plural form is still chosen from the absolute value.
         /// </summary>
-        public static string GetHoursAndMinutesNominativeString(System.TimeSpan time)
+        public static string GetHoursAndMinutesNominativeString(this System.TimeSpan time)
         {
             StringBuilder sb = new StringBuilder();
             if (System.Math.Abs(time.Hours) > 0)
@@ -278,7 +278,7 @@ namespace GallaNix.Infrastructure.Helpers
             return GetAgeNominativeString(monthStart);
         }
 
-        public static string GetHoursAndMinutesNominativeShortString(System.TimeSpan time)
+        public static string GetHoursAndMinutesNominativeShortString(this System.TimeSpan time)
         {
             // TotalHours keeps days in the hour count, so 26 h 5 min gives "26:05"; a negative
             // span puts a minus sign in each part.

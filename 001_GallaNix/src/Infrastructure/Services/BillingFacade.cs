@@ -10,7 +10,6 @@ using GallaNix.Models.Enums;
 using GallaNix.Resources;
 using Microsoft.AppCenter.Crashes;
 using Plugin.InAppBilling;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Core.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Essentials;

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Core.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;

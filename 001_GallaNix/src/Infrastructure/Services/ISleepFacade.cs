@@ -1,5 +1,4 @@
 using GallaNix.Areas.SleepList.Models;
-using GallaNix.Areas.SleepList.ViewModels.Items;
 using GallaNix.DAL.Models.Events;
 using GallaNix.DAL.Models.Sleeps;
 using GallaNix.DAL.Repositories.Criterias;

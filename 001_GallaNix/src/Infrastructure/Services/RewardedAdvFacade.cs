@@ -12,7 +12,7 @@ namespace GallaNix.Infrastructure.Services {
   /// </summary>
   public sealed class RewardedAdvFacade : IRewardedAdvFacade {
     public async Task<bool> ShowRewardedAdvAsync() {
-      if(Device.RuntimePlatform == Platform.iOS) {
+      if(Device.RuntimePlatform == Device.iOS) {
         var adv = DependencyService.Get<IAdmobRewardedPlatformService>();
         var result = await adv.ShowAsync(AdMobKeys.RewardedKey);
 

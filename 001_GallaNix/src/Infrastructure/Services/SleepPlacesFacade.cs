@@ -41,10 +41,10 @@ namespace GallaNix.Infrastructure.Services {
         // Each platform gets its own dialog. On other platforms the result stays false, so a place
         // with sleeps is kept.
         switch(Device.RuntimePlatform) {
-          case Platform.iOS:
+          case Device.iOS:
             result = await Application.Current.MainPage.DisplayActionSheet(string.Format(LocalizedResources.RemovePlaceError, header), LocalizedResources.Cancel, LocalizedResources.Common_Remove) == LocalizedResources.Common_Remove;
             break;
-          case Platform.Android:
+          case Device.Android:
             result = await Application.Current.MainPage.DisplayAlert(LocalizedResources.Warning, string.Format(LocalizedResources.RemovePlaceError, header), LocalizedResources.Common_Remove, LocalizedResources.Cancel);
             break;
         }

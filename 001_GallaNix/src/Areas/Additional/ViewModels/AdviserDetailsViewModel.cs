@@ -11,7 +11,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using XamarinForms.Core.Controls.BottomSheets.Models;
 using XamarinForms.Core.ViewModels;
-using Rg.Plugins.Popup.Extensions;
 
 namespace GallaNix.Areas.Additional.ViewModels
 {

@@ -11,7 +11,6 @@ using XamarinForms.Core.Views;
 
 namespace GallaNix.Areas.Additional.Views
 {
-    [XamlFilePath("Areas/Additional/Views/AboutPage.xaml")]
     public partial class AboutPage : ShellContentPage
     {
         private readonly AdvBanner _banner;

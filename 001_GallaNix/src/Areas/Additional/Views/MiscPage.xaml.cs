@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Extensions;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -6,16 +5,7 @@ using Xamarin.Forms;
 using XamarinForms.Core.Controls;
 using XamarinForms.Core.Helpers;
 
-using GallaNix.Areas.Calendar.Data;
-using GallaNix.Areas.Calendar.DataService;
-using GallaNix.Areas.Calendar.Helpers;
-using GallaNix.Areas.Calendar.Converters;
-using GallaNix.Areas.ApplicationGroups.Models;
-using GallaNix.Areas.ApplicationGroups.Helpers;
-using GallaNix.Areas.ApplicationGroups.Services;
-using GallaNix.Areas.ApplicationGroups.ViewModels;
 using GallaNix.Resources;
-using GallaNix.Resources.Localization;
 
 using GallaNix.Infrastructure.Helpers;
 

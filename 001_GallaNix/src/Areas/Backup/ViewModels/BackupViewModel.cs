@@ -12,7 +12,6 @@ using GallaNix.Infrastructure;
 using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Services;
 using GallaNix.Infrastructure.Settings;
-using GallaNix.Infrastructure.Themes;
 using GallaNix.Resources;
 using GallaNix.Models;
 using Plugin.InAppBilling;

@@ -12,7 +12,6 @@ using GallaNix.Resources;
 using Plugin.InAppBilling;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Core.Infrastructure.Container;
-using Xamarin.Core.Infrastructure.ViewService;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using XamarinForms.Core.Builders;

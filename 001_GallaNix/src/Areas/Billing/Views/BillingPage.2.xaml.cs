@@ -1,4 +1,5 @@
 namespace GallaNix.Areas.Billing.Views {
+    using GallaNix.Areas.Billing.Controls;
     using GallaNix.Areas.Billing.ViewModels;
     using GallaNix.Infrastructure.Controls;
     using GallaNix.Resources;
@@ -13,28 +14,9 @@ namespace GallaNix.Areas.Billing.Views {
     public partial class BillingPage : global::XamarinForms.Core.Views.ShellContentPage {
         
         /// <summary>
-        /// When the resource loader or a XAML file provider can supply this page, runtime XAML is
-        /// loaded instead and nothing below is built.
+        /// Builds the page in code; the state container shows the condition named by CurrentState.
         /// </summary>
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent() {
-            if (global::Xamarin.Forms.Internals.ResourceLoader.IsEnabled) {
-                var resourceLoader = new global::Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery {
-                    AssemblyName = global::System.Reflection.IntrospectionExtensions.GetTypeInfo(typeof(global::GallaNix.Areas.Billing.Views.BillingPage)).Assembly.GetName(),
-                    ResourcePath = "Areas/Billing/Views/BillingPage.xaml",
-                    Instance = this
-                };
-                if (global::Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(resourceLoader)) {
-                    __InitComponentRuntime();
-                    return;
-                }
-            }
-            if ((global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null) 
-                        && (global::Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(this.GetType()) != null)) {
-                __InitComponentRuntime();
-                return;
-            }
-
             SetBinding(VisualElement.InputTransparentProperty, new Binding("InputTransparent"));
             Style = (Style)FindResource("WhitePageStyle");
             Title = LocalizedResources.Purchases;
@@ -75,13 +57,7 @@ namespace GallaNix.Areas.Billing.Views {
                 Spacing = 12
             };
             subscriptionsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Subscriptions"));
-            var subscriptionTemplate = new DataTemplate();
-            var subscriptionTemplateLoader = new mm {
-                parentValues = new object[] { subscriptionTemplate, subscriptionsLayout, defaultLayout, defaultCondition, stateContainer, grid, this },
-                root = this
-            };
-            ((global::Xamarin.Forms.Internals.IDataTemplate)subscriptionTemplate).LoadTemplate = subscriptionTemplateLoader.LoadDataTemplate;
-            BindableLayout.SetItemTemplate(subscriptionsLayout, subscriptionTemplate);
+            BindableLayout.SetItemTemplate(subscriptionsLayout, new DataTemplate(typeof(BillingItemControl)));
             defaultLayout.Children.Add(subscriptionsLayout);
 
             var purchasesHeader = new Label {
@@ -99,13 +75,7 @@ namespace GallaNix.Areas.Billing.Views {
                 Spacing = 12
             };
             purchasesLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Purchases"));
-            var purchaseTemplate = new DataTemplate();
-            var purchaseTemplateLoader = new mn {
-                parentValues = new object[] { purchaseTemplate, purchasesLayout, defaultLayout, defaultCondition, stateContainer, grid, this },
-                root = this
-            };
-            ((global::Xamarin.Forms.Internals.IDataTemplate)purchaseTemplate).LoadTemplate = purchaseTemplateLoader.LoadDataTemplate;
-            BindableLayout.SetItemTemplate(purchasesLayout, purchaseTemplate);
+            BindableLayout.SetItemTemplate(purchasesLayout, new DataTemplate(typeof(BillingItemControl)));
             defaultLayout.Children.Add(purchasesLayout);
 
             defaultCondition.Content = defaultLayout;

@@ -14,7 +14,6 @@ using Xamarin.Core.Infrastructure.Container;
 using Xamarin.Forms;
 using XamarinForms.Core.Helpers;
 using XamarinForms.Core.Infrastructure.Interfaces;
-using XamarinForms.Core.Infrastructure.Navigation.Base;
 using XamarinForms.Core.Infrastructure.Navigation;
 using XamarinForms.Core.ViewModels;
 using GallaNix.Areas.SleepList.Views;

@@ -17,7 +17,6 @@ using Xamarin.Core.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using XamarinForms.Core.Helpers;
-using XamarinForms.Core.Infrastructure.Navigation.Base;
 using XamarinForms.Core.ViewModels;
 
 namespace GallaNix.Areas.Settings.ViewModels

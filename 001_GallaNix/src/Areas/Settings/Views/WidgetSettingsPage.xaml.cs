@@ -2,12 +2,10 @@ using System;
 using GallaNix.Areas.Settings.ViewModels;
 using GallaNix.Infrastructure.Helpers;
 using GallaNix.Resources;
-using Xamarin.Core.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using XamarinForms.Core.Controls;
 using XamarinForms.Core.Helpers;
-using XamarinForms.Core.Services;
 using XamarinForms.Core.Views;
 
 namespace GallaNix.Areas.Settings.Views;

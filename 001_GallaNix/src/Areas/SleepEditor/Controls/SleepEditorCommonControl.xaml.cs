@@ -1,7 +1,9 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace GallaNix.Areas.SleepEditor.Controls
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SleepEditorCommonControl : Grid
     {
         public SleepEditorCommonControl()

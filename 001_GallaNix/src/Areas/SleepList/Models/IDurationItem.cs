@@ -1,5 +1,7 @@
 using System;
+using System.Windows.Input;
 using GallaNix.Models.Enums;
+using static GallaNix.Infrastructure.Controls.EventBlockControl;
 
 namespace GallaNix.Areas.SleepList.Models
 {
@@ -21,10 +23,13 @@ namespace GallaNix.Areas.SleepList.Models
         SleepState TimeState { get; set; }
 
         DateTime PresentationDate { get; set; }
+
+        ICommand TapCommand { get; set; }
     }
 
     public interface ISleep : IDurationItem
     {
+        PresentationEventModel[] Events { get; set; }
     }
 
     public interface IWake : IDurationItem

@@ -1138,11 +1138,11 @@ namespace GallaNix.Areas.SleepList.ViewModels
                 }
 
                 var footers = SleepListStatsHelper.GetFooterData(
-                    dreams: tempItems.OfType<IDurationItem>().ToArray(),
-                    age: ageInMonth,
-                    norm: norm,
-                    showSleepIndicators: SleepListStatsSettings.ShowSleepIndicators,
-                    statsSettings: allSleepListSettings);
+                    sleeps: tempItems.OfType<IDurationItem>().ToArray(),
+                    ageInMonth: ageInMonth,
+                    currentNorm: norm,
+                    withColorBadges: SleepListStatsSettings.ShowSleepIndicators,
+                    settings: allSleepListSettings);
 
                 foreach (var footer in footers)
                 {
@@ -1342,11 +1342,11 @@ namespace GallaNix.Areas.SleepList.ViewModels
                     norm = _normsFacade.GetNormForDate(CurrentDate);
                 }
                 currentFooter = SleepListStatsHelper.GetFooterData(
-                    dreams: _sleepFacade.GenerateSleepList(new SleepListCriteria() { Date = CurrentDate, ChildId = childId }),
-                    typeToTake: type,
-                    age: ageInMonth,
-                    norm: norm,
-                    showSleepIndicators: statsEnabled);
+                    sleeps: _sleepFacade.GenerateSleepList(new SleepListCriteria() { Date = CurrentDate, ChildId = childId }),
+                    requiredType: type,
+                    ageInMonth: ageInMonth,
+                    currentNorm: norm,
+                    withColorBadges: statsEnabled);
 
                 // Same range guards as the day navigation, to keep AddDays from overflowing.
                 if (CurrentDate > DateTime.MinValue)
@@ -1362,11 +1362,11 @@ namespace GallaNix.Areas.SleepList.ViewModels
                         }
                         var ageOfPreviousDate = AgeHelper.GetAgeInMonth(currentProfile.Birthday, previousDate);
                         previousDayFooter = SleepListStatsHelper.GetFooterData(
-                            dreams: itemsOfPreviousDate,
-                            typeToTake: type,
-                            age: ageOfPreviousDate,
-                            norm: previousNorm,
-                            showSleepIndicators: statsEnabled);
+                            sleeps: itemsOfPreviousDate,
+                            requiredType: type,
+                            ageInMonth: ageOfPreviousDate,
+                            currentNorm: previousNorm,
+                            withColorBadges: statsEnabled);
                     }
                 }
 
@@ -1383,11 +1383,11 @@ namespace GallaNix.Areas.SleepList.ViewModels
                         }
                         var ageOfNextDate = AgeHelper.GetAgeInMonth(currentProfile.Birthday, nextDate);
                         nextDayFooter = SleepListStatsHelper.GetFooterData(
-                            dreams: itemsOfNextDate,
-                            typeToTake: type,
-                            age: ageOfNextDate,
-                            norm: nextNorm,
-                            showSleepIndicators: statsEnabled);
+                            sleeps: itemsOfNextDate,
+                            requiredType: type,
+                            ageInMonth: ageOfNextDate,
+                            currentNorm: nextNorm,
+                            withColorBadges: statsEnabled);
                     }
                 }
 

@@ -6,6 +6,7 @@ using Xamarin.Forms.Xaml;
 using GallaNix.Areas.SleepStats.Models.Stats;
 using GallaNix.Infrastructure.Controls;
 using GallaNix.Models;
+using GallaNix.Resources;
 
 namespace GallaNix.Areas.SleepNorms.Controls
 {
@@ -29,14 +30,14 @@ namespace GallaNix.Areas.SleepNorms.Controls
                 {
                     foreach (var label in this.Children.OfType<Label>())
                     {
-                        label.SetAppThemeColor(Label.TextColorProperty, Resources.Colors.PrimaryTextColorLight, Resources.Colors.PrimaryTextColorDark);
+                        label.SetAppThemeColor(Label.TextColorProperty, Colors.PrimaryTextColorLight, Colors.PrimaryTextColorDark);
                     }
                 }
                 else
                 {
                     foreach (var label in this.Children.OfType<Label>())
                     {
-                        label.SetAppThemeColor(Label.TextColorProperty, Resources.Colors.SecondaryTextColorLight, Resources.Colors.SecondaryTextColorDark);
+                        label.SetAppThemeColor(Label.TextColorProperty, Colors.SecondaryTextColorLight, Colors.SecondaryTextColorDark);
                     }
                 }
             }
@@ -75,7 +76,7 @@ namespace GallaNix.Areas.SleepNorms.Controls
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                 };
                 header.VerticalOptions = LayoutOptions.End;
-                header.SetAppThemeColor(Label.TextColorProperty, Resources.Colors.PrimaryTextColorLight, Resources.Colors.PrimaryTextColorDark);
+                header.SetAppThemeColor(Label.TextColorProperty, Colors.PrimaryTextColorLight, Colors.PrimaryTextColorDark);
                 parent.Children.Add(header);
 
                 // Only these five norm kinds are drawn. Any other object in Values leaves just the
@@ -156,23 +157,23 @@ namespace GallaNix.Areas.SleepNorms.Controls
                     {
                         var from = new Label()
                         {
-                            Text = Resources.LocalizedResources.Common_From,
+                            Text = LocalizedResources.Common_From,
                         };
                         from.VerticalOptions = LayoutOptions.End;
                         from.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                         from.LineBreakMode = LineBreakMode.NoWrap;
-                        from.SetAppThemeColor(Label.TextColorProperty, Resources.Colors.PrimaryTextColorLight, Resources.Colors.PrimaryTextColorDark);
+                        from.SetAppThemeColor(Label.TextColorProperty, Colors.PrimaryTextColorLight, Colors.PrimaryTextColorDark);
                         parent.Children.Add(from);
                         parent.Children.Add(min);
 
                         var to = new Label()
                         {
-                            Text = Resources.LocalizedResources.Common_To,
+                            Text = LocalizedResources.Common_To,
                         };
                         to.VerticalOptions = LayoutOptions.End;
                         to.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
                         to.LineBreakMode = LineBreakMode.NoWrap;
-                        to.SetAppThemeColor(Label.TextColorProperty, Resources.Colors.PrimaryTextColorLight, Resources.Colors.PrimaryTextColorDark);
+                        to.SetAppThemeColor(Label.TextColorProperty, Colors.PrimaryTextColorLight, Colors.PrimaryTextColorDark);
                         parent.Children.Add(to);
                         parent.Children.Add(max);
                     }
@@ -194,7 +195,7 @@ namespace GallaNix.Areas.SleepNorms.Controls
                 VerticalOptions = LayoutOptions.End
             };
 
-            view.SetAppThemeColor(Label.TextColorProperty, Resources.Colors.PrimaryTextColorLight, Resources.Colors.PrimaryTextColorDark);
+            view.SetAppThemeColor(Label.TextColorProperty, Colors.PrimaryTextColorLight, Colors.PrimaryTextColorDark);
 
             return view;
         }

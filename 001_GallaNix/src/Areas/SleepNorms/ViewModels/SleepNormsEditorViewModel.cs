@@ -13,7 +13,6 @@ using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Services;
 using GallaNix.Resources;
 using Xamarin.CommunityToolkit.ObjectModel;
-using Xamarin.Core.Enums;
 using Xamarin.Core.Extensions;
 using Xamarin.Core.Helpers;
 using Xamarin.Core.Infrastructure.Container;

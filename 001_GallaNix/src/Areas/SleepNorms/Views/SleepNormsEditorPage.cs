@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using XamarinForms.Core.Helpers;
 using XamarinForms.Core.Controls;
 using XamarinForms.Core.Views;
-using XamarinForms.Core.ViewModels.SleepNorms;
 using Xamarin.Essentials;
 
 namespace GallaNix.Areas.SleepNorms.Views

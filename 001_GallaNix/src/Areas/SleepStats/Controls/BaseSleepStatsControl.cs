@@ -2,6 +2,7 @@ using GallaNix.Areas.SleepList.Models;
 using GallaNix.Areas.SleepStats.Controls.Chart;
 using GallaNix.Areas.SleepStats.Controls.Table;
 using GallaNix.Areas.SleepStats.Infrastructure;
+using GallaNix.Areas.SleepStats.Models.Diagram;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Controls;
 using GallaNix.Infrastructure.Helpers;
@@ -329,7 +330,7 @@ namespace GallaNix.Areas.SleepStats.Controls
                 while (day <= EndDate)
                 {
                     // The selected child is read again for each day, not captured once.
-                    string childId = CacheService.SelectedChild.Id;
+                    int childId = CacheService.SelectedChild.Id;
                     var sleepList = SleepFacade.GenerateSleepList(new SleepListCriteria { Date = day, ChildId = childId });
 
                     if (shortReviewSettings?.IsEnabled == true)

@@ -8,7 +8,6 @@ using GallaNix.Areas.SleepStats.Views.Dialogs;
 using GallaNix.DAL.Models.Sleeps;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Helpers;
-using GallaNix.Infrastructure.Resources;
 using GallaNix.Infrastructure.Services;
 using GallaNix.Infrastructure.Settings;
 using GallaNix.Resources;
@@ -21,9 +20,7 @@ using Xamarin.Forms;
 
 using Xamarin.Core.Infrastructure.Container;
 using System.Linq;
-using Xamarin.Core.Services.Database.Infrastructure;
 
-using XamarinForms.Core.Controls.BasePopup.Models;
 using XamarinForms.Core.Controls.BottomSheets.Models;
 using XamarinForms.Core.Helpers;
 using XamarinForms.Core.Infrastructure.Interfaces;

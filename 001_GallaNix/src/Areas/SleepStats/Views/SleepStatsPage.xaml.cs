@@ -19,7 +19,6 @@ using GallaNix.Resources;
 
 namespace GallaNix.Areas.SleepStats.Views
 {
-    [XamlFilePath("Areas/SleepStats/Views/SleepStatsPage.xaml")]
     public partial class SleepStatsPage : ShellContentPage
     {
         private readonly AdvBanner _banner;

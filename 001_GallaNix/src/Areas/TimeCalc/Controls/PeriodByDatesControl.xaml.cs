@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 using XamarinForms.Core.Builders;
 namespace GallaNix.Areas.TimeCalc.Controls
 {
-    [XamlFilePath("Areas/TimeCalc/Controls/PeriodByDatesControl.xaml")]
     public partial class PeriodByDatesControl : StackLayout
     {
         #region Private properties

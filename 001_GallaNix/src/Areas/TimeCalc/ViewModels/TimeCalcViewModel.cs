@@ -1,16 +1,14 @@
 using GallaNix.Infrastructure.Settings;
 using GallaNix.Resources;
-using GallaNix.Resources.Helpers;
 using Microsoft.AppCenter.Analytics;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using XamarinForms.Core.ViewModels;
-using XamarinForms.Core.Abstraction.Views;
 using System.Threading.Tasks;
 using XamarinForms.Core.Builders;
 using XamarinForms.Core.Helpers;
-using XamarinForms.Core.Controls.Pickers.ContentPickerControl;
+using XamarinForms.Core.Controls.Pickers;
 
 namespace GallaNix.Areas.TimeCalc.ViewModels
 {

@@ -5,7 +5,7 @@ using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Services;
 using GallaNix.Resources;
 using Rg.Plugins.Popup.Services;
-using Xamarin.Core.Infrastructure;
+using Container = Xamarin.Core.Infrastructure.Container;
 using Xamarin.Core.Models;
 
 using Command = Xamarin.CommunityToolkit.ObjectModel.AsyncCommand;

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GallaNix.Infrastructure.Controls.Dialogs;
 
-[XamlFilePath("Infrastructure/Controls/Dialogs/TagEditorDialog.xaml")]
 public partial class TagEditorDialog
 {
     public TagEditorDialog(SleepTagDb tag)

@@ -1,6 +1,5 @@
 using Rg.Plugins.Popup.Animations;
 using GallaNix.Areas.SleepList.ViewModels.Dialogs;
-using GallaNix.Infrastructure.Controls.BasePages;
 using GallaNix.Infrastructure.Helpers;
 using System;
 using System.Collections.ObjectModel;
@@ -17,7 +16,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Core.Helpers;
-using Xamarin.Core.Infrastructure.Behaviors;
 using Xamarin.Core.Infrastructure.Container;
 using Xamarin.Core.Interfaces;
 using Xamarin.Core.Models;

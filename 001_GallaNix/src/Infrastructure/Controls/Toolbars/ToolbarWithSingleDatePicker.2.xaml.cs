@@ -33,11 +33,40 @@ namespace GallaNix.Infrastructure.Controls.Toolbars
         public static readonly BindableProperty SelectedDateProperty =
             BindableProperty.Create(nameof(SelectedDate), typeof(DateTime), typeof(ToolbarWithSingleDatePicker), DateTime.MinValue, BindingMode.TwoWay);
 
-        public ToolbarWithSingleDatePicker()
+        public FormattedString Header
         {
-            // Builds the XAML-declared children, which must exist before any bound values reach
-            // them.
-            InitializeComponent();
+            get => (FormattedString)GetValue(HeaderProperty);
+            set => SetValue(HeaderProperty, value);
+        }
+
+        public FormattedString FormattedText
+        {
+            get => (FormattedString)GetValue(FormattedTextProperty);
+            set => SetValue(FormattedTextProperty, value);
+        }
+
+        public FormattedString FormattedPlaceholder
+        {
+            get => (FormattedString)GetValue(FormattedPlaceholderProperty);
+            set => SetValue(FormattedPlaceholderProperty, value);
+        }
+
+        public ICommand AcceptPickerCommand
+        {
+            get => (ICommand)GetValue(AcceptPickerCommandProperty);
+            set => SetValue(AcceptPickerCommandProperty, value);
+        }
+
+        public string PickerTitle
+        {
+            get => (string)GetValue(PickerTitleProperty);
+            set => SetValue(PickerTitleProperty, value);
+        }
+
+        public DateTime SelectedDate
+        {
+            get => (DateTime)GetValue(SelectedDateProperty);
+            set => SetValue(SelectedDateProperty, value);
         }
     }
 }

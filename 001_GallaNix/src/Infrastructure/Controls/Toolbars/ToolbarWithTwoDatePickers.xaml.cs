@@ -6,6 +6,7 @@ using Xamarin.Forms.Xaml;
 
 namespace GallaNix.Infrastructure.Controls.Toolbars
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ToolbarWithTwoDatePickers : ToolbarBase
     {
         /// <summary>
@@ -67,5 +68,80 @@ namespace GallaNix.Infrastructure.Controls.Toolbars
             typeof(int?),
             typeof(ToolbarWithTwoDatePickers),
             defaultValue: (int?)7, propertyChanged: OnMaxIntervalChanged);
+
+        public ToolbarWithTwoDatePickers()
+        {
+            InitializeComponent();
+        }
+
+        public ICommand AcceptStartPickerCommand
+        {
+            get => (ICommand)GetValue(AcceptStartPickerCommandProperty);
+            set => SetValue(AcceptStartPickerCommandProperty, value);
+        }
+
+        public ICommand AcceptEndPickerCommand
+        {
+            get => (ICommand)GetValue(AcceptEndPickerCommandProperty);
+            set => SetValue(AcceptEndPickerCommandProperty, value);
+        }
+
+        public DateTime SelectedStartDate
+        {
+            get => (DateTime)GetValue(SelectedStartDateProperty);
+            set => SetValue(SelectedStartDateProperty, value);
+        }
+
+        public FormattedString SelectedStartText
+        {
+            get => (FormattedString)GetValue(SelectedStartTextProperty);
+            set => SetValue(SelectedStartTextProperty, value);
+        }
+
+        public DateTime SelectedEndDate
+        {
+            get => (DateTime)GetValue(SelectedEndDateProperty);
+            set => SetValue(SelectedEndDateProperty, value);
+        }
+
+        public FormattedString SelectedEndText
+        {
+            get => (FormattedString)GetValue(SelectedEndTextProperty);
+            set => SetValue(SelectedEndTextProperty, value);
+        }
+
+        public int? MaxInterval
+        {
+            get => (int?)GetValue(MaxIntervalProperty);
+            set => SetValue(MaxIntervalProperty, value);
+        }
+
+        private static void OnSelectedStartDateChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ToolbarWithTwoDatePickers)bindable).UpdatePickerLimits();
+        }
+
+        private static void OnSelectedEndDateChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ToolbarWithTwoDatePickers)bindable).UpdatePickerLimits();
+        }
+
+        private static void OnMaxIntervalChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ToolbarWithTwoDatePickers)bindable).UpdatePickerLimits();
+        }
+
+        /// <summary>
+        /// The start can be picked up to MaxInterval days before the end and not after it, the end
+        /// up to today; the owner re-derives the start from the end when a pick is accepted.
+        /// </summary>
+        private void UpdatePickerLimits()
+        {
+            // Before the end date is bound it is DateTime.MinValue, which has no earlier days.
+            var hasEarlierDays = MaxInterval.HasValue && (SelectedEndDate - DateTime.MinValue).TotalDays > MaxInterval.Value;
+            startPicker.MaximumDate = SelectedEndDate;
+            startPicker.MinimumDate = hasEarlierDays ? SelectedEndDate.AddDays(-MaxInterval.Value) : (DateTime?)null;
+            endPicker.MaximumDate = DateTime.Today;
+        }
     }
 }

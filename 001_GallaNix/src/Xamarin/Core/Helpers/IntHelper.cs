@@ -14,5 +14,18 @@ namespace Xamarin.Core.Helpers
         {
             return min1 <= max2 && min2 <= max1;
         }
+
+        /// <summary>
+        /// The larger of two values; a missing value loses to any present one.
+        /// </summary>
+        public static int? Max(this int? value, int? other)
+        {
+            if (!value.HasValue)
+            {
+                return other;
+            }
+
+            return other.HasValue && other.Value > value.Value ? other : value;
+        }
     }
 }

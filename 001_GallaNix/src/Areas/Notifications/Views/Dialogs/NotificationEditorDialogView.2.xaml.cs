@@ -8,17 +8,14 @@ namespace GallaNix.Areas.Notifications.Views.Dialogs
 {
     public partial class NotificationEditorDialogView : Rg.Plugins.Popup.Pages.PopupPage
     {
-        /// <summary>
-        /// Builds the whole popup in code; the view model is created here, so every binding below
-        /// resolves against it.
-        /// </summary>
-        public NotificationEditorDialogView()
-        {
-            InitializeComponent();
-        }
+        private Grid grdRoot;
+        private BoxView bxBackground;
+        private GallaNix.Infrastructure.Controls.Dialogs.BottomSheets.BottomSheetHeaderView ctrlTitle;
 
         /// <summary>
-        /// Wake and Timer use the inverted converter, so each pair shows exactly one checked box.
+        /// Builds the whole popup in code; the view model is created here, so every binding below
+        /// resolves against it. Wake and Timer use the inverted converter, so each pair shows
+        /// exactly one checked box.
         /// </summary>
         private void InitializeComponent()
         {

@@ -1,6 +1,5 @@
 using Environment = System.Environment;
 using GallaNix.Areas.SleepList.Models;
-using GallaNix.Areas.SleepList.ViewModels.Items;
 using GallaNix.Areas.SleepStats.Models.Stats.Base;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Helpers;

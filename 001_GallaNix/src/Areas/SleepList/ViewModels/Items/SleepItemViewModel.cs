@@ -6,7 +6,7 @@ using System.Linq;
 using GallaNix.Areas.SleepList.Models;
 using GallaNix.DAL.Models.Events;
 using GallaNix.DAL.Models.Sleeps;
-using GallaNix.Infrastructure.Controls.EventBlockControl;
+using static GallaNix.Infrastructure.Controls.EventBlockControl;
 using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Settings;
 using GallaNix.Models.Enums;

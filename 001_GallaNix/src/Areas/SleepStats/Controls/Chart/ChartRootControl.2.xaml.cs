@@ -1,16 +1,17 @@
 using GallaNix.Areas.SleepList.Models;
 using GallaNix.Areas.SleepStats.Models.Stats.Base;
-using GallaNix.Infrastructure;
 using GallaNix.Infrastructure.Helpers;
+using GallaNix.Infrastructure.Settings;
 using GallaNix.Resources;
 using Syncfusion.SfChart.XForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Core.Helpers;
+using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Colors = GallaNix.Resources.Colors;
-using Effects = Xamarin.CommunityToolkit.Effects;
 
 namespace GallaNix.Areas.SleepStats.Controls.Chart
 {
@@ -86,7 +87,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 		/// </summary>
 		private void CheckCardState()
 		{
-			if (Settings.ChartSettings.IsTotalSleepVisible)
+			if (ChartSettings.IsTotalSleepVisible)
 			{
 				ctrlTotal.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.ChartTotalSleepLight,
@@ -94,7 +95,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 
 				// In the dark theme the background reuses the series color, not a separate
 				// background shade.
-				ctrlTotal.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlTotal.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.ChartTotalSleepBackgroundLight,
 						ColorsNew.ChartTotalSleepDark);
 			}
@@ -104,18 +105,18 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 				// because it looks the same in both themes.
 				ctrlTotal.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlTotal.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlTotal.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
 
-			if (Settings.ChartSettings.IsNightSleepVisible)
+			if (ChartSettings.IsNightSleepVisible)
 			{
 				ctrlNight.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.NightBorderLight,
 						ColorsNew.NightBorderDark);
 
-				ctrlNight.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlNight.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.NightBackgroundLight,
 						ColorsNew.NightBorderDark);
 			}
@@ -123,18 +124,18 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlNight.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlNight.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlNight.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
 
-			if (Settings.ChartSettings.IsDaySleepVisible)
+			if (ChartSettings.IsDaySleepVisible)
 			{
 				ctrlDay.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.DayBorderLight,
 						ColorsNew.DayBorderDark);
 
-				ctrlDay.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlDay.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.DayBackgroundLight,
 						ColorsNew.DayBorderDark);
 			}
@@ -142,18 +143,18 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlDay.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlDay.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlDay.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
 
-			if (Settings.ChartSettings.IsWakeVisible)
+			if (ChartSettings.IsWakeVisible)
 			{
 				ctrlWake.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.ChartWakeLight,
 						ColorsNew.ChartWakeDark);
 
-				ctrlWake.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlWake.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.ChartWakeBackgroundLight,
 						ColorsNew.ChartWakeDark);
 			}
@@ -161,7 +162,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlWake.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlWake.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlWake.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
@@ -173,13 +174,13 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 		/// </summary>
 		private void CheckCardStateLast()
 		{
-			if (Settings.ChartSettings.IsTotalSleepForLastPeriodVisible)
+			if (ChartSettings.IsTotalSleepForLastPeriodVisible)
 			{
 				ctrlTotalLast.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.ChartTotalSleepLight,
 						ColorsNew.ChartTotalSleepDark);
 
-				ctrlTotalLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlTotalLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.ChartTotalSleepBackgroundLight,
 						ColorsNew.ChartTotalSleepDark);
 			}
@@ -187,18 +188,18 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlTotalLast.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlTotalLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlTotalLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
 
-			if (Settings.ChartSettings.IsNightSleepForLastPeriodVisible)
+			if (ChartSettings.IsNightSleepForLastPeriodVisible)
 			{
 				ctrlNightLast.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.NightBorderLight,
 						ColorsNew.NightBorderDark);
 
-				ctrlNightLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlNightLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.NightBackgroundLight,
 						ColorsNew.NightBorderDark);
 			}
@@ -206,18 +207,18 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlNightLast.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlNightLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlNightLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
 
-			if (Settings.ChartSettings.IsDaySleepForLastPeriodVisible)
+			if (ChartSettings.IsDaySleepForLastPeriodVisible)
 			{
 				ctrlDayLast.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.DayBorderLight,
 						ColorsNew.DayBorderDark);
 
-				ctrlDayLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlDayLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.DayBackgroundLight,
 						ColorsNew.DayBorderDark);
 			}
@@ -225,18 +226,18 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlDayLast.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlDayLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlDayLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
 
-			if (Settings.ChartSettings.IsWakeForLastPeriodVisible)
+			if (ChartSettings.IsWakeForLastPeriodVisible)
 			{
 				ctrlWakeLast.SetAppThemeColor(Xamarin.Forms.Frame.BorderColorProperty,
 						ColorsNew.ChartWakeLight,
 						ColorsNew.ChartWakeDark);
 
-				ctrlWakeLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlWakeLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						ColorsNew.ChartWakeBackgroundLight,
 						ColorsNew.ChartWakeDark);
 			}
@@ -244,7 +245,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			{
 				ctrlWakeLast.BorderColor = Xamarin.Forms.Color.Transparent;
 
-				ctrlWakeLast.SetAppThemeColor(Effects.TouchEffect.NormalBackgroundColorProperty,
+				ctrlWakeLast.SetAppThemeColor(TouchEffect.NormalBackgroundColorProperty,
 						Colors.PageBackgroundColorLight,
 						ColorsNew.InputControlDark);
 			}
@@ -256,15 +257,15 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 		/// </summary>
 		private void CheckSeriesVisibility()
 		{
-			seriesTotal.IsVisible = Settings.ChartSettings.IsTotalSleepVisible;
-			seriesNight.IsVisible = Settings.ChartSettings.IsNightSleepVisible;
-			seriesDay.IsVisible = Settings.ChartSettings.IsDaySleepVisible;
-			seriesWake.IsVisible = Settings.ChartSettings.IsWakeVisible;
+			seriesTotal.IsVisible = ChartSettings.IsTotalSleepVisible;
+			seriesNight.IsVisible = ChartSettings.IsNightSleepVisible;
+			seriesDay.IsVisible = ChartSettings.IsDaySleepVisible;
+			seriesWake.IsVisible = ChartSettings.IsWakeVisible;
 
-			seriesTotalPrev.IsVisible = Settings.ChartSettings.IsTotalSleepForLastPeriodVisible;
-			seriesNightPrev.IsVisible = Settings.ChartSettings.IsNightSleepForLastPeriodVisible;
-			seriesDayPrev.IsVisible = Settings.ChartSettings.IsDaySleepForLastPeriodVisible;
-			seriesWakePrev.IsVisible = Settings.ChartSettings.IsWakeForLastPeriodVisible;
+			seriesTotalPrev.IsVisible = ChartSettings.IsTotalSleepForLastPeriodVisible;
+			seriesNightPrev.IsVisible = ChartSettings.IsNightSleepForLastPeriodVisible;
+			seriesDayPrev.IsVisible = ChartSettings.IsDaySleepForLastPeriodVisible;
+			seriesWakePrev.IsVisible = ChartSettings.IsWakeForLastPeriodVisible;
 		}
 
 		private void ChartAxis_OnLabelCreated(object sender, ChartAxisLabelEventArgs e)
@@ -298,7 +299,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 
 			var medianWake = SleepListStatsHelper.GetTotalWakeStatistic(
 				SleepStatsHelper.GetTotalWakes(sleeps),
-				median: 1);
+				ageInMonth: 1);
 			if (medianWake != null)
 			{
 				medianSleeps.Add(medianWake?.InnerValue ?? TimeSpan.Zero);
@@ -316,7 +317,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 
 			var medianSleep = SleepListStatsHelper.GetTotalNightSleepStatistic(
 				SleepStatsHelper.GetNightSleeps(sleeps),
-				median: 1);
+				ageInMonth: 1);
 			if (medianSleep != null)
 			{
 				medianSleeps.Add(medianSleep?.InnerValue ?? TimeSpan.Zero);
@@ -334,7 +335,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 
 			var medianSleep = SleepListStatsHelper.GetTotalDaySleepStatistic(
 				SleepStatsHelper.GetDaySleeps(sleeps),
-				median: 1);
+				ageInMonth: 1);
 			if (medianSleep != null)
 			{
 				medianSleeps.Add(medianSleep?.InnerValue ?? TimeSpan.Zero);
@@ -374,7 +375,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 			// Only items that are ISleep count toward the total-sleep median; other duration items
 			// are filtered out.
 			var medianSleep = SleepListStatsHelper.GetTotalSleepStatistic(durationItems.OfType<ISleep>(), 
-				median: 1);
+				ageInMonth: 1);
 
 			if (medianSleep != null)
 			{

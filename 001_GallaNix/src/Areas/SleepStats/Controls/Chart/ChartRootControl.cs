@@ -1,34 +1,45 @@
-using System;
-using System.Runtime.CompilerServices;
-using System.Threading.Tasks;
-using GallaNix.Areas.SleepStats.Models;
 using GallaNix.Infrastructure.Controls;
 using GallaNix.Infrastructure.Controls.Toolbars;
-using GallaNix.Infrastructure.ServicesManager;
-using GallaNix.Infrastructure.TimeUtils.Extensions;
-using GallaNix.Infrastructure.Utils;
 using GallaNix.Resources;
 using Syncfusion.SfChart.XForms;
-using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace GallaNix.Areas.SleepStats.Controls.Chart
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+    /// <summary>
+    /// The chart tab's layout, built in code; the other parts use the fields below.
+    /// </summary>
     public partial class ChartRootControl : BaseSleepStatsControl
     {
-        public ChartRootControl()
-        {
-            InitializeComponent();
-        }
+        private ToolbarWithTwoDatePickers toolbar;
+        private SwipeGestureRecognizer swipeRight;
+        private SwipeGestureRecognizer swipeLeft;
+        private DateTimeCategoryAxis primaryAxis;
+        private NumericalAxis secondaryAxis;
+        private LineSeries seriesTotal;
+        private LineSeries seriesTotalPrev;
+        private LineSeries seriesNight;
+        private LineSeries seriesNightPrev;
+        private LineSeries seriesDay;
+        private LineSeries seriesDayPrev;
+        private LineSeries seriesWake;
+        private LineSeries seriesWakePrev;
+        private SettingsLabel lblHeaderCurrentPeriod;
+        private SettingsLabel lblCurrentLastPeriod;
+        private ChartMedianCardView ctrlTotal;
+        private ChartMedianCardView ctrlNight;
+        private ChartMedianCardView ctrlDay;
+        private ChartMedianCardView ctrlWake;
+        private ChartMedianCardView ctrlTotalLast;
+        private ChartMedianCardView ctrlNightLast;
+        private ChartMedianCardView ctrlDayLast;
+        private ChartMedianCardView ctrlWakeLast;
+        private LoadingControl ctrlLoading;
 
         #region Layout
 
         private void InitializeComponent()
         {
-            ctrlRoot = this;
-
             var grid = new Grid { RowSpacing = 0 };
             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
             grid.RowDefinitions.Add(new RowDefinition());
@@ -191,171 +202,6 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
         {
             var resources = Application.Current.Resources;
             target.SetOnAppTheme(property, resources[lightKey], resources[darkKey]);
-        }
-
-        #endregion
-
-        #region BindableProperties
-
-        public static readonly BindableProperty SwipeDirectionCommandProperty = BindableProperty.Create(
-            propertyName: nameof(SwipeDirectionCommand),
-            returnType: typeof(Command<SwipeDirection>),
-            declaringType: typeof(ChartRootControl),
-            defaultValue: default(Command<SwipeDirection>),
-            propertyChanged: OnSwipeDirectionCommandChanged
-        );
-
-        /// <summary>
-        /// The static callback forwards to the instance so old and new commands can be swapped.
-        /// </summary>
-        private static void OnSwipeDirectionCommandChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-            if (bindable is ChartRootControl chart)
-            {
-                chart.OnSwipeDirectionCommandChanged((Command<SwipeDirection>)oldValue, (Command<SwipeDirection>)newValue);
-            }
-        }
-
-        /// <summary>
-        /// Only the current command's CanExecuteChanged is followed, so a replaced command can no
-        /// longer toggle the swipes.
-        /// </summary>
-        private void OnSwipeDirectionCommandChanged(Command<SwipeDirection> oldValue, Command<SwipeDirection> newValue)
-        {
-            if (oldValue != null)
-            {
-                oldValue.CanExecuteChanged -= SwipeDirectionCommand_ExecuteChanged;
-            }
-
-            if (newValue != null)
-            {
-                newValue.CanExecuteChanged += SwipeDirectionCommand_ExecuteChanged;
-            }
-
-            RefreshSwipeDirectionEnabled();
-        }
-
-        private void SwipeDirectionCommand_ExecuteChanged(object sender, EventArgs e)
-        {
-            RefreshSwipeDirectionEnabled();
-        }
-
-        public Command<SwipeDirection> SwipeDirectionCommand
-        {
-            get => (Command<SwipeDirection>)GetValue(SwipeDirectionCommandProperty);
-            set => SetValue(SwipeDirectionCommandProperty, value);
-        }
-
-        #endregion
-
-        #region Event handlers
-
-        protected override void OnParentSet()
-        {
-            base.OnParentSet();
-
-            // Handlers and commands are removed on detach and added again on attach, so each
-            // attach holds exactly one subscription and a detached control keeps no references to
-            // the bound command.
-            if (Parent == null)
-            {
-                toolbar.StartDateChanged -= Toolbar_OnStartDateChanged;
-                toolbar.EndDateChanged -= Toolbar_OnEndDateChanged;
-                swipeRight.Command = null;
-                swipeLeft.Command = null;
-                swipeRight.Swiped -= SwipeRight_OnTapped;
-                swipeLeft.Swiped -= SwipeLeft_OnTapped;
-            }
-            else
-            {
-                toolbar.StartDateChanged += Toolbar_OnStartDateChanged;
-                toolbar.EndDateChanged += Toolbar_OnEndDateChanged;
-                // The gesture commands wrap the bound SwipeDirectionCommand, so their CanExecute
-                // follows it and a null bound command does nothing.
-                swipeRight.Command = new Command<SwipeDirection>(parameter =>
-                {
-                    if (SwipeDirectionCommand?.CanExecute(parameter) == true)
-                    {
-                        SwipeDirectionCommand.Execute(parameter);
-                    }
-                });
-                swipeLeft.Command = new Command<SwipeDirection>(parameter =>
-                {
-                    if (SwipeDirectionCommand?.CanExecute(parameter) == true)
-                    {
-                        SwipeDirectionCommand.Execute(parameter);
-                    }
-                });
-                swipeRight.Swiped += SwipeRight_OnTapped;
-                swipeLeft.Swiped += SwipeLeft_OnTapped;
-            }
-        }
-
-        protected override void OnChartDataChanged(View ctrlRoot, Models.Chart chartData)
-        {
-            base.OnChartDataChanged(ctrlRoot, chartData);
-
-            // The base reports chart data changes together with a root view, and only a change
-            // aimed at this control resets the series.
-            if (ReferenceEquals(ctrlRoot, this))
-            {
-                ResetChartData();
-            }
-        }
-
-        private void ChartAxis_OnLabelCreated(object sender, ChartAxisLabelEventArgs e)
-        {
-            // Y values are minutes and the axis interval is 60, so each label shows whole hours; a
-            // position of 150 prints "02:00".
-            e.LabelContent = $"{((int)e.Position / 60):00}:00";
-        }
-
-        private void SeriesTotal_OnDataMarkerLabelCreated(object sender, ChartDataMarkerLabelCreatedEventArgs e)
-        {
-            // The marker value is a minute count. 1500 gives Days 1 and Hours 1, so the label
-            // reads "25 h"; 90 gives "1 h 30 m"; 45 gives " 45 m" with a leading space; a null
-            // value is treated as 0 and shows "0 h".
-            TimeSpan ts = TimeSpan.FromMinutes((int) (e.LabelContent ?? 0));
-            string hrs = ts.Days * 24 + ts.Hours + " h";
-            string min = " " + ts.Minutes.ToString(@"00") + " m";
-
-            e.LabelContent = ts.Minutes == 0 ? hrs : (ts.Days * 24 + ts.Hours) == 0 ? min : hrs + min;
-        }
-
-        private async void SwipeLeft_OnTapped(object sender, EventArgs e)
-        {
-            await OnSwipeTapped(swipeLeft);
-        }
-
-        private async void SwipeRight_OnTapped(object sender, EventArgs e)
-        {
-            await OnSwipeTapped(swipeRight);
-        }
-
-        /// <summary>
-        /// The call does nothing when the swipe has no command or the command refuses that
-        /// direction.
-        /// </summary>
-        async Task OnSwipeTapped(SwipeGestureRecognizer swipe)
-        {
-            if (swipe?.Command?.CanExecute(swipe.Direction) == true)
-            {
-                swipe.Command.Execute(swipe.Direction);
-            }
-        }
-
-        #endregion
-
-        #region Private methods
-
-        /// <summary>
-        /// Command&lt;T&gt; derives from Command, so the casts succeed for the commands set on
-        /// attach; before attach or after detach the commands are null and nothing is refreshed.
-        /// </summary>
-        void RefreshSwipeDirectionEnabled()
-        {
-            (swipeLeft?.Command as Command)?.ChangeCanExecute();
-            (swipeRight?.Command as Command)?.ChangeCanExecute();
         }
 
         #endregion

@@ -11,17 +11,13 @@ using Xamarin.Core.Infrastructure.Container;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GallaNix.Infrastructure.Enums;
 using GallaNix.Infrastructure.Helpers;
-using GallaNix.Infrastructure.Services.Interfaces;
 using GallaNix.Infrastructure.Settings;
 using GallaNix.Models;
 using GallaNix.Resources;
 using GallaNix.Areas.SleepList.Models;
 using GallaNix.Areas.SleepStats.Infrastructure;
 using GallaNix.Areas.SleepStats.Models.Stats.Base;
-using GallaNix.Areas.SleepStats.Services.Interfaces;
-using GallaNix.Areas.SleepStats.Popups.SearchInterval;
 
 namespace GallaNix.Areas.SleepStats.Controls.Chart
 {
@@ -74,7 +70,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
             // after construction completes.
             UpdateControl();
 
-            SetBinding(IsActiveProperty, "IsChartActive");
+            this.SetBinding(IsActiveProperty, "IsChartActive");
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using GallaNix.Areas.SleepStats.Models.Diagram;
+using GallaNix.Infrastructure.Controls;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -41,6 +43,11 @@ namespace GallaNix.Areas.SleepStats.Controls.Diagram
 
             UpdateControl();
         }
+
+        /// <summary>
+        /// The hour this cell draws: its row in the diagram grid.
+        /// </summary>
+        public int Hour => Grid.GetRow(this);
 
         public WeekDiagramHourSegment[] LayoutSegments
         {

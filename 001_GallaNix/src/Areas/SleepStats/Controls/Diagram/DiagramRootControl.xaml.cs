@@ -11,7 +11,7 @@ using Xamarin.Forms.Xaml;
 
 namespace GallaNix.Areas.SleepStats.Controls.Diagram
 {
-    [XamlFilePath("Areas/SleepStats/Controls/Diagram/DiagramRootControl.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DiagramRootControl : BaseSleepStatsControl
     {
         public DiagramRootControl()
@@ -31,7 +31,7 @@ namespace GallaNix.Areas.SleepStats.Controls.Diagram
             UpdateControl();
 
             this.SetBinding(IsActiveProperty,
-                 new Binding(nameof(SleepLogStatsViewModel.IsDiagramActive)));
+                 new Binding(nameof(SleepStatsViewModel.IsDiagramActive)));
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using GallaNix.Areas.SleepStats.Models.Diagram;
 using GallaNix.Infrastructure;
-using GallaNix.Infrastructure.Util;
 using System;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GallaNix.Areas.SleepStats.Controls.Diagram;
 using GallaNix.Areas.SleepStats.Models.Diagram;
+using GallaNix.Infrastructure.Controls;
 using GallaNix.Resources;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;

@@ -6,15 +6,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GallaNix.Areas.SleepStats.Models.DataBase.Entities;
-using GallaNix.Infrastructure.Model.Mappers;
 using GallaNix.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace GallaNix.Areas.SleepStats.Controls.DiagramWithEvents;
 
-[XamlFilePath("Areas/SleepStats/Controls/DiagramWithEvents/DiagramWithEventsRootControl.xaml")]
+[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class DiagramWithEventsRootControl : BaseSleepStatsControl
 {
     public DiagramWithEventsRootControl()

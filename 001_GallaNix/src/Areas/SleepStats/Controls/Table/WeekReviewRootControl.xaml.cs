@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GallaNix.Areas.SleepList.Helpers;
 using GallaNix.Areas.SleepList.Models;
 using GallaNix.Areas.SleepStats.Controls.WeekReview;
 using GallaNix.Areas.SleepStats.Models;

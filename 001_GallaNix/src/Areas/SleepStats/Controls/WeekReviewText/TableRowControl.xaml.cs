@@ -1,7 +1,5 @@
-using GallaNix.Infrastructure.Utilities;
 using GallaNix.Models;
 using System.Collections.Generic;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

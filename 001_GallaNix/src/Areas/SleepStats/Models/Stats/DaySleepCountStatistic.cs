@@ -11,7 +11,7 @@ namespace GallaNix.Areas.SleepStats.Models.Stats
     /// </summary>
     public sealed class DaySleepCountStatistic : IntSleepStatisticWithNormBase
     {
-        public DaySleepCountStatistic(string text, int innerValue, int currentAge, bool withColorBadges, SleepNormDb currentNorm) : base(text, innerValue, currentAge, currentNorm, withColorBadges)
+        public DaySleepCountStatistic(string text, int innerValue, int currentAge, bool withColorBadges = false, SleepNormDb currentNorm = null) : base(text, innerValue, currentAge, currentNorm, withColorBadges)
         {
         }
 

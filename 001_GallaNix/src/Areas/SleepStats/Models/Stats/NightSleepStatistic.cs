@@ -13,7 +13,7 @@ namespace GallaNix.Areas.SleepStats.Models.Stats
     /// </summary>
     public sealed class NightSleepStatistic : TimeSpanSleepWithNormStatisticBase
     {
-        public NightSleepStatistic(string text, TimeSpan innerValue, int currentAge, bool withColorBadges, SleepNormDb currentNorm) : base(text, innerValue, currentAge, currentNorm, withColorBadges)
+        public NightSleepStatistic(string text, TimeSpan innerValue, int currentAge, bool withColorBadges = false, SleepNormDb currentNorm = null) : base(text, innerValue, currentAge, currentNorm, withColorBadges)
         {
         }
 

@@ -15,7 +15,7 @@ namespace GallaNix.Areas.SleepStats.Models.Stats
     /// </summary>
     public sealed class TotalSleepStatistic : TimeSpanSleepWithNormStatisticBase
     {
-        public TotalSleepStatistic(string text, TimeSpan innerValue, int currentAge, bool withColorBadges, ICommand tapCommand, SleepNormDb currentNorm) : base(
+        public TotalSleepStatistic(string text, TimeSpan innerValue, int currentAge, bool withColorBadges = false, ICommand tapCommand = null, SleepNormDb currentNorm = null) : base(
             text, innerValue, currentAge, currentNorm, withColorBadges)
         {
         }

@@ -13,7 +13,7 @@ namespace GallaNix.Areas.SleepStats.Models.Stats
     /// </summary>
     public sealed class TotalWakeStatistic : TimeSpanSleepWithNormStatisticBase
     {
-        public TotalWakeStatistic(string text, TimeSpan innerValue, SleepNormDb norm, int currentAge, bool withColorBadges) :
+        public TotalWakeStatistic(string text, TimeSpan innerValue, SleepNormDb norm, int currentAge, bool withColorBadges = false) :
             base(text, innerValue, currentAge, norm, withColorBadges)
         {
 

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using GallaNix.Models;
 using Xamarin.Core.Interfaces;
 using Xamarin.Core.Models;
 
@@ -40,6 +41,13 @@ namespace GallaNix.Areas.SleepStats.Models.Stats.Base
 
         public string Text { get; }
         public T InnerValue { get; }
+
+        public StatisticValueBase Value => InnerValue switch
+        {
+            TimeSpan timeSpan => new StatisticTimeSpanValue(timeSpan, BadgeType) { Date = Date },
+            int count => new StatisticIntValue(count, BadgeType) { Date = Date },
+            _ => new StatisticZeroValue { Date = Date }
+        };
 
         protected int CurrentAge { get; }
 

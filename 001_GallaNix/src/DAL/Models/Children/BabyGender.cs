@@ -1,0 +1,11 @@
+namespace GallaNix.DAL.Models.Children
+{
+    /// <summary>
+    /// Values of ChildItemDb.Sex.
+    /// </summary>
+    public enum BabyGender
+    {
+        Girl = 0,
+        Boy = 1
+    }
+}
