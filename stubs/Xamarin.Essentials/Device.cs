@@ -41,6 +41,9 @@ namespace Xamarin.Essentials
 
         public static string BuildString => EssentialsHost.AppBuild;
 
+        /// <summary>The device's theme (the stand-in device's system theme).</summary>
+        public static AppTheme RequestedTheme => (AppTheme)(int)Android.StandIn.FormsHost.RequestedTheme;
+
         /// <summary>Opens the app's settings screen (an intent to the system, recorded).</summary>
         public static void ShowSettingsUI()
         {
@@ -49,6 +52,13 @@ namespace Xamarin.Essentials
             intent.SetFlags(ActivityFlags.NewTask);
             Platform.AppContext.StartActivity(intent);
         }
+    }
+
+    public enum AppTheme
+    {
+        Unspecified,
+        Light,
+        Dark
     }
 
     public readonly struct DevicePlatform : IEquatable<DevicePlatform>

@@ -27,6 +27,11 @@ namespace GallaNix.Infrastructure.Helpers
             }
         }
 
+        /// <summary>
+        /// True when the device's theme is dark; reads no Forms state, so the widgets can use it.
+        /// </summary>
+        public static bool IsDarkMode => AppInfo.RequestedTheme == AppTheme.Dark;
+
         public static TimeSpan DarkModeStart
         {
             // Throws if the stored setting is not a parsable time span.

@@ -43,7 +43,7 @@ namespace GallaNix.Droid.Infrastructure.Widget
 		/// Chooses the light or dark layout from the widget theme setting; any other value gets the
 		/// light layout.
 		/// </summary>
-		internal static RemoteViews GetRemoteView(Context context, int lightLayoutId, int darkLayoutId)
+		internal static RemoteViews GetRemoteView(this Context context, int lightLayoutId, int darkLayoutId)
 		{
 			RemoteViews remoteViews;
 
@@ -53,11 +53,11 @@ namespace GallaNix.Droid.Infrastructure.Widget
 					remoteViews = new RemoteViews(context.PackageName, darkLayoutId);
 					break;
 
-				case ThemeEnum.DeviceTheme:
+				case ThemeEnum.Auto:
 					remoteViews = DarkModeHelper.IsDarkMode ? new RemoteViews(context.PackageName, darkLayoutId) : new RemoteViews(context.PackageName, lightLayoutId);
 					break;
 
-				case ThemeEnum.ByTime:
+				case ThemeEnum.Manual:
 					remoteViews = WidgetDarkModeHelper.IsDarkModeTime() ? new RemoteViews(context.PackageName, darkLayoutId) : new RemoteViews(context.PackageName, lightLayoutId);
 					break;
 

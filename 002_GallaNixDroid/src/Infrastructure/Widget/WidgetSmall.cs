@@ -64,7 +64,7 @@ namespace GallaNix.Droid.Infrastructure.Widget
                 var sleepRepository = dbContext.GetSleepRepository();
                 var childRepository = dbContext.GetChildRepository();
                 var purchaseRepository = dbContext.GetPurchaseRepository();
-                var cacheService = new CacheService(childRepository);
+                var cacheService = new CacheService(childRepository, default, default);
                 var sleepFacade = new SleepFacade(sleepRepository, default, cacheService);
                 // Purchase state and the selected child are read once and shared by every widget
                 // instance in this pass.
@@ -125,7 +125,7 @@ namespace GallaNix.Droid.Infrastructure.Widget
                 var sleepRepository = dbContext.GetSleepRepository();
                 var childRepository = dbContext.GetChildRepository();
                 var placesRepository = dbContext.GetPlacesRepository();
-                var cacheService = new CacheService(childRepository);
+                var cacheService = new CacheService(childRepository, default, default);
                 var sleepFacade = new SleepFacade(sleepRepository, default, cacheService);
                 var child = WidgetCommon.FindSelected(childRepository);
                 var purchaseRepository = dbContext.GetPurchaseRepository();

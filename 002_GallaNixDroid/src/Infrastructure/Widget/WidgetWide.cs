@@ -66,7 +66,7 @@ namespace GallaNix.Droid.Infrastructure.Widget
                 var childRepository = dbContext.GetChildRepository();
                 var purchaseRepository = dbContext.GetPurchaseRepository();
                 var eventsRepository = dbContext.GetEventsRepository();
-                var cacheService = new CacheService(childRepository);
+                var cacheService = new CacheService(childRepository, default, default);
                 var sleepFacade = new SleepFacade(sleepRepository, default, cacheService);
                 var isFullVersion = WidgetCommon.IsFullVersion(purchaseRepository);
                 var child = WidgetCommon.FindSelected(childRepository);
@@ -126,7 +126,7 @@ namespace GallaNix.Droid.Infrastructure.Widget
                 var purchaseRepository = dbContext.GetPurchaseRepository();
                 var eventsRepository = dbContext.GetEventsRepository();
                 var placesRepository = dbContext.GetPlacesRepository();
-                var cacheService = new CacheService(childRepository);
+                var cacheService = new CacheService(childRepository, default, default);
                 var sleepFacade = new SleepFacade(sleepRepository, default, cacheService);
                 var isFullVersion = WidgetCommon.IsFullVersion(purchaseRepository);
                 var child = WidgetCommon.FindSelected(childRepository);

@@ -2,7 +2,6 @@ using Android.Gms.Ads;
 using Android.Gms.Ads.Rewarded;
 using Xamarin.Essentials;
 using XamarinForms.Core.Helpers;
-using XamarinForms.Droid.PlatformServices.Services.Notification;
 
 namespace GallaNix.Droid.PlatformServices.Rewarded
 {

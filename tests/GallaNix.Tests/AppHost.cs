@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.StandIn;
+using Xamarin.Forms;
+
+namespace GallaNix.Tests
+{
+    /// <summary>
+    /// Starts the program the way the launcher does (SplashActivity, then MainActivity with
+    /// Forms.Init and LoadApplication(new App())) on the stand-in device.
+    /// </summary>
+    public static class AppHost
+    {
+        /// <summary>
+        /// Starts the app on a fresh data folder and returns it.
+        /// </summary>
+        public static App Start()
+        {
+            TestDevice.Fresh();
+            return Launch();
+        }
+
+        /// <summary>
+        /// Stops the running app, as the system does when the process ends, and starts it again
+        /// on the same data folder.
+        /// </summary>
+        public static App Restart()
+        {
+            foreach (var activity in AndroidHost.Activities.ToArray())
+            {
+                activity.PerformPause();
+                activity.PerformStop();
+                activity.PerformDestroy();
+            }
+
+            AndroidHost.Reset();
+            return Launch();
+        }
+
+        public static Page CurrentPage
+        {
+            get
+            {
+                var page = Application.Current?.MainPage;
+                return page is Shell shell ? shell.CurrentPage : page;
+            }
+        }
+
+        /// <summary>
+        /// Lets queued work of the app (fire-and-forget tasks, async handlers) finish.
+        /// </summary>
+        public static void Settle(int milliseconds = 200)
+        {
+            Task.Delay(milliseconds).Wait();
+        }
+
+        private static App Launch()
+        {
+            var launcher = AndroidHost.FindLauncherActivity(typeof(GallaNix.Droid.SplashActivity).Assembly);
+            AndroidHost.Launch(launcher);
+            return (App)Application.Current;
+        }
+    }
+}
