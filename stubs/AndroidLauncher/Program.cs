@@ -68,6 +68,34 @@ namespace AndroidLauncher
             }
         }
 
+        /// <summary>
+        /// The rows a collection view shows, made from its item template as its renderer would: a
+        /// carousel shows its current item, the others every item.
+        /// </summary>
+        private static IEnumerable<Element> ItemViews(Element element)
+        {
+            if (!(element is ItemsView itemsView) || itemsView.ItemsSource == null)
+            {
+                return Enumerable.Empty<Element>();
+            }
+
+            var items = itemsView.ItemsSource.Cast<object>();
+            if (itemsView is CarouselView carousel)
+            {
+                items = items.Skip(carousel.Position).Take(1);
+            }
+
+            return items.Select(item =>
+            {
+                var template = itemsView.ItemTemplate is DataTemplateSelector selector
+                    ? selector.SelectTemplate(item, itemsView)
+                    : itemsView.ItemTemplate;
+                var view = (View)template.CreateContent();
+                view.BindingContext = item;
+                return view;
+            });
+        }
+
         private static IEnumerable<string> Texts(Element element)
         {
             if (element is VisualElement visual && !visual.IsVisible)
@@ -94,7 +122,7 @@ namespace AndroidLauncher
                 yield return text.Trim();
             }
 
-            foreach (var child in ((IElementController)element).LogicalChildren)
+            foreach (var child in ((IElementController)element).LogicalChildren.Concat(ItemViews(element)))
             {
                 foreach (var childText in Texts(child))
                 {
