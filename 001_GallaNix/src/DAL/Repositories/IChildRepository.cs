@@ -1,7 +1,4 @@
 using GallaNix.DAL.Models.Children;
-using GallaNix.DAL.Models.Events;
-using SQLite;
-using System;
 
 namespace GallaNix.DAL.Repositories
 {

@@ -1,5 +1,4 @@
 using GallaNix.DAL.Models.Events;
-using SQLite;
 using System.Collections.Generic;
 using System;
 

@@ -1,7 +1,6 @@
 using GallaNix.DAL.Models.Sleeps;
 using SQLite;
 using System.Collections.Generic;
-using System;
 using Xamarin.Data.Models;
 
 namespace GallaNix.DAL.Repositories

@@ -1,6 +1,4 @@
 using GallaNix.DAL.Models.Sleeps;
-using SQLite;
-using System;
 
 namespace GallaNix.DAL.Repositories
 {

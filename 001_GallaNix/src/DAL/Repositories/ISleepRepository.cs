@@ -1,6 +1,5 @@
-using GallaNix.DAL.Models.Sleeps;
 using GallaNix.DAL.Repositories.Criterias;
-using SQLite;
+using GallaNix.DAL.Models.Sleeps;
 using System.Collections.Generic;
 using System;
 using Xamarin.Data.Models;

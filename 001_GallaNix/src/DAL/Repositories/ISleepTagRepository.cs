@@ -1,8 +1,6 @@
 #nullable enable
 using GallaNix.DAL.Models.Sleeps;
-using GallaNix.DAL;
 using System.Collections.Generic;
-using System;
 
 namespace GallaNix.DAL.Repositories
 {

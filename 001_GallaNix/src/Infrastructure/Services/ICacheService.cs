@@ -1,7 +1,5 @@
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Models.Norms;
-using GallaNix.DAL.Repositories;
-using GallaNix.Infrastructure.Helpers;
 
 namespace GallaNix.Infrastructure.Services
 {

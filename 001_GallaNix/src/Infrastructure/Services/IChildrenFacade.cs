@@ -1,5 +1,4 @@
 using GallaNix.DAL.Models.Children;
-using GallaNix.DAL.Repositories;
 
 namespace GallaNix.Infrastructure.Services
 {

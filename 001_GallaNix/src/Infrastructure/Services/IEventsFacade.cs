@@ -1,4 +1,3 @@
-using GallaNix.DAL.Repositories;
 
 namespace GallaNix.Infrastructure.Services
 {

@@ -1,14 +1,5 @@
-using GallaNix.Infrastructure.Helpers;
-using GallaNix.Infrastructure.Settings;
-using GallaNix.Resources;
-using Plugin.LocalNotification;
 using System.Threading.Tasks;
 using System;
-using Xamarin.Core.Extensions;
-using Xamarin.Core.Helpers;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using XamarinForms.Core.Helpers;
 
 namespace GallaNix.Infrastructure.Services
 {

@@ -1,9 +1,4 @@
-using GallaNix.Infrastructure.Settings;
 using System.Threading.Tasks;
-using System;
-using Xamarin.Forms;
-using XamarinForms.Core.Helpers;
-using XamarinForms.Core.PlatformServices;
 
 namespace GallaNix.Infrastructure.Services
 {

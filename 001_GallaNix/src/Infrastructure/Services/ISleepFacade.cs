@@ -1,16 +1,10 @@
+using GallaNix.DAL.Repositories.Criterias;
+using GallaNix.Models;
 using GallaNix.Areas.SleepList.Models;
 using GallaNix.DAL.Models.Events;
 using GallaNix.DAL.Models.Sleeps;
-using GallaNix.DAL.Repositories.Criterias;
-using GallaNix.DAL.Repositories;
-using GallaNix.Infrastructure.Helpers;
-using GallaNix.Models.Enums;
-using GallaNix.Models;
 using System.Collections.Generic;
-using System.Linq;
 using System;
-using Xamarin.Core.Extensions;
-using Xamarin.Core.Helpers;
 
 namespace GallaNix.Infrastructure.Services
 {

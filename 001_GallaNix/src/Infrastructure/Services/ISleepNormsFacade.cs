@@ -1,6 +1,4 @@
 using GallaNix.DAL.Models.Norms;
-using GallaNix.DAL.Repositories;
-using GallaNix.Infrastructure.Helpers;
 using System;
 
 namespace GallaNix.Infrastructure.Services

@@ -1,7 +1,7 @@
+using GallaNix.Areas.SleepStats.Models.ShortReview;
 using System;
 using System.Collections.Generic;
 using GallaNix.Areas.SleepList.Models;
-using GallaNix.Areas.SleepStats.Models.ShortReview;
 using GallaNix.Areas.SleepStats.Models.Stats.Base;
 using GallaNix.DAL.Models.Norms;
 

@@ -1,11 +1,6 @@
 using GallaNix.DAL.Models.Sleeps;
-using GallaNix.DAL.Repositories;
-using GallaNix.Infrastructure.Helpers;
-using GallaNix.Resources;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace GallaNix.Infrastructure.Services
 {

@@ -1,6 +1,3 @@
-using GallaNix.Areas.SleepStats.Models.Diagram;
-using GallaNix.Infrastructure.Services;
-using Syncfusion.SfChart.XForms;
 
 namespace GallaNix.Areas.SleepStats.Infrastructure
 {
