@@ -723,7 +723,7 @@ namespace GallaNix.Areas.SleepEditor.ViewModels
                             var relationsToDelete = _tagsFacade.GetRelationsForSleep(_sleepId);
                             foreach (var relation in relationsToDelete)
                             {
-                                _tagsFacade.RemoveTagRelationById(relation.TagId);
+                                _tagsFacade.RemoveTagRelationById(relation.Id);
                             }
 
                             _sleepFacade.RemoveSleepEventsForSleep(_sleepId);

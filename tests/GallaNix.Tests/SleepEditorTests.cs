@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Acr.UserDialogs;
+using Android.StandIn;
+using GallaNix.Areas.SleepEditor.Controls;
+using GallaNix.Areas.SleepEditor.ViewModels;
+using GallaNix.Areas.SleepEditor.Views;
+using GallaNix.Areas.SleepList.ViewModels;
+using GallaNix.Areas.SleepList.ViewModels.Items;
+using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Models.Sleeps;
+using GallaNix.DAL.Repositories;
+using GallaNix.Infrastructure.Controls;
+using GallaNix.Infrastructure.Controls.Dialogs;
+using GallaNix.Infrastructure.Controls.Pickers;
+using GallaNix.Infrastructure.Services;
+using GallaNix.Resources;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.CommunityToolkit.Effects;
+using Xamarin.CommunityToolkit.ObjectModel;
+using Xamarin.Core.Infrastructure.Container;
+using Xamarin.Forms;
+using XamarinForms.Core.Controls;
+using XamarinForms.Core.Controls.BottomSheets.Models;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace GallaNix.Tests
+{
+    public class SleepEditorTests
+    {
+        private readonly ITestOutputHelper _out;
+        public SleepEditorTests(ITestOutputHelper o) { _out = o; }
+
+        [Fact]
+        public void SleepIsAddedThroughTheEditorThenEditedAndDeleted()
+        {
+            var list = StartWithChild();
+            var day = DateTime.Today.AddDays(-2);
+
+            Run(list.AddSleepToolbarCommand);
+            var editor = Editor();
+            var common = Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
+            var timePickers = Descendants(common).OfType<TimePickerControl>().ToArray();
+            var datePickers = Descendants(common).OfType<DatePickerControl>().ToArray();
+            Pick(datePickers[0], day);
+            Pick(timePickers[0], new TimeSpan(23, 0, 0));
+            Pick(timePickers[1], new TimeSpan(1, 0, 0));
+            Assert.Equal(day.AddDays(1), editor.EndDate);
+            Assert.True(editor.IsNight);
+
+            Run(editor.AddSleepPlaceCommand);
+            var placeDialog = (SleepPlaceEditorDialog)PopupNavigation.Instance.PopupStack.Single();
+            ((SleepPlaceEditorDialogViewModel)placeDialog.BindingContext).Comment = "Pram";
+            Run(((SleepPlaceEditorDialogViewModel)placeDialog.BindingContext).SaveCommand);
+            Until(() => editor.SleepPlaces.Count == 4);
+            var pram = Descendants(common).OfType<FlatCheckBox>().Single(x => x.Text == "Pram");
+            pram.IsChecked = true;
+
+            Run(editor.AddTagCommand);
+            var tagDialog = (TagEditorDialog)PopupNavigation.Instance.PopupStack.Single();
+            ((TagEditorDialogViewModel)tagDialog.BindingContext).Header = "Teething";
+            Run(((TagEditorDialogViewModel)tagDialog.BindingContext).SaveCommand);
+            Until(() => editor.SelectedTags.Count == 1);
+            editor.Comment = "calm";
+            Run(editor.SaveCommand);
+            Until(() => AppHost.CurrentPage != null && AppHost.CurrentPage.BindingContext == list);
+
+            var stored = FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single();
+            Assert.Equal((day.AddHours(23), day.AddHours(25), true, "calm"), (stored.StartTime, stored.EndTime.Value, stored.IsNight, stored.Comment));
+            Assert.Equal("Pram", FastContainer.Resolve<ISleepPlacesFacade>().GetById(stored.Place.Value).Header);
+
+            Run(list.PreviousDayCommand);
+            Until(() => !list.InputTransparent);
+            TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
+            editor = Editor();
+            Assert.Equal(("calm", "Pram", "Teething"), (editor.Comment, editor.SleepPlaces.Single(x => x.IsSelected).Header, editor.SelectedTags.Single().Header));
+            editor.Comment = "woke once";
+            Run(editor.SaveCommand);
+            Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent);
+            Assert.Equal("woke once", FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Comment);
+
+            TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
+            Editor();
+            FormsHost.AlertAnswers.Enqueue(true);
+            Run(AppHost.CurrentPage.ToolbarItems.Single().Command);
+            Until(() => AppHost.CurrentPage.BindingContext == list);
+            Assert.Null(FastContainer.Resolve<ISleepRepository>().GetById(stored.Id));
+            Assert.Empty(FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id));
+        }
+
+        private SleepListViewModel StartWithChild(params SleepItemDb[] sleeps)
+        {
+            AppHost.Start();
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", Birthday = DateTime.Today.AddMonths(-6), IsSelected = true });
+            foreach (var sleep in sleeps)
+            {
+                FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
+            }
+
+            AppHost.Restart();
+            var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            Until(() => list.IsInitCompleted && !list.InputTransparent);
+            return list;
+        }
+
+        private static void TapMenu(SleepItemViewModel row, string action)
+        {
+            Run(row.TapCommand, row);
+            var sheet = PopupNavigation.Instance.PopupStack.Last();
+            var item = Descendants(sheet).OfType<View>().First(x => (x.BindingContext as BottomSheetItem)?.Text == action);
+            Run(TouchEffect.GetCommand(item), TouchEffect.GetCommandParameter(item));
+        }
+
+        private static SleepEditorViewModel Editor()
+        {
+            Until(() => AppHost.CurrentPage is SleepEditorPage page && ((SleepEditorViewModel)page.BindingContext).IsInitCompleted);
+            return (SleepEditorViewModel)AppHost.CurrentPage.BindingContext;
+        }
+
+        private static void Run(ICommand command, object parameter = null)
+        {
+            switch (command)
+            {
+                case AsyncCommand asyncCommand:
+                    asyncCommand.ExecuteAsync().Wait();
+                    break;
+                default:
+                    command.Execute(parameter);
+                    break;
+            }
+
+            AppHost.Settle(50);
+        }
+
+        private static void Pick(TimePickerControl picker, TimeSpan time)
+        {
+            UserDialogs.Instance.TimePromptAnswers.Enqueue(new TimePromptResult(true, time));
+            picker.OpenPickerCommand.Execute(null);
+            AppHost.Settle(50);
+        }
+
+        private static void Pick(DatePickerControl picker, DateTime date)
+        {
+            UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, date));
+            picker.OpenPickerCommand.Execute(null);
+            AppHost.Settle(50);
+        }
+
+        private static void Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+            {
+                AppHost.Settle(50);
+            }
+
+            Assert.True(condition());
+        }
+
+        private static System.Collections.Generic.IEnumerable<Element> Descendants(Element root)
+        {
+            foreach (var child in ((IElementController)root).LogicalChildren)
+            {
+                yield return child;
+                foreach (var descendant in Descendants(child))
+                {
+                    yield return descendant;
+                }
+            }
+        }
+    }
+}
