@@ -10,6 +10,7 @@ using GallaNix.Areas.SleepEditor.Views;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepList.ViewModels.Items;
 using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Models.Events;
 using GallaNix.DAL.Models.Sleeps;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Controls;
@@ -79,9 +80,16 @@ namespace GallaNix.Tests
             editor = Editor();
             Assert.Equal(("calm", "Pram", "Teething"), (editor.Comment, editor.SleepPlaces.Single(x => x.IsSelected).Header, editor.SelectedTags.Single().Header));
             editor.Comment = "woke once";
+            Run(editor.ShowTagsDialogCommand);
+            var tagPicker = (TagSelectionDialogViewModel)PopupNavigation.Instance.PopupStack.Single().BindingContext;
+            var seededTag = tagPicker.Tags.First(x => !x.IsSelected);
+            Run(tagPicker.SelectTagCommand, seededTag);
+            Run(tagPicker.SaveCommand);
+            Until(() => editor.SelectedTags.Count == 2);
             Run(editor.SaveCommand);
             Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent);
             Assert.Equal("woke once", FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Comment);
+            Assert.Equal(2, FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id).Length);
 
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
             Editor();
@@ -90,6 +98,38 @@ namespace GallaNix.Tests
             Until(() => AppHost.CurrentPage.BindingContext == list);
             Assert.Null(FastContainer.Resolve<ISleepRepository>().GetById(stored.Id));
             Assert.Empty(FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id));
+        }
+
+        [Theory]
+        [InlineData(-1, "10:45", -1, "11:00", false, "SleepEditor_Validation_Events_Error1")]
+        [InlineData(-1, "10:00", -1, "10:00", false, "SleepEditor_Validation_Sleep_Error2")]
+        [InlineData(-1, "10:00", 0, "09:00", false, "SleepEditor_Validation_Sleep_Error3")]
+        [InlineData(-2, "10:00", -1, "10:01", true, "AddEditDreamViewModel_Error_4")]
+        [InlineData(-1, "10:00", -1, "10:15", false, "SleepEditor_Validation_Events_Error2")]
+        [InlineData(-1, "08:00", -1, "11:00", false, "SleepEditor_Validation_Sleep_Error5_Part1")]
+        public void InvalidSleepGivesItsMessageAndIsNotSaved(int startDay, string start, int endDay, string end, bool isNight, string message)
+        {
+            var day = DateTime.Today.AddDays(-1);
+            var list = StartWithChild(
+                new SleepItemDb { ChildId = 1, StartTime = day.AddHours(10), EndTime = day.AddHours(11) },
+                new SleepItemDb { ChildId = 1, StartTime = day.AddHours(7), EndTime = day.AddHours(9) });
+            FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = 1, StartDate = day.AddHours(10.5), Type = 1 });
+            Run(list.PreviousDayCommand);
+            Until(() => !list.InputTransparent);
+            TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(x => x.Id == 1), LocalizedResources.Edit_Verb);
+            var editor = Editor();
+
+            editor.StartDate = DateTime.Today.AddDays(startDay);
+            editor.StartTime = TimeSpan.Parse(start);
+            editor.EndDate = DateTime.Today.AddDays(endDay);
+            editor.EndTime = TimeSpan.Parse(end);
+            editor.IsNight = isNight;
+            Run(editor.SaveCommand);
+
+            var dialog = Assert.IsType<MessageDialog>(PopupNavigation.Instance.PopupStack.Single());
+            var expected = (string)typeof(LocalizedResources).GetProperty(message).GetValue(null);
+            Assert.StartsWith(expected, dialog.FindByName<Label>("lblMessage").Text);
+            Assert.Equal(day.AddHours(10), FastContainer.Resolve<ISleepRepository>().GetById(1).StartTime);
         }
 
         private SleepListViewModel StartWithChild(params SleepItemDb[] sleeps)
