@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using Android.StandIn;
+using GallaNix.Areas.Dialogs;
 using GallaNix.Areas.SleepEditor.Controls;
 using GallaNix.Areas.SleepEditor.ViewModels;
 using GallaNix.Areas.SleepEditor.Views;
@@ -18,7 +19,6 @@ using GallaNix.Infrastructure.Controls.Dialogs;
 using GallaNix.Infrastructure.Controls.Pickers;
 using GallaNix.Infrastructure.Services;
 using GallaNix.Resources;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.CommunityToolkit.ObjectModel;
@@ -27,15 +27,11 @@ using Xamarin.Forms;
 using XamarinForms.Core.Controls;
 using XamarinForms.Core.Controls.BottomSheets.Models;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace GallaNix.Tests
 {
     public class SleepEditorTests
     {
-        private readonly ITestOutputHelper _out;
-        public SleepEditorTests(ITestOutputHelper o) { _out = o; }
-
         [Fact]
         public void SleepIsAddedThroughTheEditorThenEditedAndDeleted()
         {
@@ -86,10 +82,12 @@ namespace GallaNix.Tests
             Run(tagPicker.SelectTagCommand, seededTag);
             Run(tagPicker.SaveCommand);
             Until(() => editor.SelectedTags.Count == 2);
+            var chipDelete = Descendants(AppHost.CurrentPage).OfType<ImageButton>().Single(x => x.BindingContext == editor.SelectedTags.Single(t => t.Id == seededTag.Id));
+            Run(chipDelete.Command, chipDelete.CommandParameter);
             Run(editor.SaveCommand);
             Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent);
             Assert.Equal("woke once", FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Comment);
-            Assert.Equal(2, FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id).Length);
+            Assert.Equal(3, FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id).Single().TagId);
 
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
             Editor();
@@ -132,6 +130,59 @@ namespace GallaNix.Tests
             Assert.Equal(day.AddHours(10), FastContainer.Resolve<ISleepRepository>().GetById(1).StartTime);
         }
 
+        [Fact]
+        public void EventsOfARunningSleepAreAddedFromTheListAndEditedAndRemovedInTheEditor()
+        {
+            var start = DateTime.Today.AddDays(-1).AddHours(22);
+            var list = StartWithChild(new SleepItemDb { ChildId = 1, StartTime = start, IsNight = true });
+            var row = list.SleepListItems.OfType<SleepItemViewModel>().Single();
+
+            TapMenu(row, LocalizedResources.SleepEventsEditor_Add);
+            var dialog = (EventEditorDialog)PopupNavigation.Instance.PopupStack.Single();
+            var dialogModel = (EventEditorDialogViewModel)dialog.BindingContext;
+            var timePicker = Descendants(dialog).OfType<TimePickerControl>().Single();
+            var datePicker = Descendants(dialog).OfType<DatePickerControl>().Single();
+            Assert.Equal((start, DateTime.Today), (datePicker.MinimumDate.Value, datePicker.MaximumDate.Value));
+            Pick(datePicker, start.Date);
+            Assert.Equal((new TimeSpan(22, 0, 0), new TimeSpan(23, 59, 0)), (timePicker.MinimumTime.Value, timePicker.MaximumTime.Value));
+            Pick(datePicker, DateTime.Today);
+            Pick(timePicker, new TimeSpan(2, 15, 0));
+            var now = DateTime.Now;
+            var feedingTime = DateTime.Today.AddHours(2.25) < now ? DateTime.Today.AddHours(2.25) : now.AddSeconds(-now.Second).AddMilliseconds(-now.Millisecond);
+            Descendants(dialog).OfType<FlatCheckBox>().Single(x => x.Text == LocalizedResources.Food).IsChecked = true;
+            Run(dialogModel.SaveCommand);
+
+            var events = FastContainer.Resolve<IEventsRepository>();
+            var feeding = events.GetEventsBySleep(1).Single();
+            Assert.Equal((feedingTime, 1, 1), (feeding.StartDate, feeding.Type.Value, feeding.ChildId));
+
+            Until(() => !list.InputTransparent);
+            TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
+            var editor = Editor();
+            Run(editor.AddEventCommand);
+            dialogModel = (EventEditorDialogViewModel)PopupNavigation.Instance.PopupStack.Single().BindingContext;
+            Assert.True(dialogModel.IsFeeding);
+            dialogModel.IsSleepBreak = true;
+            Run(dialogModel.SaveCommand);
+            Tap(AppHost.CurrentPage, editor.Events.Single(x => x.InnerItem.Id == feeding.Id));
+            TapSheet(LocalizedResources.Edit_Verb);
+            dialogModel = (EventEditorDialogViewModel)PopupNavigation.Instance.PopupStack.Single().BindingContext;
+            dialogModel.Comment = "bottle";
+            Run(dialogModel.SaveCommand);
+            Run(editor.SaveCommand);
+            Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent);
+            var stored = events.GetEventsBySleep(1).OrderBy(x => x.Id).ToArray();
+            Assert.Equal(new[] { (1, "bottle"), (0, null) }, stored.Select(x => (x.Type.Value, x.Comment)));
+
+            TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
+            editor = Editor();
+            Tap(AppHost.CurrentPage, editor.Events.Single(x => x.InnerItem.Id == feeding.Id));
+            TapSheet(LocalizedResources.Common_Remove);
+            Run(editor.SaveCommand);
+            Until(() => AppHost.CurrentPage.BindingContext == list);
+            Assert.Equal(0, events.GetEventsBySleep(1).Single().Type);
+        }
+
         private SleepListViewModel StartWithChild(params SleepItemDb[] sleeps)
         {
             AppHost.Start();
@@ -150,9 +201,20 @@ namespace GallaNix.Tests
         private static void TapMenu(SleepItemViewModel row, string action)
         {
             Run(row.TapCommand, row);
+            TapSheet(action);
+        }
+
+        private static void TapSheet(string action)
+        {
             var sheet = PopupNavigation.Instance.PopupStack.Last();
-            var item = Descendants(sheet).OfType<View>().First(x => (x.BindingContext as BottomSheetItem)?.Text == action);
-            Run(TouchEffect.GetCommand(item), TouchEffect.GetCommandParameter(item));
+            Tap(sheet, Descendants(sheet).Select(x => x.BindingContext).OfType<BottomSheetItem>().First(x => x.Text == action));
+        }
+
+        /// <summary>Taps the view that shows the given item, as a finger on its touch effect.</summary>
+        private static void Tap(Element root, object item)
+        {
+            var view = Descendants(root).OfType<View>().First(x => x.BindingContext == item && TouchEffect.GetCommand(x) != null);
+            Run(TouchEffect.GetCommand(view), TouchEffect.GetCommandParameter(view));
         }
 
         private static SleepEditorViewModel Editor()
@@ -167,6 +229,9 @@ namespace GallaNix.Tests
             {
                 case AsyncCommand asyncCommand:
                     asyncCommand.ExecuteAsync().Wait();
+                    break;
+                case var generic when generic.GetType().IsGenericType && generic.GetType().GetGenericTypeDefinition() == typeof(AsyncCommand<>):
+                    ((Task)generic.GetType().GetMethod("ExecuteAsync").Invoke(generic, new[] { parameter })).Wait();
                     break;
                 default:
                     command.Execute(parameter);
