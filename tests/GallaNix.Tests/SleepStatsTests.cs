@@ -1,10 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Android.Gms.Ads;
 using GallaNix.Areas.Billing.ViewModels;
 using GallaNix.Areas.SleepStats.Controls;
+using GallaNix.Areas.SleepList.ViewModels;
+using GallaNix.Areas.SleepStats.Controls.Diagram;
 using GallaNix.Areas.SleepStats.Controls.Table;
+using GallaNix.Areas.SleepStats.Models.Diagram;
+using GallaNix.Areas.SleepStats.Views.Dialogs;
+using GallaNix.Infrastructure.Controls;
+using GallaNix.Infrastructure.Controls.Dialogs.BottomSheets;
+using GallaNix.Infrastructure.Helpers;
+using GallaNix.Infrastructure.Services;
+using Android.StandIn;
+using Xamarin.CommunityToolkit.Effects;
 using GallaNix.Areas.SleepStats.Models.ShortReview;
 using GallaNix.Areas.SleepStats.ViewModels;
 using GallaNix.DAL.Models.Children;
@@ -32,7 +43,7 @@ namespace GallaNix.Tests
             Assert.Empty(Views<BaseSleepStatsControl>());
 
             vm.ShowChangeModeMenuCommand.Execute(null);
-            AppHost.Settle();
+            WaitFor(() => false);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
 
             Unlock(vm);
@@ -58,7 +69,7 @@ namespace GallaNix.Tests
             AdsHost.Rewarded = script;
 
             vm.ShowAdvCommand.Execute(null);
-            AppHost.Settle();
+            WaitFor(() => !vm.IsAnimationVisible);
 
             Assert.Equal(expectedView, vm.SelectedStatsType);
             Assert.False(vm.IsAnimationVisible);
@@ -84,6 +95,67 @@ namespace GallaNix.Tests
             Assert.Equal(90, Minutes(row.MedianValue));
         }
 
+        [Fact]
+        public void DiagramSplitsANightSleepAtMidnightAndATapShowsItsDetailsAndTheHeaderJumpsToTheList()
+        {
+            var night = DateTime.Today.AddDays(-3).AddHours(22.5);
+            StartWithChild();
+            var sleep = AddSleep(night, 460, isNight: true);
+            sleep.Place = 2;
+            sleep.Comment = "calm";
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
+            FastContainer.Resolve<ISleepRelationsRepository>().Add(new SleepToSleepTagRelationDb { SleepId = sleep.Id, TagId = 1 });
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 2);
+            var diagram = Views<DiagramRootControl>().Single();
+            WaitFor(() => Bars(diagram, 4, 22).Any());
+
+            // One hour is drawn 60 high: a bar's top and height are minutes.
+            Assert.Equal(night.Date, diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader4").Date);
+            Assert.Equal(new[] { (30d, 30d, DiagramSegmentType.NightSleep) }, Bars(diagram, 4, 22));
+            Assert.Equal(new[] { (0d, 60d, DiagramSegmentType.NightSleep) }, Bars(diagram, 4, 23));
+            Assert.Equal(new[] { (0d, 60d, DiagramSegmentType.NightSleep) }, Bars(diagram, 5, 0));
+            Assert.Equal(new[] { (0d, 10d, DiagramSegmentType.NightSleep) }, Bars(diagram, 5, 6));
+            Assert.Empty(Bars(diagram, 5, 7));
+            Assert.Empty(Bars(diagram, 4, 21));
+
+            var bar = Hour(diagram, 5, 3).Children.OfType<DiagramSegmentControl>().Single();
+            TouchEffect.GetCommand(bar).Execute(null);
+            WaitFor(() => PopupNavigation.Instance.PopupStack.Any());
+            var dialog = Assert.IsType<SleepDiagramSleepInfoDialog>(PopupNavigation.Instance.PopupStack.Single());
+            Assert.Equal(LocalizedResources.NightSleep, dialog.FindByName<BottomSheetHeaderView>("ctrlHeader").Title);
+            Assert.Equal("22:30 - 06:10", dialog.FindByName<Label>("lblInterval").Text);
+            Assert.Equal($"({StringHelper.GetDurationString(TimeSpan.FromMinutes(460))})", dialog.FindByName<Label>("lblDuration").Text);
+            Assert.Equal(FastContainer.Resolve<ISleepPlacesFacade>().GetAll().Single(x => x.Id == 2).Header, dialog.FindByName<SleepPlaceControl>("sleepPlaceControl").Header);
+            Assert.Equal(1, dialog.FindByName<TagBlockControl>("tagsControl").Tags.Single().Id);
+            Assert.Equal("calm", dialog.FindByName<CommentBlockView>("commentControl").Text);
+
+            var closed = PopupNavigation.Instance.PopAllAsync();
+            WaitFor(() => closed.IsCompleted);
+            FormsHost.AlertAnswers.Enqueue(true);
+            var header = diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader5");
+            TouchEffect.GetCommand(header).Execute(TouchEffect.GetCommandParameter(header));
+            WaitFor(() => AppHost.CurrentPage.BindingContext is SleepListViewModel);
+            var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            WaitFor(() => list.CurrentDate == night.Date.AddDays(1));
+            Assert.Equal(night.Date.AddDays(1), list.CurrentDate);
+        }
+
+        /// <summary>The hour's cell, laid out 60 high as the renderer would.</summary>
+        private static DiagramHourControl Hour(DiagramRootControl diagram, int column, int hour)
+        {
+            var cell = diagram.FindByName<Grid>("grdContent").Children.OfType<DiagramHourControl>()
+                .SingleOrDefault(x => x.Hour == hour && Grid.GetColumn(x) == column);
+            cell?.Layout(new Rectangle(0, 0, 40, 60));
+            return cell;
+        }
+
+        private static (double Top, double Height, DiagramSegmentType Type)[] Bars(DiagramRootControl diagram, int column, int hour)
+        {
+            return (Hour(diagram, column, hour)?.Children.OfType<DiagramSegmentControl>() ?? Enumerable.Empty<DiagramSegmentControl>())
+                .Select(x => (AbsoluteLayout.GetLayoutBounds(x).Y, AbsoluteLayout.GetLayoutBounds(x).Height, x.SegmentType)).ToArray();
+        }
+
         private static double Minutes(StatisticValueBase value)
         {
             return value is StatisticTimeSpanValue time ? time.Value.TotalMinutes : 0;
@@ -94,17 +166,17 @@ namespace GallaNix.Tests
             return (IList<StatsShortReviewRow>)BindableLayout.GetItemsSource(control.FindByName<StackLayout>("collection"));
         }
 
-        private static void AddSleep(DateTime start, int minutes, bool isNight = false)
+        private static SleepItemDb AddSleep(DateTime start, int minutes, bool isNight = false)
         {
-            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb
-            {
-                ChildId = 1, StartTime = start, EndTime = start.AddMinutes(minutes), IsNight = isNight
-            });
+            var sleep = new SleepItemDb { ChildId = 1, StartTime = start, EndTime = start.AddMinutes(minutes), IsNight = isNight };
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
+            return sleep;
         }
 
         private static void StartWithChild()
         {
             BillingStandIn.Clear();
+            MainLoop.Install();
             AppHost.Start();
             FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb
             {
@@ -116,8 +188,8 @@ namespace GallaNix.Tests
         private static SleepStatsViewModel OpenStats(bool unlock = false)
         {
             AppHost.Restart();
-            Shell.Current.GoToAsync("//table").Wait();
-            AppHost.Settle();
+            var shown = Shell.Current.GoToAsync("//table");
+            WaitFor(() => shown.IsCompleted);
             var vm = (SleepStatsViewModel)AppHost.CurrentPage.BindingContext;
             if (unlock)
             {
@@ -135,7 +207,8 @@ namespace GallaNix.Tests
             WaitFor(() => AppHost.CurrentPage.BindingContext is BillingViewModel);
             ((BillingViewModel)AppHost.CurrentPage.BindingContext).RestoreCommand.Execute(null);
             WaitFor(() => App.IsFullVersion);
-            Shell.Current.GoToAsync("..").Wait();
+            var back = Shell.Current.GoToAsync("..");
+            WaitFor(() => back.IsCompleted);
             WaitFor(() => vm.SelectedStatsType != 0);
         }
 
@@ -146,17 +219,57 @@ namespace GallaNix.Tests
             var item = All(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext)
                 .OfType<BottomSheetItem>().First(x => (int)x.CommandParameter == view);
             item.Command.Execute(item.CommandParameter);
-            AppHost.Settle(500);
+            WaitFor(() => vm.SelectedStatsType == view && !PopupNavigation.Instance.PopupStack.Any());
         }
 
+        /// <summary>Runs the app's queued continuations on the test thread until the condition holds.</summary>
         private static void WaitFor(Func<bool> condition)
         {
-            for (var i = 0; i < 100 && !condition(); i++)
+            for (var i = 0; i < 200 && !condition(); i++)
             {
-                AppHost.Settle(50);
+                MainLoop.Pump();
             }
 
-            AppHost.Settle(50);
+            MainLoop.Pump();
+        }
+
+        /// <summary>
+        /// The device's one UI thread: awaits in the app resume here, one at a time, as on a phone.
+        /// </summary>
+        private sealed class MainLoop : SynchronizationContext
+        {
+            private static readonly MainLoop Current = new MainLoop();
+            private readonly Queue<(SendOrPostCallback, object)> _queue = new Queue<(SendOrPostCallback, object)>();
+
+            public static void Install() => SetSynchronizationContext(Current);
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (_queue)
+                {
+                    _queue.Enqueue((d, state));
+                }
+            }
+
+            public static void Pump()
+            {
+                Thread.Sleep(10);
+                while (true)
+                {
+                    (SendOrPostCallback Callback, object State) item;
+                    lock (Current._queue)
+                    {
+                        if (Current._queue.Count == 0)
+                        {
+                            return;
+                        }
+
+                        item = Current._queue.Dequeue();
+                    }
+
+                    item.Callback(item.State);
+                }
+            }
         }
 
         private static IEnumerable<T> Views<T>()
