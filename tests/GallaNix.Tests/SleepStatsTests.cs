@@ -24,7 +24,9 @@ using GallaNix.DAL.Repositories;
 using GallaNix.Models;
 using GallaNix.Resources;
 using Plugin.InAppBilling;
+using GallaNix.Areas.SleepStats.Controls.Chart;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.SfChart.XForms;
 using Xamarin.Core.Infrastructure.Container;
 using Xamarin.Forms;
 using XamarinForms.Core.Controls.BottomSheets.Models;
@@ -154,6 +156,25 @@ namespace GallaNix.Tests
         {
             return (Hour(diagram, column, hour)?.Children.OfType<DiagramSegmentControl>() ?? Enumerable.Empty<DiagramSegmentControl>())
                 .Select(x => (AbsoluteLayout.GetLayoutBounds(x).Y, AbsoluteLayout.GetLayoutBounds(x).Height, x.SegmentType)).ToArray();
+        }
+
+        [Fact]
+        public void ChartPlotsOnePointPerDayAgainstTheSevenDaysBeforeAndScalesToBoth()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-6).AddHours(10), 100);
+            AddSleep(today.AddDays(-10).AddHours(9), 500);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 5);
+            var chart = All(Views<ChartRootControl>().Single()).OfType<SfChart>().Single();
+            WaitFor(() => chart.Series[0].ItemsSource?.Cast<object>().Any() == true);
+            var points = chart.Series.First(x => x.YBindingPath == "TotalSleepMinutes").ItemsSource.Cast<ChartRootControl.ChartDataItem>().ToArray();
+
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => today.AddDays(i - 6)), points.Select(x => x.Date));
+            Assert.Equal(new int?[] { 100, null, null, null, null, null, null }, points.Select(x => x.TotalSleepMinutes));
+            Assert.Equal(new int?[] { null, null, null, 500, null, null, null }, points.Select(x => x.TotalSleepMinutesPrev));
+            Assert.Equal(560d, ((NumericalAxis)chart.SecondaryAxis).Maximum);
         }
 
         private static double Minutes(StatisticValueBase value)

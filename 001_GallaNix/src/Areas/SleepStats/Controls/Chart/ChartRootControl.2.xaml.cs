@@ -48,20 +48,20 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 				// scale.
 				var primaryMaximum = maximumValueTotal.Max(maximumValueWake.Max(maximumValueNight.Max(maximumValueDay)));
 
-				var maximumValueTotalLast = ChartData.Any(x => x.TotalSleepMinutes != null)
-					? ChartData.Where(x => x.TotalSleepMinutes != null).Max(x => x.TotalSleepMinutes)
+				var maximumValueTotalLast = ChartData.Any(x => x.TotalSleepMinutesPrev != null)
+					? ChartData.Where(x => x.TotalSleepMinutesPrev != null).Max(x => x.TotalSleepMinutesPrev)
 					: null;
 
-				var maximumValueNightLast = ChartData.Any(x => x.NightSleepMinutes != null)
-					? ChartData.Where(x => x.NightSleepMinutes != null).Max(x => x.NightSleepMinutes)
+				var maximumValueNightLast = ChartData.Any(x => x.NightSleepMinutesPrev != null)
+					? ChartData.Where(x => x.NightSleepMinutesPrev != null).Max(x => x.NightSleepMinutesPrev)
 					: null;
 
-				var maximumValueDayLast = ChartData.Any(x => x.DaySleepMinutes != null)
-					? ChartData.Where(x => x.DaySleepMinutes != null).Max(x => x.DaySleepMinutes)
+				var maximumValueDayLast = ChartData.Any(x => x.DaySleepMinutesPrev != null)
+					? ChartData.Where(x => x.DaySleepMinutesPrev != null).Max(x => x.DaySleepMinutesPrev)
 					: null;
 
-				var maximumValueWakeLast = ChartData.Any(x => x.WakeMinutes != null)
-					? ChartData.Where(x => x.WakeMinutes != null).Max(x => x.WakeMinutes)
+				var maximumValueWakeLast = ChartData.Any(x => x.WakeMinutesPrev != null)
+					? ChartData.Where(x => x.WakeMinutesPrev != null).Max(x => x.WakeMinutesPrev)
 					: null;
 
 				// The maxima for the previous-period series are folded in too, so either period's

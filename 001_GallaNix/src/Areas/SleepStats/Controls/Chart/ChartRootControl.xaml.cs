@@ -282,14 +282,14 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
 
             // daysCount is the number of whole days between StartDate and EndDate, so a range of 1
             // to 7 March gives 6, not 7. The previous period and its header are shifted back by
-            // this amount.
+            // one more day, the range's length.
             var daysCount = NodaTimeHelper.GetPeriod(StartDate, EndDate, PeriodUnits.Days).Days;
 
             lblHeaderCurrentPeriod.Text = $"{LocalizedResources.SleepStats_Table_Median} ({StringHelper.GetDatePeriodHeader(StartDate, EndDate)})";
 
             // The comparison header uses the same shift as the per-day lookup below, so the label
             // always names exactly the days whose data fills the previous-period series and cards.
-            lblCurrentLastPeriod.Text = $"{LocalizedResources.SleepStats_Table_Median} ({StringHelper.GetDatePeriodHeader(StartDate.AddDays(-daysCount), EndDate.AddDays(-daysCount))})";
+            lblCurrentLastPeriod.Text = $"{LocalizedResources.SleepStats_Table_Median} ({StringHelper.GetDatePeriodHeader(StartDate.AddDays(-daysCount - 1), EndDate.AddDays(-daysCount - 1))})";
 
             // Axis labels get denser as the range grows. Up to a week is shown flat with every day
             // labelled, up to two weeks is rotated, and beyond that only every second day is
@@ -353,9 +353,9 @@ namespace GallaNix.Areas.SleepStats.Controls.Chart
                     nightDurations.AddRange(CalculateNightSleepMedian(durations));
                     wakeDurations.AddRange(CalculateWakeMedian(durations));
 
-                    // The matching day in the previous period is offset by daysCount, which is the
+                    // The matching day in the previous period is offset by the range's length, the
                     // same shift used for the previous-period header.
-                    var dayPrev = day.AddDays(-daysCount);
+                    var dayPrev = day.AddDays(-daysCount - 1);
 
                     var durationsPrev = SleepFacade.GenerateSleepList(new SleepListCriteria { Date = dayPrev, ChildId = CacheService.SelectedChild.Id });
 
