@@ -427,7 +427,10 @@ namespace Xamarin.Forms.Platform.Android
             CreateShellContent((Shell)sender);
         }
 
-        /// <summary>A switch of tab or section changes the state without Navigated: its content is shown too.</summary>
+        /// <summary>
+        /// Shell raises Navigated only once the new content appears, which needs its page: a tab
+        /// switch is seen by its new CurrentState, as the renderer sees its new section.
+        /// </summary>
         private void OnShellPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(Shell.CurrentState))

@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Android.Gms.Ads;
+using GallaNix.Areas.Billing.ViewModels;
+using GallaNix.Areas.SleepStats.Controls;
+using GallaNix.Areas.SleepList.ViewModels;
+using GallaNix.Areas.SleepStats.Controls.Diagram;
+using GallaNix.Areas.SleepStats.Controls.Table;
+using GallaNix.Areas.SleepStats.Models.Diagram;
+using GallaNix.Areas.SleepStats.Views.Dialogs;
+using GallaNix.Infrastructure.Controls;
+using GallaNix.Infrastructure.Controls.Dialogs.BottomSheets;
+using GallaNix.Infrastructure.Helpers;
+using GallaNix.Infrastructure.Services;
+using Android.StandIn;
+using Xamarin.CommunityToolkit.Effects;
+using GallaNix.Areas.SleepStats.Models.ShortReview;
+using GallaNix.Areas.SleepStats.ViewModels;
+using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Models.Sleeps;
+using GallaNix.DAL.Repositories;
+using GallaNix.Models;
+using GallaNix.Resources;
+using Plugin.InAppBilling;
+using GallaNix.Areas.SleepStats.Controls.Chart;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.SfChart.XForms;
+using Xamarin.Core.Infrastructure.Container;
+using Xamarin.Forms;
+using XamarinForms.Core.Controls.BottomSheets.Models;
+using Xunit;
+
+namespace GallaNix.Tests
+{
+    public class SleepStatsTests
+    {
+        [Fact]
+        public void LockedTabShowsTheTrialPanelAndAPurchaseOpensTheChosenViewAgainAfterRestart()
+        {
+            StartWithChild();
+            var vm = OpenStats();
+            Assert.True(vm.IsTrialActive);
+            Assert.Empty(Views<BaseSleepStatsControl>());
+
+            vm.ShowChangeModeMenuCommand.Execute(null);
+            WaitFor(() => false);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+
+            Unlock(vm);
+            Assert.Equal(1, vm.SelectedStatsType);
+            Assert.IsType<WeekReviewRootControl>(Views<BaseSleepStatsControl>().Single(x => x.IsActive));
+
+            ChooseView(vm, 5);
+            Assert.True(vm.IsChartActive);
+
+            vm = OpenStats();
+            Assert.True(vm.IsChartActive);
+            Assert.Equal(LocalizedResources.SleepStats_SegmentChart, vm.SelectedStatsName);
+        }
+
+        [Theory]
+        [InlineData(RewardedScript.EarnThenDismiss, 1)]
+        [InlineData(RewardedScript.DismissWithoutReward, 0)]
+        [InlineData(RewardedScript.FailToLoad, 0)]
+        public void RewardedAdUnlocksOnlyWhenEarned(RewardedScript script, int expectedView)
+        {
+            StartWithChild();
+            var vm = OpenStats();
+            AdsHost.Rewarded = script;
+
+            vm.ShowAdvCommand.Execute(null);
+            WaitFor(() => !vm.IsAnimationVisible);
+
+            Assert.Equal(expectedView, vm.SelectedStatsType);
+            Assert.False(vm.IsAnimationVisible);
+        }
+
+        [Fact]
+        public void WeekReviewGivesOneValuePerDayAndTheMedianOfNonEmptyDays()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-5).AddHours(10), 60);
+            AddSleep(today.AddDays(-3).AddHours(10), 90);
+            AddSleep(today.AddDays(-2).AddHours(10), 100);
+            AddSleep(today.AddDays(-2).AddHours(14), 50);
+            var vm = OpenStats(unlock: true);
+
+            WaitFor(() => Views<WeekReviewRootControl>().Any(x => Rows(x) != null));
+            var row = Rows(Views<WeekReviewRootControl>().Single()).Single(x => x.Header == LocalizedResources.DaySleep);
+
+            Assert.Equal(7, row.ChartData.Count);
+            Assert.Equal(today.AddDays(-6), row.ChartData[0].Date);
+            Assert.Equal(new double[] { 0, 60, 0, 90, 150, 0, 0 }, row.ChartData.Select(Minutes));
+            Assert.Equal(90, Minutes(row.MedianValue));
+        }
+
+        [Fact]
+        public void DiagramSplitsANightSleepAtMidnightAndATapShowsItsDetailsAndTheHeaderJumpsToTheList()
+        {
+            var night = DateTime.Today.AddDays(-3).AddHours(22.5);
+            StartWithChild();
+            var sleep = AddSleep(night, 460, isNight: true);
+            sleep.Place = 2;
+            sleep.Comment = "calm";
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
+            FastContainer.Resolve<ISleepRelationsRepository>().Add(new SleepToSleepTagRelationDb { SleepId = sleep.Id, TagId = 1 });
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 2);
+            var diagram = Views<DiagramRootControl>().Single();
+            WaitFor(() => Bars(diagram, 4, 22).Any());
+
+            // One hour is drawn 60 high: a bar's top and height are minutes.
+            Assert.Equal(night.Date, diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader4").Date);
+            Assert.Equal(new[] { (30d, 30d, DiagramSegmentType.NightSleep) }, Bars(diagram, 4, 22));
+            Assert.Equal(new[] { (0d, 60d, DiagramSegmentType.NightSleep) }, Bars(diagram, 4, 23));
+            Assert.Equal(new[] { (0d, 60d, DiagramSegmentType.NightSleep) }, Bars(diagram, 5, 0));
+            Assert.Equal(new[] { (0d, 10d, DiagramSegmentType.NightSleep) }, Bars(diagram, 5, 6));
+            Assert.Empty(Bars(diagram, 5, 7));
+            Assert.Empty(Bars(diagram, 4, 21));
+
+            var bar = Hour(diagram, 5, 3).Children.OfType<DiagramSegmentControl>().Single();
+            TouchEffect.GetCommand(bar).Execute(null);
+            WaitFor(() => PopupNavigation.Instance.PopupStack.Any());
+            var dialog = Assert.IsType<SleepDiagramSleepInfoDialog>(PopupNavigation.Instance.PopupStack.Single());
+            Assert.Equal(LocalizedResources.NightSleep, dialog.FindByName<BottomSheetHeaderView>("ctrlHeader").Title);
+            Assert.Equal("22:30 - 06:10", dialog.FindByName<Label>("lblInterval").Text);
+            Assert.Equal($"({StringHelper.GetDurationString(TimeSpan.FromMinutes(460))})", dialog.FindByName<Label>("lblDuration").Text);
+            Assert.Equal(FastContainer.Resolve<ISleepPlacesFacade>().GetAll().Single(x => x.Id == 2).Header, dialog.FindByName<SleepPlaceControl>("sleepPlaceControl").Header);
+            Assert.Equal(1, dialog.FindByName<TagBlockControl>("tagsControl").Tags.Single().Id);
+            Assert.Equal("calm", dialog.FindByName<CommentBlockView>("commentControl").Text);
+
+            var closed = PopupNavigation.Instance.PopAllAsync();
+            WaitFor(() => closed.IsCompleted);
+            FormsHost.AlertAnswers.Enqueue(true);
+            var header = diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader5");
+            TouchEffect.GetCommand(header).Execute(TouchEffect.GetCommandParameter(header));
+            WaitFor(() => AppHost.CurrentPage.BindingContext is SleepListViewModel);
+            var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            WaitFor(() => list.CurrentDate == night.Date.AddDays(1));
+            Assert.Equal(night.Date.AddDays(1), list.CurrentDate);
+        }
+
+        /// <summary>The hour's cell, laid out 60 high as the renderer would.</summary>
+        private static DiagramHourControl Hour(DiagramRootControl diagram, int column, int hour)
+        {
+            var cell = diagram.FindByName<Grid>("grdContent").Children.OfType<DiagramHourControl>()
+                .SingleOrDefault(x => x.Hour == hour && Grid.GetColumn(x) == column);
+            cell?.Layout(new Rectangle(0, 0, 40, 60));
+            return cell;
+        }
+
+        private static (double Top, double Height, DiagramSegmentType Type)[] Bars(DiagramRootControl diagram, int column, int hour)
+        {
+            return (Hour(diagram, column, hour)?.Children.OfType<DiagramSegmentControl>() ?? Enumerable.Empty<DiagramSegmentControl>())
+                .Select(x => (AbsoluteLayout.GetLayoutBounds(x).Y, AbsoluteLayout.GetLayoutBounds(x).Height, x.SegmentType)).ToArray();
+        }
+
+        [Fact]
+        public void ChartPlotsOnePointPerDayAgainstTheSevenDaysBeforeAndScalesToBoth()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-6).AddHours(10), 100);
+            AddSleep(today.AddDays(-10).AddHours(9), 500);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 5);
+            var chart = All(Views<ChartRootControl>().Single()).OfType<SfChart>().Single();
+            WaitFor(() => chart.Series[0].ItemsSource?.Cast<object>().Any() == true);
+            var points = chart.Series.First(x => x.YBindingPath == "TotalSleepMinutes").ItemsSource.Cast<ChartRootControl.ChartDataItem>().ToArray();
+
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => today.AddDays(i - 6)), points.Select(x => x.Date));
+            Assert.Equal(new int?[] { 100, null, null, null, null, null, null }, points.Select(x => x.TotalSleepMinutes));
+            Assert.Equal(new int?[] { null, null, null, 500, null, null, null }, points.Select(x => x.TotalSleepMinutesPrev));
+            Assert.Equal(560d, ((NumericalAxis)chart.SecondaryAxis).Maximum);
+        }
+
+        private static double Minutes(StatisticValueBase value)
+        {
+            return value is StatisticTimeSpanValue time ? time.Value.TotalMinutes : 0;
+        }
+
+        private static IList<StatsShortReviewRow> Rows(WeekReviewRootControl control)
+        {
+            return (IList<StatsShortReviewRow>)BindableLayout.GetItemsSource(control.FindByName<StackLayout>("collection"));
+        }
+
+        private static SleepItemDb AddSleep(DateTime start, int minutes, bool isNight = false)
+        {
+            var sleep = new SleepItemDb { ChildId = 1, StartTime = start, EndTime = start.AddMinutes(minutes), IsNight = isNight };
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
+            return sleep;
+        }
+
+        private static void StartWithChild()
+        {
+            BillingStandIn.Clear();
+            MainLoop.Install();
+            AppHost.Start();
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb
+            {
+                Name = "Anna", IsSelected = true, Birthday = DateTime.Today.AddMonths(-8)
+            });
+        }
+
+        /// <summary>Restarts the app on its data and opens the Stats tab.</summary>
+        private static SleepStatsViewModel OpenStats(bool unlock = false)
+        {
+            AppHost.Restart();
+            var shown = Shell.Current.GoToAsync("//table");
+            WaitFor(() => shown.IsCompleted);
+            var vm = (SleepStatsViewModel)AppHost.CurrentPage.BindingContext;
+            if (unlock)
+            {
+                Unlock(vm);
+            }
+
+            return vm;
+        }
+
+        /// <summary>The user's own purchase, found by the Billing page's restore.</summary>
+        private static void Unlock(SleepStatsViewModel vm)
+        {
+            BillingStandIn.AddPurchase("babysleeptracker_fullversion", ItemType.InAppPurchase);
+            vm.BuyCommand.Execute(null);
+            WaitFor(() => AppHost.CurrentPage.BindingContext is BillingViewModel);
+            ((BillingViewModel)AppHost.CurrentPage.BindingContext).RestoreCommand.Execute(null);
+            WaitFor(() => App.IsFullVersion);
+            var back = Shell.Current.GoToAsync("..");
+            WaitFor(() => back.IsCompleted);
+            WaitFor(() => vm.SelectedStatsType != 0);
+        }
+
+        private static void ChooseView(SleepStatsViewModel vm, int view)
+        {
+            vm.ShowChangeModeMenuCommand.Execute(null);
+            WaitFor(() => PopupNavigation.Instance.PopupStack.Count > 0);
+            var item = All(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext)
+                .OfType<BottomSheetItem>().First(x => (int)x.CommandParameter == view);
+            item.Command.Execute(item.CommandParameter);
+            WaitFor(() => vm.SelectedStatsType == view && !PopupNavigation.Instance.PopupStack.Any());
+        }
+
+        /// <summary>Runs the app's queued continuations on the test thread until the condition holds.</summary>
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+            {
+                MainLoop.Pump();
+            }
+
+            MainLoop.Pump();
+        }
+
+        /// <summary>
+        /// The device's one UI thread: awaits in the app resume here, one at a time, as on a phone.
+        /// </summary>
+        private sealed class MainLoop : SynchronizationContext
+        {
+            private static readonly MainLoop Current = new MainLoop();
+            private readonly Queue<(SendOrPostCallback, object)> _queue = new Queue<(SendOrPostCallback, object)>();
+
+            public static void Install() => SetSynchronizationContext(Current);
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (_queue)
+                {
+                    _queue.Enqueue((d, state));
+                }
+            }
+
+            public static void Pump()
+            {
+                Thread.Sleep(10);
+                while (true)
+                {
+                    (SendOrPostCallback Callback, object State) item;
+                    lock (Current._queue)
+                    {
+                        if (Current._queue.Count == 0)
+                        {
+                            return;
+                        }
+
+                        item = Current._queue.Dequeue();
+                    }
+
+                    item.Callback(item.State);
+                }
+            }
+        }
+
+        private static IEnumerable<T> Views<T>()
+        {
+            return All(AppHost.CurrentPage).OfType<T>();
+        }
+
+        private static IEnumerable<Element> All(Element e)
+        {
+            yield return e;
+            foreach (var c in ((IElementController)e).LogicalChildren)
+            {
+                foreach (var d in All(c))
+                {
+                    yield return d;
+                }
+            }
+        }
+    }
+}
