@@ -414,15 +414,17 @@ namespace Xamarin.Forms.Platform.Android
 
             if (page is Shell shell)
             {
-                shell.Navigated -= OnShellNavigated;
-                shell.Navigated += OnShellNavigated;
+                shell.PropertyChanged -= OnShellPropertyChanged;
+                shell.PropertyChanged += OnShellPropertyChanged;
                 CreateShellContent(shell);
             }
         }
 
-        private void OnShellNavigated(object sender, ShellNavigatedEventArgs e)
+        /// <summary>A new current state (a tab switch or a route) gets its content created, as the tab renderers do; Shell's Navigated waits for it to appear.</summary>
+        private void OnShellPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            CreateShellContent((Shell)sender);
+            if (e.PropertyName == nameof(Shell.CurrentState))
+                CreateShellContent((Shell)sender);
         }
 
         private static void CreateShellContent(Shell shell)

@@ -10,11 +10,6 @@ namespace GallaNix.Areas.Additional.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MiscPage : ShellContentPage
     {
-        public MiscPage()
-        {
-            InitializeComponent();
-        }
-
         private object FindResource(string key)
         {
             // A page-level resource takes priority over the application one. A key found in

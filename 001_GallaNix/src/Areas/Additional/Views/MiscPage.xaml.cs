@@ -24,6 +24,7 @@ namespace GallaNix.Areas.Additional.Views
 		public MiscPage()
 		{
 			InitializeComponent();
+			BindableLayout.SetItemTemplate(stkChildren, new DataTemplate(CreateChildItemView));
 			if (!App.IsFullVersion)
 			{
 				// Initial visibility reflects the network state at construction; later changes are

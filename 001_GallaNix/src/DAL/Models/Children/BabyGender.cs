@@ -5,7 +5,7 @@ namespace GallaNix.DAL.Models.Children
     /// </summary>
     public enum BabyGender
     {
-        Girl = 0,
+        Girl = 2,
         Boy = 1
     }
 }
