@@ -1,5 +1,6 @@
 using System.Linq;
 using GallaNix.Areas.Onboarding.Views;
+using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepList.Views;
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Repositories;
@@ -20,6 +21,7 @@ namespace GallaNix.Tests
             AppHost.Restart();
 
             Assert.IsType<SleepListPage>(AppHost.CurrentPage);
+            Assert.Equal("Anna", ((SleepListViewModel)AppHost.CurrentPage.BindingContext).SelectedChildName);
         }
     }
 }
