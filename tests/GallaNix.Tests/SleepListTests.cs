@@ -20,6 +20,7 @@ using GallaNix.Infrastructure.Controls.Dialogs;
 using GallaNix.Infrastructure.Controls.Dialogs.BottomSheets;
 using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Services;
+using GallaNix.Infrastructure.Settings;
 using GallaNix.Models;
 using GallaNix.Models.Enums;
 using GallaNix.Resources;
@@ -127,6 +128,21 @@ namespace GallaNix.Tests
         }
 
         [Fact]
+        public void ANightRunningSinceYesterdayShowsAsLastNightAndIsStoppedFromYesterdaysPage()
+        {
+            var vm = StartWith(new SleepItemDb { ChildId = 1, StartTime = Day.AddHours(21), IsNight = true });
+            Assert.Equal(new[] { "H", "S 21:00--- --" }, vm.SleepListItems.TakeWhile(x => x is not StatsHeaderItemViewModel).Select(Describe));
+            Assert.Equal(LocalizedResources.SleepList_StopSleep, vm.FastActionHeader);
+
+            Execute(vm.PreviousDayCommand);
+            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
+            Assert.True(vm.IsFastButtonVisible);
+            Execute(vm.StartStopSleepCommand);
+            Until(() => !vm.IsFastButtonVisible);
+            Assert.NotNull(FastContainer.Resolve<ISleepRepository>().GetById(1).EndTime);
+        }
+
+        [Fact]
         public void AddSleepWhileOneRunsOffersStopEditAddAndOtherwiseOpensTheEditor()
         {
             var vm = StartWith(new SleepItemDb { ChildId = 1, StartTime = DateTime.Now.AddSeconds(-1) });
@@ -174,19 +190,62 @@ namespace GallaNix.Tests
             Assert.Equal(new[] { tagsVm.Tags[1].Id }, FastContainer.Resolve<ITagsFacade>().GetRelationsForSleep(2).Select(x => x.TagId));
         }
 
-        [Fact]
-        public void StatsBlockShowsTheDaysFiguresWithNormBadges()
+        [Theory]
+        [InlineData(true, IndicatorColorType.LessNorm)]
+        [InlineData(false, IndicatorColorType.NoIndicator)]
+        public void StatsBlockShowsTheDaysFiguresWithNormBadgesWhenIndicatorsAreOn(bool indicators, IndicatorColorType badge)
         {
-            var vm = StartWith(NightAndTwoNaps(Day));
+            var vm = StartWith(() => SleepListStatsSettings.ShowSleepIndicators = indicators, NightAndTwoNaps(Day));
             Execute(vm.PreviousDayCommand);
             Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
 
             var figures = vm.SleepListItems.OfType<ISleepStatistic>().ToDictionary(x => x.GetType(), x => x.Value);
             var daySleep = (StatisticTimeSpanValue)figures[typeof(DaySleepStatistic)];
-            Assert.Equal((TimeSpan.FromMinutes(150), IndicatorColorType.LessNorm), (daySleep.Value, daySleep.ColorType));
+            Assert.Equal((TimeSpan.FromMinutes(150), badge), (daySleep.Value, daySleep.ColorType));
             Assert.Equal(2, ((StatisticIntValue)figures[typeof(DaySleepCountStatistic)]).Value);
             Assert.Equal(TimeSpan.FromMinutes(150), ((StatisticTimeSpanValue)figures[typeof(WakeAfterNightStatisticsModel)]).Value);
             Assert.Equal(TimeSpan.FromMinutes(75), ((StatisticTimeSpanValue)figures[typeof(AverageDaySleepStatisticModel)]).Value);
+        }
+
+        [Fact]
+        public void TappingAFigureOffersBuyOrAdAndOnceUnlockedComparesItWithTheDayBefore()
+        {
+            var vm = StartWith(NightAndTwoNaps(Day).Append(new SleepItemDb { ChildId = 1, StartTime = Day.AddHours(-14), EndTime = Day.AddHours(-13) }).ToArray());
+            Execute(vm.PreviousDayCommand);
+            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
+            AdsHost.Rewarded = RewardedScript.EarnThenDismiss;
+            FormsHost.ActionSheetAnswers.Enqueue(LocalizedResources.Common_ShowAdvertisement);
+
+            var figure = vm.SleepListItems.OfType<DaySleepStatistic>().Single();
+            Execute(figure.Command, figure);
+            Assert.Contains(LocalizedResources.Common_BuyFullVersion, FormsHost.Alerts.Last().Buttons);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Until(() => App.IsRewardedAdsDisabled);
+
+            Execute(figure.Command, figure);
+            var cells = Descendants(Popup<SleepListStatsInfoDialog>()).OfType<SleepListStatsInfoDialogCellControl>().Select(x => x.Data).ToArray();
+            Assert.Equal(new[] { Day.AddDays(-1), Day }, cells.Select(x => x.Date));
+            Assert.Equal(TimeSpan.FromMinutes(60), ((StatisticTimeSpanValue)cells[0].Value).Value);
+            Assert.Equal(TimeSpan.FromMinutes(90), ((StatisticTimeSpanValue)cells[0].Comparsion).Value);
+        }
+
+        [Fact]
+        public void OnlyEnabledRowsMakeFiguresAndTheyPairUpAsTiles()
+        {
+            var vm = StartWith(() => EnableRows(SleepListSettingsTypeEnum.TotalDaySleep, SleepListSettingsTypeEnum.DaySleepCount, SleepListSettingsTypeEnum.TotalWake), NightAndTwoNaps(Day));
+            Execute(vm.PreviousDayCommand);
+            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
+            Assert.Equal(new[] { typeof(DaySleepStatistic), typeof(TotalWakeStatistic), typeof(DaySleepCountStatistic) },
+                vm.SleepListItems.OfType<ISleepStatistic>().Select(x => x.GetType()));
+
+            Execute(vm.SleepListItems.OfType<StatsHeaderItemViewModel>().Single().ChangeModeCommand, true);
+            var tiles = vm.SleepListItems.OfType<DoubleSleepStatisticContainer>().ToArray();
+            Assert.Equal((2, true, false), (tiles.Length, tiles[1].RightStats == null, vm.SleepListItems.OfType<ISleepStatistic>().Any()));
+
+            EnableRows();
+            vm.ForceRefresh();
+            Until(() => !vm.SleepListItems.OfType<StatsHeaderItemViewModel>().Any());
+            Assert.Empty(vm.SleepListItems.OfType<DoubleSleepStatisticContainer>());
         }
 
         private static string Describe(object item) => item switch
@@ -228,6 +287,18 @@ namespace GallaNix.Tests
                 AppHost.Settle(50);
             Assert.True(condition());
         }
+
+        private static void EnableRows(params SleepListSettingsTypeEnum[] types)
+        {
+            var rows = FastContainer.Resolve<ISleepListSettingsRepository>();
+            var all = rows.GetAll();
+            foreach (var row in all)
+                row.IsEnabled = types.Contains((SleepListSettingsTypeEnum)row.Type);
+            rows.AddOrUpdate(all);
+        }
+
+        private static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(x => new[] { x }.Concat(Descendants(x)));
 
         private static T Popup<T>()
         {
