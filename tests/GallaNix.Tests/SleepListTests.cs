@@ -28,6 +28,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Core.Infrastructure.Container;
 using Xamarin.Forms;
 using XamarinForms.Core.Controls.BottomSheets.Models;
+using XamarinForms.Core.ViewModels;
 using Xunit;
 
 namespace GallaNix.Tests
@@ -54,7 +55,6 @@ namespace GallaNix.Tests
             var vm = StartWith(NightAndTwoNaps(Day));
 
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
 
             var rows = vm.SleepListItems.TakeWhile(x => x is not StatsHeaderItemViewModel).ToArray();
             Assert.Equal(new[] { "S 13:00-14:00", "W 10:30-13:00", "S 09:00-10:30", "W 06:30-09:00", "H", "S 21:00-06:30" }, rows.Select(Describe));
@@ -87,9 +87,9 @@ namespace GallaNix.Tests
 
             Execute(vm.PreviousDayCommand);
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == DateTime.Today.AddDays(-2));
+            Assert.Equal(DateTime.Today.AddDays(-2), vm.CurrentDate);
             Execute(vm.NextDayCommand);
-            Until(() => vm.CurrentDate == Day);
+            Assert.Equal(Day, vm.CurrentDate);
 
             // The picker writes the date through its binding, then Accept reloads.
             vm.CurrentDate = DateTime.Today.AddDays(3);
@@ -135,7 +135,6 @@ namespace GallaNix.Tests
             Assert.Equal(LocalizedResources.SleepList_StopSleep, vm.FastActionHeader);
 
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
             Assert.True(vm.IsFastButtonVisible);
             Execute(vm.StartStopSleepCommand);
             Until(() => !vm.IsFastButtonVisible);
@@ -162,7 +161,6 @@ namespace GallaNix.Tests
         {
             var vm = StartWith(NightAndTwoNaps(Day));
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
 
             OpenRowMenu(vm, 9, LocalizedResources.Comment);
             var comment = (CommentDialogViewModel)Popup<CommentDialog>().BindingContext;
@@ -197,7 +195,6 @@ namespace GallaNix.Tests
         {
             var vm = StartWith(() => SleepListStatsSettings.ShowSleepIndicators = indicators, NightAndTwoNaps(Day));
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
 
             var figures = vm.SleepListItems.OfType<ISleepStatistic>().ToDictionary(x => x.GetType(), x => x.Value);
             var daySleep = (StatisticTimeSpanValue)figures[typeof(DaySleepStatistic)];
@@ -212,7 +209,6 @@ namespace GallaNix.Tests
         {
             var vm = StartWith(NightAndTwoNaps(Day).Append(new SleepItemDb { ChildId = 1, StartTime = Day.AddHours(-14), EndTime = Day.AddHours(-13) }).ToArray());
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
             AdsHost.Rewarded = RewardedScript.EarnThenDismiss;
             FormsHost.ActionSheetAnswers.Enqueue(LocalizedResources.Common_ShowAdvertisement);
 
@@ -234,7 +230,6 @@ namespace GallaNix.Tests
         {
             var vm = StartWith(() => EnableRows(SleepListSettingsTypeEnum.TotalDaySleep, SleepListSettingsTypeEnum.DaySleepCount, SleepListSettingsTypeEnum.TotalWake), NightAndTwoNaps(Day));
             Execute(vm.PreviousDayCommand);
-            Until(() => vm.CurrentDate == Day && vm.SleepListItems.OfType<ISleep>().Any());
             Assert.Equal(new[] { typeof(DaySleepStatistic), typeof(TotalWakeStatistic), typeof(DaySleepCountStatistic) },
                 vm.SleepListItems.OfType<ISleepStatistic>().Select(x => x.GetType()));
 
@@ -275,10 +270,15 @@ namespace GallaNix.Tests
             return vm;
         }
 
+        /// <summary>
+        /// Runs a bound command and waits until the list's model is free again (its handlers
+        /// hold InputTransparent while they work).
+        /// </summary>
         private static void Execute(System.Windows.Input.ICommand command, object parameter = null)
         {
             command.Execute(parameter);
             AppHost.Settle();
+            Until(() => AppHost.CurrentPage?.BindingContext is not ViewModelBase { InputTransparent: true });
         }
 
         private static void Until(Func<bool> condition)
