@@ -52,6 +52,7 @@ namespace GallaNix.Tests
         [Fact]
         public void DayListShowsNapsAndWakesThenLastNightUnderItsHeader()
         {
+            // Yesterday's page holds at any hour; today's running wake is the next test's.
             var vm = StartWith(NightAndTwoNaps(Day));
 
             Execute(vm.PreviousDayCommand);
@@ -65,6 +66,7 @@ namespace GallaNix.Tests
         [Fact]
         public void TodayEndsInTheRunningWakeAndTheMinuteTickBringsInANewSleep()
         {
+            // A nap in today's first second, so any later hour has a running wake after it.
             var vm = StartWith(new SleepItemDb { ChildId = 1, StartTime = DateTime.Today, EndTime = DateTime.Today.AddSeconds(1) });
             var wake = Assert.IsType<WakeItemViewModel>(vm.SleepListItems.First());
             Assert.Equal(DateTime.Today.AddSeconds(1), wake.StartTime);
