@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Gms.Ads;
+using Android.StandIn;
+using GallaNix.Areas.Additional.ViewModels;
+using GallaNix.Areas.Billing.ViewModels;
+using GallaNix.Areas.SleepStats.ViewModels;
+using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Repositories;
+using GallaNix.Droid.Renderers;
+using GallaNix.Infrastructure.Settings;
+using Plugin.InAppBilling;
+using Xamarin.Core.Infrastructure.Container;
+using Xamarin.Essentials;
+using Xamarin.Essentials.StandIn;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using XamarinForms.Core.Controls;
+using Xunit;
+
+namespace GallaNix.Tests
+{
+    /// <summary>Issue 15: purchases [30], the rewarded ad [31] and banners [32].</summary>
+    public class PurchaseAndAdsTests
+    {
+        [Fact]
+        public async Task BillingPageListsTheProductsAndARestoredPurchaseMakesTheAppFull()
+        {
+            await StartWithChild();
+            var banner = FindBanner(AppHost.CurrentPage);
+            var billing = await Open(Routes.BillingPage) as BillingViewModel;
+
+            Assert.Equal(BillingNames.SleepTrackerFullVersionNew, Assert.Single(billing.Purchases).ProductId);
+            Assert.Equal(BillingNames.SubscriptionMonth1, Assert.Single(billing.Subscriptions).ProductId);
+            Assert.Equal(BillingViewModel.StateEnum.Default, billing.CurrentState);
+
+            BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
+            billing.RestoreCommand.Execute(null);
+            AppHost.Settle();
+
+            Assert.Equal(0, FastContainer.Resolve<IBillingRepository>().GetByProductId(BillingNames.SleepTrackerFullVersionNew).PurchaseState);
+            Assert.True(App.IsFullVersion);
+            Assert.Equal(BillingViewModel.StateEnum.LifetimeLicense, billing.CurrentState);
+            Assert.False(banner.IsVisible);
+            Assert.False(((SleepStatsViewModel)await Open("//table")).IsTrialActive);
+        }
+
+        [Fact]
+        public async Task APurchaseTheStoreDoesNotCompleteChangesNothing()
+        {
+            await StartWithChild();
+            var billing = await Open(Routes.BillingPage) as BillingViewModel;
+
+            FormsHost.AlertAnswers.Enqueue(true);
+            billing.Purchases[0].TapCommand.Execute(billing.Purchases[0]);
+            AppHost.Settle();
+
+            Assert.False(FastContainer.Resolve<IBillingRepository>().HasAny());
+            Assert.False(App.IsFullVersion);
+            Assert.Equal(BillingViewModel.StateEnum.Default, billing.CurrentState);
+        }
+
+        [Fact]
+        public async Task AMonthSubscriptionOpensTheStatisticsAndKeepsBuyOffered()
+        {
+            await StartWithChild();
+            BillingStandIn.AddPurchase(BillingNames.SubscriptionMonth1, ItemType.Subscription);
+            var billing = await Open(Routes.BillingPage) as BillingViewModel;
+            billing.RestoreCommand.Execute(null);
+            AppHost.Settle();
+
+            Assert.True(App.IsRewardedAdsDisabled);
+            Assert.True(Assert.Single(billing.Subscriptions).IsActive);
+            Assert.False(((SleepStatsViewModel)await Open("//table")).IsTrialActive);
+            Assert.True(((MiscViewModel)await Open("//profiles")).IsBillingVisible);
+        }
+
+        [Theory]
+        [InlineData(2, false)]
+        [InlineData(1, true)]
+        public async Task TheDailyCheckAtStartDropsAPurchaseTheStoreNoLongerHas(int daysSinceCheck, bool stillFull)
+        {
+            await StartWithChild();
+            BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
+            await FastContainer.Resolve<GallaNix.Infrastructure.Services.IBillingFacade>().RestoreAsync();
+            BillingStandIn.Clear();
+            InAppSettings.LastInAppCheckDate = DateTime.Today.AddDays(-daysSinceCheck);
+
+            AppHost.Restart();
+            AppHost.Settle();
+
+            Assert.Equal(stillFull, App.IsFullVersion);
+            Assert.Equal(stillFull, FastContainer.Resolve<IBillingRepository>().HasAny());
+        }
+
+        [Fact]
+        public async Task APendingPurchaseUnlocksOnlyOnceTheCheckFindsItPaid()
+        {
+            await StartWithChild();
+            BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase, PurchaseState.Pending);
+            var facade = FastContainer.Resolve<GallaNix.Infrastructure.Services.IBillingFacade>();
+            await facade.RestoreAsync();
+            Assert.False(App.IsFullVersion);
+
+            BillingStandIn.Clear();
+            BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
+            await facade.CheckPurchasesAsync();
+
+            Assert.True(App.IsFullVersion);
+        }
+
+        [Fact]
+        public async Task AnEarnedRewardUnlocksTheStatisticsForAnHour()
+        {
+            await StartWithChild();
+            var stats = (SleepStatsViewModel)await Open("//table");
+            Assert.True(stats.IsTrialActive);
+
+            AdsHost.Rewarded = RewardedScript.EarnThenDismiss;
+            stats.ShowAdvCommand.Execute(null);
+            AppHost.Settle();
+
+            Assert.Contains(AdMobKeys.RewardedKey, AdsHost.RewardedLoads);
+            Assert.InRange(DateTime.Now - AppSettings.LastAdvDate, TimeSpan.Zero, TimeSpan.FromMinutes(1));
+            Assert.False(stats.IsTrialActive);
+            Assert.False(App.IsFullVersion);
+
+            AppHost.Restart();
+            Assert.True(App.IsRewardedAdsDisabled);
+            Assert.True(FindBanner(AppHost.CurrentPage).IsVisible);
+        }
+
+        [Theory]
+        [InlineData(RewardedScript.FailToLoad)]
+        [InlineData(RewardedScript.LoadNull)]
+        [InlineData(RewardedScript.FailToShow)]
+        [InlineData(RewardedScript.DismissWithoutReward)]
+        public async Task AnAdWithoutARewardUnlocksNothing(RewardedScript script)
+        {
+            await StartWithChild();
+            var stats = (SleepStatsViewModel)await Open("//table");
+
+            AdsHost.Rewarded = script;
+            stats.ShowAdvCommand.Execute(null);
+            AppHost.Settle();
+
+            Assert.Equal(DateTime.MinValue, AppSettings.LastAdvDate);
+            Assert.False(App.IsRewardedAdsDisabled);
+            Assert.True(stats.IsTrialActive);
+            Assert.False(stats.IsAnimationVisible);
+        }
+
+        [Theory]
+        [InlineData(30, true)]
+        [InlineData(61, false)]
+        public async Task ARewardCountsForOneHourAfterARestart(int minutesAgo, bool unlocked)
+        {
+            await StartWithChild();
+            AppSettings.LastAdvDate = DateTime.Now.AddMinutes(-minutesAgo);
+
+            AppHost.Restart();
+
+            Assert.Equal(unlocked, App.IsRewardedAdsDisabled);
+            Assert.Equal(!unlocked, ((SleepStatsViewModel)await Open("//table")).IsTrialActive);
+        }
+
+        [Fact]
+        public async Task BannersFollowTheConnectionAndHideWhenAPurchaseArrives()
+        {
+            await StartWithChild();
+            var banner = FindBanner(AppHost.CurrentPage);
+            Assert.True(banner.IsVisible);
+
+            EssentialsHost.NetworkAccess = NetworkAccess.None;
+            Assert.False(banner.IsVisible);
+            EssentialsHost.NetworkAccess = NetworkAccess.Internet;
+            Assert.True(banner.IsVisible);
+
+            BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
+            await FastContainer.Resolve<GallaNix.Infrastructure.Services.IBillingFacade>().RestoreAsync();
+            Assert.False(banner.IsVisible);
+
+            AppHost.Restart();
+            Assert.Null(FindBanner(AppHost.CurrentPage));
+        }
+
+        [Theory]
+        [InlineData(false, 50)]
+        [InlineData(true, 0)]
+        public async Task TheRendererLoadsTheBannerAndTakesItsHeight(bool loadThrows, double height)
+        {
+            await StartWithChild();
+            var banner = FindBanner(AppHost.CurrentPage);
+            AdsHost.BannerLoadThrows = loadThrows;
+
+            var rendererType = Registrar.Registered.GetHandlerType(typeof(AdvBanner));
+            Assert.Equal(typeof(AdvBannerRenderer), rendererType);
+            var renderer = (AdvBannerRenderer)Activator.CreateInstance(rendererType, AndroidHost.CurrentActivity);
+            renderer.SetElement(banner);
+
+            Assert.Equal(loadThrows ? 0 : 1, AdsHost.BannerLoads.Count(id => id == AdMobKeys.BannerKey));
+            Assert.Equal(height, banner.HeightRequest);
+        }
+
+        private static Task StartWithChild()
+        {
+            BillingStandIn.Clear();
+            AppHost.Start();
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true });
+            AppHost.Restart();
+            AppHost.Settle();
+            return Task.CompletedTask;
+        }
+
+        private static async Task<object> Open(string route)
+        {
+            await Shell.Current.GoToAsync(route);
+            AppHost.Settle();
+            return AppHost.CurrentPage.BindingContext;
+        }
+
+        private static AdvBanner FindBanner(Element element)
+        {
+            return element as AdvBanner ?? element.LogicalChildren.Select(FindBanner).FirstOrDefault(b => b != null);
+        }
+    }
+}
