@@ -159,9 +159,9 @@ namespace GallaNix.Droid.Infrastructure.Widget
 
 				var lastSleepPlace = sleepFacade.GetLastSleepPlace(isNight);
 
-				// -1 means no earlier sleep of this day or night kind, so the first place in the
+				// null means no earlier sleep of this day or night kind, so the first place in the
 				// repository is used.
-				if (lastSleepPlace == -1)
+				if (lastSleepPlace == null)
 				{
 					var firstSleepPlace = placeRepository.GetFirstPlace();
 					nTime.Place = firstSleepPlace.Id;
@@ -281,7 +281,9 @@ namespace GallaNix.Droid.Infrastructure.Widget
 			intentToRun.SetAction(action);
 			intentToRun.PutExtra(AppWidgetManager.ExtraAppwidgetId, widgetId);
 
-			return PendingIntent.GetBroadcast(context, 0, intentToRun, 0);
+			// The widget id is the request code: extras don't tell PendingIntents apart, so one
+			// code for all would hand every widget's button the first widget's id.
+			return PendingIntent.GetBroadcast(context, widgetId, intentToRun, 0);
 		}
 
 		/// <summary>
