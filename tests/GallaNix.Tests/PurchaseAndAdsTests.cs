@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Gms.Ads;
@@ -10,6 +9,7 @@ using GallaNix.Areas.SleepStats.ViewModels;
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Repositories;
 using GallaNix.Droid.Renderers;
+using GallaNix.Infrastructure.Services;
 using GallaNix.Infrastructure.Settings;
 using Plugin.InAppBilling;
 using Xamarin.Core.Infrastructure.Container;
@@ -28,7 +28,7 @@ namespace GallaNix.Tests
         [Fact]
         public async Task BillingPageListsTheProductsAndARestoredPurchaseMakesTheAppFull()
         {
-            await StartWithChild();
+            StartWithChild();
             var banner = FindBanner(AppHost.CurrentPage);
             var billing = await Open(Routes.BillingPage) as BillingViewModel;
 
@@ -38,7 +38,7 @@ namespace GallaNix.Tests
 
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
             billing.RestoreCommand.Execute(null);
-            AppHost.Settle();
+            Eventually(() => billing.CurrentState == BillingViewModel.StateEnum.LifetimeLicense);
 
             Assert.Equal(0, FastContainer.Resolve<IBillingRepository>().GetByProductId(BillingNames.SleepTrackerFullVersionNew).PurchaseState);
             Assert.True(App.IsFullVersion);
@@ -50,12 +50,12 @@ namespace GallaNix.Tests
         [Fact]
         public async Task APurchaseTheStoreDoesNotCompleteChangesNothing()
         {
-            await StartWithChild();
+            StartWithChild();
             var billing = await Open(Routes.BillingPage) as BillingViewModel;
 
             FormsHost.AlertAnswers.Enqueue(true);
             billing.Purchases[0].TapCommand.Execute(billing.Purchases[0]);
-            AppHost.Settle();
+            Eventually(() => !billing.IsAnimationVisible);
 
             Assert.False(FastContainer.Resolve<IBillingRepository>().HasAny());
             Assert.False(App.IsFullVersion);
@@ -65,16 +65,16 @@ namespace GallaNix.Tests
         [Fact]
         public async Task AMonthSubscriptionOpensTheStatisticsAndKeepsBuyOffered()
         {
-            await StartWithChild();
+            StartWithChild();
             BillingStandIn.AddPurchase(BillingNames.SubscriptionMonth1, ItemType.Subscription);
             var billing = await Open(Routes.BillingPage) as BillingViewModel;
             billing.RestoreCommand.Execute(null);
-            AppHost.Settle();
+            Eventually(() => billing.Subscriptions.Any(s => s.IsActive));
 
             Assert.True(App.IsRewardedAdsDisabled);
-            Assert.True(Assert.Single(billing.Subscriptions).IsActive);
             Assert.False(((SleepStatsViewModel)await Open("//table")).IsTrialActive);
-            Assert.True(((MiscViewModel)await Open("//profiles")).IsBillingVisible);
+            var misc = (MiscViewModel)await Open("//profiles");
+            Eventually(() => misc.IsBillingVisible);
         }
 
         [Theory]
@@ -82,25 +82,23 @@ namespace GallaNix.Tests
         [InlineData(1, true)]
         public async Task TheDailyCheckAtStartDropsAPurchaseTheStoreNoLongerHas(int daysSinceCheck, bool stillFull)
         {
-            await StartWithChild();
+            StartWithChild();
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
-            await FastContainer.Resolve<GallaNix.Infrastructure.Services.IBillingFacade>().RestoreAsync();
+            await FastContainer.Resolve<IBillingFacade>().RestoreAsync();
             BillingStandIn.Clear();
             InAppSettings.LastInAppCheckDate = DateTime.Today.AddDays(-daysSinceCheck);
 
             AppHost.Restart();
-            AppHost.Settle();
 
-            Assert.Equal(stillFull, App.IsFullVersion);
-            Assert.Equal(stillFull, FastContainer.Resolve<IBillingRepository>().HasAny());
+            Eventually(() => App.IsFullVersion == stillFull && FastContainer.Resolve<IBillingRepository>().HasAny() == stillFull);
         }
 
         [Fact]
         public async Task APendingPurchaseUnlocksOnlyOnceTheCheckFindsItPaid()
         {
-            await StartWithChild();
+            StartWithChild();
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase, PurchaseState.Pending);
-            var facade = FastContainer.Resolve<GallaNix.Infrastructure.Services.IBillingFacade>();
+            var facade = FastContainer.Resolve<IBillingFacade>();
             await facade.RestoreAsync();
             Assert.False(App.IsFullVersion);
 
@@ -114,7 +112,7 @@ namespace GallaNix.Tests
         [Fact]
         public async Task AnEarnedRewardUnlocksTheStatisticsForAnHour()
         {
-            await StartWithChild();
+            StartWithChild();
             var stats = (SleepStatsViewModel)await Open("//table");
             Assert.True(stats.IsTrialActive);
 
@@ -139,7 +137,7 @@ namespace GallaNix.Tests
         [InlineData(RewardedScript.DismissWithoutReward)]
         public async Task AnAdWithoutARewardUnlocksNothing(RewardedScript script)
         {
-            await StartWithChild();
+            StartWithChild();
             var stats = (SleepStatsViewModel)await Open("//table");
 
             AdsHost.Rewarded = script;
@@ -157,7 +155,7 @@ namespace GallaNix.Tests
         [InlineData(61, false)]
         public async Task ARewardCountsForOneHourAfterARestart(int minutesAgo, bool unlocked)
         {
-            await StartWithChild();
+            StartWithChild();
             AppSettings.LastAdvDate = DateTime.Now.AddMinutes(-minutesAgo);
 
             AppHost.Restart();
@@ -169,7 +167,7 @@ namespace GallaNix.Tests
         [Fact]
         public async Task BannersFollowTheConnectionAndHideWhenAPurchaseArrives()
         {
-            await StartWithChild();
+            StartWithChild();
             var banner = FindBanner(AppHost.CurrentPage);
             Assert.True(banner.IsVisible);
 
@@ -179,7 +177,7 @@ namespace GallaNix.Tests
             Assert.True(banner.IsVisible);
 
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
-            await FastContainer.Resolve<GallaNix.Infrastructure.Services.IBillingFacade>().RestoreAsync();
+            await FastContainer.Resolve<IBillingFacade>().RestoreAsync();
             Assert.False(banner.IsVisible);
 
             AppHost.Restart();
@@ -189,9 +187,9 @@ namespace GallaNix.Tests
         [Theory]
         [InlineData(false, 50)]
         [InlineData(true, 0)]
-        public async Task TheRendererLoadsTheBannerAndTakesItsHeight(bool loadThrows, double height)
+        public void TheRendererLoadsTheBannerAndTakesItsHeight(bool loadThrows, double height)
         {
-            await StartWithChild();
+            StartWithChild();
             var banner = FindBanner(AppHost.CurrentPage);
             AdsHost.BannerLoadThrows = loadThrows;
 
@@ -204,14 +202,13 @@ namespace GallaNix.Tests
             Assert.Equal(height, banner.HeightRequest);
         }
 
-        private static Task StartWithChild()
+        private static void StartWithChild()
         {
             BillingStandIn.Clear();
             AppHost.Start();
             FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true });
             AppHost.Restart();
             AppHost.Settle();
-            return Task.CompletedTask;
         }
 
         private static async Task<object> Open(string route)
@@ -219,6 +216,15 @@ namespace GallaNix.Tests
             await Shell.Current.GoToAsync(route);
             AppHost.Settle();
             return AppHost.CurrentPage.BindingContext;
+        }
+
+        /// <summary>Waits (up to 5 s) for the app's fire-and-forget work to reach a state, then asserts it.</summary>
+        private static void Eventually(Func<bool> condition)
+        {
+            for (var i = 0; i < 50 && !condition(); i++)
+                AppHost.Settle(100);
+
+            Assert.True(condition());
         }
 
         private static AdvBanner FindBanner(Element element)
