@@ -34,7 +34,7 @@ namespace GallaNix.Tests
                 activity.PerformDestroy();
             }
 
-            AndroidHost.Reset();
+            TestDevice.NewProcess();
             return Launch();
         }
 
