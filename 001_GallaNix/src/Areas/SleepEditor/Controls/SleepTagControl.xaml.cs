@@ -1,5 +1,4 @@
 using NodaTime;
-using GallaNix.Common.Types;
 
 namespace GallaNix.Areas.SleepEditor.Controls
 {
