@@ -243,7 +243,7 @@ namespace GallaNix.Infrastructure.Services
             // eventMap is passed as the sleep map; after this call it holds backup sleep id to
             // stored sleep id.
             ProcessSleeps(sleeps, eventMap, placeMap, childMap);
-            ProcessEvents(events, eventMap);
+            ProcessEvents(events, eventMap, childMap);
             ProcessTagRelations(relations, eventMap, tagMap);
         }
 
@@ -309,7 +309,8 @@ namespace GallaNix.Infrastructure.Services
             }
         }
 
-        private void ProcessEvents(SleepFoodDb[] events, System.Collections.Generic.IReadOnlyDictionary<int, int> sleepMap)
+        private void ProcessEvents(SleepFoodDb[] events, System.Collections.Generic.IReadOnlyDictionary<int, int> sleepMap,
+            System.Collections.Generic.IReadOnlyDictionary<int, int> childrenMap)
         {
             _eventsRepository.Clear();
             if (events == null)
@@ -322,6 +323,11 @@ namespace GallaNix.Infrastructure.Services
                 if (sleepMap.ContainsKey(feeding.SleepId))
                 {
                     feeding.SleepId = sleepMap[feeding.SleepId];
+                }
+
+                if (childrenMap.ContainsKey(feeding.ChildId))
+                {
+                    feeding.ChildId = childrenMap[feeding.ChildId];
                 }
 
                 _eventsRepository.AddOrUpdate(feeding);

@@ -90,7 +90,7 @@ namespace GallaNix.Infrastructure.Services
 				item2.Deconstruct(out var key, out var day2);
 				DateTime dateTime2 = key;
 				IList<IDurationItem> list = day2;
-				iXLWorksheet.Cell(1, num).Value = dateTime2.ToString("dd.MM.yy");
+				iXLWorksheet.Cell(1, num).Value = dateTime2;
 				iXLWorksheet.Cell(1, num).Style.DateFormat.SetFormat("dd.MM.yy");
 				iXLWorksheet.Cell(1, num).Style.Fill.BackgroundColor = XLColor.WhiteSmoke;
 				// Falls back to row 3 only when the item is neither a sleep nor a wake.

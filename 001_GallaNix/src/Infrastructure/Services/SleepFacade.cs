@@ -227,7 +227,7 @@ namespace GallaNix.Infrastructure.Services {
       for(var i = 0; i < sleepsFromDb.Count; i++) {
         var sleepItemDb = sleepsFromDb[i];
         var sleepItem = new SleepItemViewModel(sleepItemDb) {
-          TimeState = sleepItemDb.StartTime < DateTime.Now ? SleepState.Past : SleepState.Future,
+          TimeState = sleepItemDb.StartTime < DateTime.Now ? SleepState.Present : SleepState.Future,
         };
 
         var needToAdd = true;
