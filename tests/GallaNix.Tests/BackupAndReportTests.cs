@@ -13,6 +13,7 @@ using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Models.Events;
 using GallaNix.DAL.Models.Sleeps;
 using GallaNix.DAL.Repositories;
+using GallaNix.Infrastructure.Settings;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Core.Infrastructure.Container;
@@ -46,6 +47,8 @@ namespace GallaNix.Tests
             var file = EssentialsHost.Shares.Single().File.FullPath;
             Assert.EndsWith(".txt", file);
 
+            var showTags = AppSettings.ShowTags;
+            AppSettings.ShowTags = !showTags;
             sleeps.Remove(sleep.Id);
             relations.RemoveForSleep(sleep.Id);
             EssentialsHost.FilesToPick.Enqueue(file);
@@ -57,6 +60,7 @@ namespace GallaNix.Tests
             Assert.Equal(DateTime.Today.AddHours(-3), back.StartTime);
             Assert.Equal("teething", tags.GetById(relations.GetRelationsForSleep(back.Id).Single().TagId).Header);
             Assert.Equal(back.ChildId, events.GetEventsBySleep(back.Id).Single().ChildId);
+            Assert.Equal(showTags, AppSettings.ShowTags);
         }
 
         [Theory]
@@ -124,6 +128,47 @@ namespace GallaNix.Tests
                 "Night wakings | 1 |  | ",
                 "Night feedings | 1 |  | ",
             }, rows);
+        }
+
+        [Fact]
+        public void ADayWithoutAPreviousNightKeepsItsFirstNapInTheReport()
+        {
+            var childId = StartWithChild();
+            var d = DateTime.Today.AddDays(-2);
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = childId, StartTime = d.AddHours(10), EndTime = d.AddHours(11), IsNight = false });
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = childId, StartTime = d.AddHours(13), EndTime = d.AddHours(15), IsNight = false });
+            AppHost.Restart();
+
+            Run(((SleepListViewModel)AppHost.CurrentPage.BindingContext).GoToExcelReportCommand);
+            var report = (ExcelReportDialogViewModel)PopupNavigation.Instance.PopupStack.OfType<ExcelReportDialog>().Single().BindingContext;
+            report.StartDate = report.EndDate = d;
+            report.WithStartTime = true;
+            Run(report.GenerateReportCommand);
+
+            using var book = new XLWorkbook(EssentialsHost.Shares.Single().File.FullPath);
+            var rows = book.Worksheets.Single().RowsUsed().Select(r => string.Join(" | ", r.Cells(1, 2).Select(Text))).ToArray();
+            Assert.Equal(new[] { "Wake | ", "Day sleep 1 | 01:00  /10:00-11:00/", "Wake | 02:00  /11:00-13:00/", "Day sleep 2 | 02:00  /13:00-15:00/" }, rows.Skip(2).Take(4));
+        }
+
+        [Fact]
+        public void RestoredTagsKeepTheirOrder()
+        {
+            StartWithChild();
+            var tags = FastContainer.Resolve<ISleepTagRepository>();
+            tags.AddOrUpdate(new SleepTagDb { Header = "teething" });
+            foreach (var (tag, place) in tags.GetAll().OrderBy(t => t.Id).Zip(new[] { 3, 1, 2 }))
+            {
+                tag.Order = place;
+                tags.AddOrUpdate(tag);
+            }
+            var order = string.Join(",", tags.GetAll().OrderBy(t => t.Order).Select(t => t.Header));
+
+            var backup = OpenBackup();
+            Run(backup.ShareBackupCommand);
+            EssentialsHost.FilesToPick.Enqueue(EssentialsHost.Shares.Single().File.FullPath);
+            FormsHost.AlertAnswers.Enqueue(true);
+            Run(backup.LoadFromFileCommand);
+            Assert.Equal(order, string.Join(",", tags.GetAll().OrderBy(t => t.Order).Select(t => t.Header)));
         }
 
         /// <summary>A cell as the sheet shows it: ClosedXML reads "06:00" back as a time, "11.12.26" as a date.</summary>

@@ -307,6 +307,13 @@ namespace GallaNix.Infrastructure.Services
                 _tagRepository.AddOrUpdate(tag);
                 tagMap.Add(oldId, tag.Id);
             }
+
+            // Each insert above shifts the stored Order of the tags before it; the backup's
+            // Order is written back.
+            foreach (var tag in tags)
+            {
+                _tagRepository.AddOrUpdate(tag);
+            }
         }
 
         private void ProcessEvents(SleepFoodDb[] events, System.Collections.Generic.IReadOnlyDictionary<int, int> sleepMap,

@@ -134,11 +134,16 @@ namespace GallaNix.Infrastructure.Services
 							continue;
 						}
 					}
-					// Index 0 is never written to a sleep or wake row. It is either the wake-up
-					// above or dropped when it has no end time.
-					if (num10 <= 0)
+					// A previous night at index 0 is never written to a sleep or wake row. It is
+					// either the wake-up above or dropped when it has no end time.
+					if (num10 <= 0 && durationItem2.TimeState == SleepState.Past)
 					{
 						continue;
+					}
+					// A day that starts with a nap has no morning wake, so its wake slot stays empty.
+					if (num10 == 0 && !durationItem2.IsNight)
+					{
+						num7 += 2;
 					}
 					if (durationItem2 is ISleep sleepItem)
 					{
