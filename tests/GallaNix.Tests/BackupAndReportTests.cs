@@ -131,7 +131,7 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public void ADayWithoutAPreviousNightKeepsItsFirstNapInTheReport()
+        public void ADayWithoutAPreviousNightKeepsItsFirstNapAndWithoutStartTimesCellsHoldDurations()
         {
             var childId = StartWithChild();
             var d = DateTime.Today.AddDays(-2);
@@ -142,12 +142,12 @@ namespace GallaNix.Tests
             Run(((SleepListViewModel)AppHost.CurrentPage.BindingContext).GoToExcelReportCommand);
             var report = (ExcelReportDialogViewModel)PopupNavigation.Instance.PopupStack.OfType<ExcelReportDialog>().Single().BindingContext;
             report.StartDate = report.EndDate = d;
-            report.WithStartTime = true;
+            report.WithStartTime = false;
             Run(report.GenerateReportCommand);
 
             using var book = new XLWorkbook(EssentialsHost.Shares.Single().File.FullPath);
             var rows = book.Worksheets.Single().RowsUsed().Select(r => string.Join(" | ", r.Cells(1, 2).Select(Text))).ToArray();
-            Assert.Equal(new[] { "Wake | ", "Day sleep 1 | 01:00  /10:00-11:00/", "Wake | 02:00  /11:00-13:00/", "Day sleep 2 | 02:00  /13:00-15:00/" }, rows.Skip(2).Take(4));
+            Assert.Equal(new[] { "Wake | ", "Day sleep 1 | 01:00", "Wake | 02:00", "Day sleep 2 | 02:00" }, rows.Skip(2).Take(4));
         }
 
         [Fact]

@@ -74,6 +74,24 @@ namespace GallaNix.Tests
         }
 
         [Fact]
+        public void AWakeReminderByDateIsScheduledForThatDayAndTime()
+        {
+            var list = OpenReminders();
+            Run(list.AddNotificationCommand);
+            var editor = (NotificationEditorDialogViewModel)PopupNavigation.Instance.PopupStack.OfType<NotificationEditorDialogView>().Single().BindingContext;
+            editor.ForSleep = false;
+            editor.IsInterval = false;
+            editor.Date = DateTime.Today.AddDays(1);
+            editor.Time = new TimeSpan(10, 15, 30);
+            Run(editor.SaveCommand);
+            Until(() => list.Notifications.Count == 1);
+
+            Assert.Equal(DateTime.Today.AddDays(1).AddHours(10.25), NotificationCenter.Current.GetPendingNotificationList().Result.Single().Schedule.NotifyTime);
+            Assert.Equal($"10:15, {DateTime.Today.AddDays(1):dd MMM}", list.Notifications.Single().DateString);
+            Assert.Equal(LocalizedResources.Notifications_WakeMessage, list.Notifications.Single().Description);
+        }
+
+        [Fact]
         public void TimeCalculatorGivesPeriodEndDateAndSumAndReopensInTheLastMode()
         {
             StartWithChild();

@@ -61,9 +61,8 @@ namespace GallaNix.Areas.Notifications.Views.Dialogs
 
 		private async Task OnSave()
 		{
-			// The interval is checked in both modes, so a zero interval also blocks saving by date
-			// and time.
-			if (Interval.IsZero())
+			// A zero interval blocks saving in interval mode only.
+			if (IsInterval && Interval.IsZero())
 			{
 				return;
 			}
