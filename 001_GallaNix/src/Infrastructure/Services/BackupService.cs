@@ -243,7 +243,7 @@ namespace GallaNix.Infrastructure.Services
             // eventMap is passed as the sleep map; after this call it holds backup sleep id to
             // stored sleep id.
             ProcessSleeps(sleeps, eventMap, placeMap, childMap);
-            ProcessEvents(events, eventMap);
+            ProcessEvents(events, eventMap, childMap);
             ProcessTagRelations(relations, eventMap, tagMap);
         }
 
@@ -307,9 +307,17 @@ namespace GallaNix.Infrastructure.Services
                 _tagRepository.AddOrUpdate(tag);
                 tagMap.Add(oldId, tag.Id);
             }
+
+            // Each insert above shifts the stored Order of the tags before it; the backup's
+            // Order is written back.
+            foreach (var tag in tags)
+            {
+                _tagRepository.AddOrUpdate(tag);
+            }
         }
 
-        private void ProcessEvents(SleepFoodDb[] events, System.Collections.Generic.IReadOnlyDictionary<int, int> sleepMap)
+        private void ProcessEvents(SleepFoodDb[] events, System.Collections.Generic.IReadOnlyDictionary<int, int> sleepMap,
+            System.Collections.Generic.IReadOnlyDictionary<int, int> childrenMap)
         {
             _eventsRepository.Clear();
             if (events == null)
@@ -322,6 +330,11 @@ namespace GallaNix.Infrastructure.Services
                 if (sleepMap.ContainsKey(feeding.SleepId))
                 {
                     feeding.SleepId = sleepMap[feeding.SleepId];
+                }
+
+                if (childrenMap.ContainsKey(feeding.ChildId))
+                {
+                    feeding.ChildId = childrenMap[feeding.ChildId];
                 }
 
                 _eventsRepository.AddOrUpdate(feeding);
