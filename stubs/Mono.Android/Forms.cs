@@ -416,6 +416,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 shell.Navigated -= OnShellNavigated;
                 shell.Navigated += OnShellNavigated;
+                shell.PropertyChanged -= OnShellPropertyChanged;
+                shell.PropertyChanged += OnShellPropertyChanged;
                 CreateShellContent(shell);
             }
         }
@@ -423,6 +425,13 @@ namespace Xamarin.Forms.Platform.Android
         private void OnShellNavigated(object sender, ShellNavigatedEventArgs e)
         {
             CreateShellContent((Shell)sender);
+        }
+
+        /// <summary>A tab switch sets CurrentState; Shell raises Navigated only once the new content's page exists.</summary>
+        private void OnShellPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Shell.CurrentState))
+                CreateShellContent((Shell)sender);
         }
 
         private static void CreateShellContent(Shell shell)
