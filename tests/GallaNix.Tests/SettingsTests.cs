@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.StandIn;
 using GallaNix.Areas.Additional.ViewModels;
 using GallaNix.Areas.Settings.ViewModels;
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Repositories;
+using GallaNix.Infrastructure.Controls;
+using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Settings;
+using GallaNix.Resources;
+using Xamarin.CommunityToolkit.Effects;
 using GallaNix.Models.Enums;
 using Xamarin.Core.Infrastructure.Container;
 using Xamarin.Forms;
@@ -61,7 +66,60 @@ namespace GallaNix.Tests
 
         private static void Select(AppearanceSettingsViewModel vm, ThemeEnum theme)
         {
-            vm.SelectItemCommand.Execute(vm.Items.Single(i => i.Id == (int)theme));
+            Tap(AppThemeHelper.GetThemeTitle(theme));
+        }
+
+        [Theory]
+        [InlineData("de", "DE", "en", "US", "Settings")]
+        [InlineData("ru", "UA", "ru", "UA", "Настройки")]
+        public void FirstStartStoresTheDeviceLanguageIfTheAppHasIt(string deviceLanguage, string deviceCountry, string language, string country, string settingsText)
+        {
+            void SetLocale() => Java.Util.Locale.Default = new Java.Util.Locale(deviceLanguage, deviceCountry);
+            AndroidHost.Resetting += SetLocale;
+            try
+            {
+                AppHost.Start();
+            }
+            finally
+            {
+                AndroidHost.Resetting -= SetLocale;
+            }
+
+            Assert.Equal((language, country), (LanguageSettings.SelectedLanguage, LanguageSettings.SelectedCountry));
+            Assert.Equal(settingsText, LocalizedResources.Settings);
+        }
+
+        [Fact]
+        public void ChoosingRussianStoresRuRuAndTheAppIsRussianAfterARestart()
+        {
+            var main = OpenMainSettings();
+            Assert.Equal("English", main.SelectedLanguage);
+            Assert.Equal("Settings", LocalizedResources.Settings);
+            main.GoToLanguageSettingsCommand.Execute(null);
+            AppHost.Settle();
+
+            Tap("русский (Россия)");
+            Assert.Equal(("ru", "RU"), (LanguageSettings.SelectedLanguage, LanguageSettings.SelectedCountry));
+            Assert.Equal(LocalizedResources.Settings_Language_Warning, FormsHost.Alerts.Last().Message);
+
+            AppHost.Restart();
+            Assert.Equal("Настройки", LocalizedResources.Settings);
+            Assert.Equal("Настройки", Shell.Current.CurrentItem.Items[2].Title);
+        }
+
+        /// <summary>Taps the settings row with this text on the current page.</summary>
+        private static void Tap(string text)
+        {
+            var row = Descendants(AppHost.CurrentPage).OfType<SettingsSelectableView>().Single(r => r.Text == text);
+            var command = TouchEffect.GetCommand(row);
+            Assert.NotNull(command);
+            command.Execute(TouchEffect.GetCommandParameter(row));
+            AppHost.Settle();
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
         private static MainSettingsViewModel OpenMainSettings()
