@@ -4,6 +4,9 @@ using System.Linq;
 using Android.StandIn;
 using GallaNix.Areas.Additional.ViewModels;
 using GallaNix.Areas.Settings.ViewModels;
+using GallaNix.Areas.SleepEditor.ViewModels;
+using GallaNix.Areas.SleepList.ViewModels;
+using GallaNix.Areas.SleepList.ViewModels.Items;
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Controls;
@@ -107,6 +110,51 @@ namespace GallaNix.Tests
             Assert.Equal("Настройки", Shell.Current.CurrentItem.Items[2].Title);
         }
 
+        [Fact]
+        public void SwitchesHidePlacesAndTagsAndTheNightStartMakesANewSleepANightSleep()
+        {
+            StartWithChild();
+            var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            Run(list, list.StartStopSleepCommand);
+            Assert.True(list.SleepListItems.OfType<SleepItemViewModel>().Single().IsSleepPlaceVisible);
+
+            var main = OpenMainSettings(start: false);
+            main.ShowSleepPlaces = false;
+            main.ShowTags = false;
+            main.AutoDayEnd = TimeSpan.Zero;
+            Shell.Current.GoToAsync("//tab_list/list").Wait();
+            Run(list, null);
+            Assert.False(list.SleepListItems.OfType<SleepItemViewModel>().Single().IsSleepPlaceVisible);
+
+            Run(list, list.StartStopSleepCommand);
+            Run(list, list.AddSleepToolbarCommand);
+            var editor = (SleepEditorViewModel)AppHost.CurrentPage.BindingContext;
+            Assert.False(editor.IsSleepPlacesVisible || editor.IsTagsVisible);
+            Shell.Current.GoToAsync("..").Wait();
+
+            Run(list, list.StartStopSleepCommand);
+            Run(list, list.StartStopSleepCommand);
+            main.AutoDayEnd = TimeSpan.FromDays(1) - TimeSpan.FromTicks(1);
+            main.AutoDayStart = TimeSpan.Zero;
+            Shell.Current.GoToAsync("//tab_list/list").Wait();
+            Run(list, null);
+            Run(list, list.StartStopSleepCommand);
+            var sleeps = FastContainer.Resolve<ISleepRepository>().GetAll().OrderBy(x => x.Id).ToArray();
+            Assert.Equal(new[] { true, false }, sleeps.Skip(1).Select(x => x.IsNight));
+            Assert.Null(sleeps[2].Place);
+        }
+
+        /// <summary>Waits until the view model is idle, executes the command and waits until it is done.</summary>
+        private static void Run(XamarinForms.Core.ViewModels.ViewModelBase vm, System.Windows.Input.ICommand command)
+        {
+            bool Busy() => vm.InputTransparent || vm.IsAnimationVisible || !vm.IsInitCompleted;
+            for (var i = 0; i < 100 && Busy(); i++)
+                AppHost.Settle(50);
+            command?.Execute(null);
+            for (var i = 0; i < 100 && Busy(); i++)
+                AppHost.Settle(50);
+        }
+
         /// <summary>Taps the settings row with this text on the current page.</summary>
         private static void Tap(string text)
         {
@@ -122,11 +170,17 @@ namespace GallaNix.Tests
             return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
-        private static MainSettingsViewModel OpenMainSettings()
+        private static void StartWithChild(int months = 6)
         {
             AppHost.Start();
-            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true, Birthday = DateTime.Today.AddMonths(-6) });
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true, Birthday = DateTime.Today.AddMonths(-months) });
             AppHost.Restart();
+        }
+
+        private static MainSettingsViewModel OpenMainSettings(bool start = true)
+        {
+            if (start)
+                StartWithChild();
             Shell.Current.GoToAsync("//profiles").Wait();
             AppHost.Settle();
             ((MiscViewModel)AppHost.CurrentPage.BindingContext).GoToSettingsCommand.Execute(null);
