@@ -8,6 +8,9 @@ using GallaNix.Areas.SleepEditor.ViewModels;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepList.ViewModels.Items;
 using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Models.Sleeps;
+using GallaNix.Infrastructure.Controls.Dialogs;
+using Rg.Plugins.Popup.Services;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Controls;
 using GallaNix.Infrastructure.Helpers;
@@ -142,6 +145,78 @@ namespace GallaNix.Tests
             var sleeps = FastContainer.Resolve<ISleepRepository>().GetAll().OrderBy(x => x.Id).ToArray();
             Assert.Equal(new[] { true, false }, sleeps.Skip(1).Select(x => x.IsNight));
             Assert.Null(sleeps[2].Place);
+        }
+
+        [Fact]
+        public void KnowledgeBaseAddsRenamesReordersAndDeletesPlacesAndTags()
+        {
+            var main = OpenMainSettings();
+            main.GoToKnowledgeBaseSettingsCommand.Execute(null);
+            var kb = (KnowledgeBaseSettingsViewModel)AppHost.CurrentPage.BindingContext;
+            Run(kb, null);
+
+            SaveInDialog<SleepPlaceEditorDialogViewModel>(kb.AddCommand, vm => vm.Comment = "Grandma");
+            Assert.Equal("Grandma", kb.SleepPlaces[0].Header);
+            SaveInDialog<SleepPlaceEditorDialogViewModel>(kb.AddCommand, vm => vm.Comment = "grandma");
+            Assert.IsType<MessageDialog>(PopupNavigation.Instance.PopupStack.Single());
+            PopupNavigation.Instance.PopAllAsync().Wait();
+            SaveInDialog<SleepPlaceEditorDialogViewModel>(kb.SleepPlaces[0].EditCommand, vm => vm.Comment = "Granny", kb.SleepPlaces[0]);
+            Assert.Equal(4, kb.SleepPlaces.Count);
+
+            var last = kb.SleepPlaces.Last();
+            last.DragStartingCommand.Execute(last);
+            kb.SleepPlaces[0].DropCommand.Execute(kb.SleepPlaces[0]);
+            last.DropCompletedCommand.Execute(null);
+            AppHost.Settle();
+            var places = FastContainer.Resolve<ISleepPlaceRepository>().GetAll().OrderBy(x => x.Order).Select(x => x.Header).ToArray();
+            Assert.Equal(kb.SleepPlaces.Select(x => x.Header), places);
+            Assert.Equal(new[] { last.Header, "Granny" }, places.Take(2));
+
+            kb.SelectedSegment = 1;
+            SaveInDialog<TagEditorDialogViewModel>(kb.AddCommand, vm => vm.Header = "Teeth");
+            Assert.Equal("Teeth", kb.SleepTags[0].Header);
+            SaveInDialog<TagEditorDialogViewModel>(kb.AddCommand, vm => vm.Header = "teeth");
+            Assert.Equal(3, FastContainer.Resolve<ISleepTagRepository>().GetAll().Length);
+            PopupNavigation.Instance.PopAllAsync().Wait();
+
+            // A tag used by a sleep is deleted after the user confirms, with its relations and no other.
+            var sleeps = FastContainer.Resolve<ISleepRepository>();
+            var sleep = new SleepItemDb { ChildId = FastContainer.Resolve<IChildRepository>().GetAll()[0].Id, StartTime = DateTime.Today, Place = kb.SleepPlaces[0].Id };
+            sleeps.AddOrUpdate(sleep);
+            var relations = FastContainer.Resolve<ISleepRelationsRepository>();
+            var tag = kb.SleepTags.OrderBy(x => x.Id).First();
+            var other = kb.SleepTags.First(x => x.Id != tag.Id);
+            relations.Add(new SleepToSleepTagRelationDb { SleepId = sleep.Id, TagId = other.Id });
+            relations.Add(new SleepToSleepTagRelationDb { SleepId = sleep.Id, TagId = tag.Id });
+            tag.RemoveCommand.Execute(tag);
+            AppHost.Settle();
+            Assert.Contains(tag.Id, kb.SleepTags.Select(x => x.Id));
+            FormsHost.ActionSheetAnswers.Enqueue(LocalizedResources.Common_Remove);
+            tag.RemoveCommand.Execute(tag);
+            AppHost.Settle();
+            Assert.DoesNotContain(tag.Id, kb.SleepTags.Select(x => x.Id));
+            Assert.Equal(new[] { other.Id }, relations.GetAll().Select(x => x.TagId));
+
+            // So is a place used by a sleep; the sleep loses its place.
+            var place = kb.SleepPlaces[0];
+            place.RemoveCommand.Execute(place);
+            AppHost.Settle();
+            Assert.Equal(4, kb.SleepPlaces.Count);
+            FormsHost.AlertAnswers.Enqueue(true);
+            place.RemoveCommand.Execute(place);
+            AppHost.Settle();
+            Assert.DoesNotContain(place.Id, kb.SleepPlaces.Select(x => x.Id));
+            Assert.Null(sleeps.GetAll().Single().Place);
+        }
+
+        private static void SaveInDialog<TViewModel>(System.Windows.Input.ICommand open, Action<TViewModel> edit, object parameter = null)
+        {
+            open.Execute(parameter);
+            AppHost.Settle();
+            var vm = (TViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            edit(vm);
+            ((dynamic)vm).SaveCommand.Execute(null);
+            AppHost.Settle();
         }
 
         /// <summary>Waits until the view model is idle, executes the command and waits until it is done.</summary>

@@ -73,7 +73,7 @@ namespace GallaNix.Infrastructure.Services
             {
                 // Relations are removed before the tag so no relation is left pointing at a
                 // deleted tag.
-                _sleepRelationsRepository.Remove(tagId);
+                _sleepRelationsRepository.RemoveForTag(tagId);
                 _tagRepository.Remove(tagId);
                 isRemoved = true;
             }
