@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.StandIn;
+using GallaNix.Areas.Additional.ViewModels;
+using GallaNix.Areas.SleepNorms.ViewModels;
+using GallaNix.Areas.SleepNorms.ViewModels.Items;
+using GallaNix.DAL.Models.Children;
+using GallaNix.DAL.Models.Norms;
+using GallaNix.Infrastructure.Services;
+using GallaNix.DAL.Repositories;
+using GallaNix.Resources;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Core.Infrastructure.Container;
+using Xamarin.Forms;
+using XamarinForms.Core.Controls.BottomSheets.Models;
+using XamarinForms.Core.ViewModels;
+using Xunit;
+
+namespace GallaNix.Tests
+{
+    public class SleepNormsTests
+    {
+        [Fact]
+        public void NormsListDisablesEditsRemovesAndResets()
+        {
+            var list = OpenNorms(6);
+            Assert.Equal(13, list.Items.Count);
+            Assert.Equal(list.Items.Select(x => x.InnerItem.MonthMin).OrderBy(x => x), list.Items.Select(x => x.InnerItem.MonthMin));
+            Assert.NotNull(Badges());
+
+            var six = list.Items.Single(x => x.IsCurrentAge);
+            Choose(list, six, LocalizedResources.Disable_Verb);
+            Assert.False(FastContainer.Resolve<ISleepNormRepository>().GetAll().Single(x => x.Id == six.Id).IsEnabled);
+            Assert.Null(Badges());
+            Choose(list, six, LocalizedResources.Enable_Verb);
+            Assert.NotNull(Badges());
+
+            Choose(list, six, LocalizedResources.Edit_Verb);
+            Assert.IsType<SleepNormsEditorViewModel>(AppHost.CurrentPage.BindingContext);
+            Assert.Equal(6, ((SleepNormsEditorViewModel)AppHost.CurrentPage.BindingContext).MonthMin);
+            Shell.Current.GoToAsync("..").Wait();
+
+            Choose(list, six, LocalizedResources.Common_Remove);
+            Assert.Equal(12, FastContainer.Resolve<ISleepNormRepository>().GetAll().Length);
+            Assert.DoesNotContain(six, list.Items);
+
+            FormsHost.AlertAnswers.Enqueue(true);
+            Run(list, list.ResetNormsCommand);
+            Assert.Equal(13, FastContainer.Resolve<ISleepNormRepository>().GetAll().Length);
+            Assert.Equal(13, list.Items.Count);
+        }
+
+        /// <summary>The norm the sleep list takes its badges from today (null: no badges).</summary>
+        private static SleepNormDb Badges()
+        {
+            return FastContainer.Resolve<ISleepNormsFacade>().GetNormForDate(DateTime.Today);
+        }
+
+        private static void Choose(SleepNormsListViewModel list, SleepNormItemViewModel row, string action)
+        {
+            row.Command.Execute(row);
+            AppHost.Settle();
+            var item = Descendants(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext).OfType<BottomSheetItem>().Distinct().Single(x => x.Text == action);
+            Run(list, item.Command, item.CommandParameter);
+        }
+
+        private static SleepNormsListViewModel OpenNorms(int months)
+        {
+            AppHost.Start();
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true, Birthday = DateTime.Today.AddMonths(-months) });
+            AppHost.Restart();
+            Shell.Current.GoToAsync("//profiles").Wait();
+            var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
+            Run(misc, misc.GoToIndicatorsCommand);
+            return (SleepNormsListViewModel)AppHost.CurrentPage.BindingContext;
+        }
+
+        /// <summary>Waits until the view model is idle, executes the command and waits until it is done.</summary>
+        private static void Run(ViewModelBase vm, System.Windows.Input.ICommand command, object parameter = null)
+        {
+            bool Busy() => vm.InputTransparent || vm.IsAnimationVisible || !vm.IsInitCompleted;
+            for (var i = 0; i < 100 && Busy(); i++)
+                AppHost.Settle(50);
+            command?.Execute(parameter);
+            for (var i = 0; i < 100 && (i == 0 || Busy()); i++)
+                AppHost.Settle(50);
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+    }
+}
