@@ -51,6 +51,61 @@ namespace GallaNix.Tests
             Assert.Equal(13, list.Items.Count);
         }
 
+        [Fact]
+        public void NormEditorPrefillsAndRefusesEmptyEqualAndOverlappingRanges()
+        {
+            var list = OpenNorms(5);
+            var norms = FastContainer.Resolve<ISleepNormRepository>();
+            var editor = OpenEditor(list);
+            Assert.Equal((5, 5, 600, 720, 180, 240, 2, 3), (editor.MonthMin, editor.MonthMax, (int)editor.NightTimeMin.TotalMinutes,
+                (int)editor.NightTimeMax.TotalMinutes, (int)editor.DayTimeMin.TotalMinutes, (int)editor.DayTimeMax.TotalMinutes, editor.DaySleepCountMin, editor.DaySleepCountMax));
+
+            // Equal range: "Do nothing" keeps the editor open, "Update" overwrites the default.
+            editor.NightTimeMax = TimeSpan.FromHours(13);
+            Run(editor, editor.SaveCommand);
+            Assert.Equal(LocalizedResources.Update, FormsHost.Alerts.Last().Buttons[0]);
+            Assert.Same(editor, AppHost.CurrentPage.BindingContext);
+            FormsHost.AlertAnswers.Enqueue(true);
+            Run(editor, editor.SaveCommand);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
+            Assert.Equal(780, norms.GetAll().Single(x => x.MonthMin == 5).NightSleepDurationMax);
+            Assert.Equal(13, norms.GetAll().Length);
+
+            editor = OpenEditor(list);
+            editor.ResetNightTimeCommand.Execute(null);
+            editor.ResetDayTimeCommand.Execute(null);
+            editor.ResetWakeTimeCommand.Execute(null);
+            editor.ResetDaySleepCountCommand.Execute(null);
+            Run(editor, editor.SaveCommand);
+            Assert.Equal(LocalizedResources.Norms_Editor_Error_Empty, PopupMessage());
+
+            editor.NightTimeMin = TimeSpan.FromHours(10);
+            editor.MonthMax = 40;
+            editor.MonthMin = 30;
+            Run(editor, editor.SaveCommand);
+            Assert.StartsWith(LocalizedResources.SleepNormsEditor_Error_Intersection.Split('{')[0], PopupMessage());
+
+            editor.MonthMin = 37;
+            Run(editor, editor.SaveCommand);
+            var added = norms.GetAll().Single(x => x.MonthMin == 37);
+            Assert.Equal((40, 600, 600), (added.MonthMax, added.NightSleepDurationMin, added.NightSleepDurationMax));
+            Run(list, null);
+            Assert.Equal(added.Id, list.Items.Last().Id);
+        }
+
+        private static SleepNormsEditorViewModel OpenEditor(SleepNormsListViewModel list)
+        {
+            Run(list, list.AddNormCommand);
+            return (SleepNormsEditorViewModel)AppHost.CurrentPage.BindingContext;
+        }
+
+        private static string PopupMessage()
+        {
+            var message = Descendants(PopupNavigation.Instance.PopupStack.Single()).OfType<Label>().Last().Text;
+            PopupNavigation.Instance.PopAllAsync().Wait();
+            return message;
+        }
+
         /// <summary>The norm the sleep list takes its badges from today (null: no badges).</summary>
         private static SleepNormDb Badges()
         {
@@ -79,7 +134,7 @@ namespace GallaNix.Tests
         /// <summary>Waits until the view model is idle, executes the command and waits until it is done.</summary>
         private static void Run(ViewModelBase vm, System.Windows.Input.ICommand command, object parameter = null)
         {
-            bool Busy() => vm.InputTransparent || vm.IsAnimationVisible || !vm.IsInitCompleted;
+            bool Busy() => vm.InputTransparent || vm.IsAnimationVisible;
             for (var i = 0; i < 100 && Busy(); i++)
                 AppHost.Settle(50);
             command?.Execute(parameter);

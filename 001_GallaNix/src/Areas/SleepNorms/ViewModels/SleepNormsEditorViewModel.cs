@@ -277,7 +277,7 @@ namespace GallaNix.Areas.SleepNorms.ViewModels
             bool isValid = await CheckForEquals(itemToSave, allNorms);
             if (isValid)
             {
-                isValid = await CheckForIntersection(allNorms);
+                isValid = await CheckForIntersection(itemToSave, allNorms);
             }
 
             if (isValid)
@@ -554,11 +554,11 @@ namespace GallaNix.Areas.SleepNorms.ViewModels
         /// Fails if any other norm's month range overlaps the edited one. Only the first overlap is
         /// named in the error.
         /// </summary>
-        private async Task<bool> CheckForIntersection(IEnumerable<SleepNormDb> allNorms)
+        private async Task<bool> CheckForIntersection(SleepNormDb newNorm, IEnumerable<SleepNormDb> allNorms)
         {
             var isValid = false;
             var intersectedNorms = allNorms
-                .Where(x => x.Id != _innerItem.Id && IntHelper.IsIntersected(x.MonthMin, x.MonthMax, MonthMin, MonthMax)).ToArray();
+                .Where(x => x.Id != _innerItem.Id && x.Id != newNorm.Id && IntHelper.IsIntersected(x.MonthMin, x.MonthMax, MonthMin, MonthMax)).ToArray();
 
             if (intersectedNorms.Any())
             {
