@@ -15,6 +15,7 @@ using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Controls;
 using GallaNix.Infrastructure.Helpers;
 using GallaNix.Infrastructure.Settings;
+using GallaNix.Areas.SleepStats.Models.Stats.Base;
 using GallaNix.Resources;
 using Xamarin.CommunityToolkit.Effects;
 using GallaNix.Models.Enums;
@@ -209,6 +210,46 @@ namespace GallaNix.Tests
             Assert.Null(sleeps.GetAll().Single().Place);
         }
 
+        [Fact]
+        public void StatisticsSettingsAreStoredAndTheSleepListFollowsItsOwn()
+        {
+            var main = OpenMainSettings();
+            main.GoToChartSettingsCommand.Execute(null);
+            AppHost.Settle();
+            var chart = (ChartSettingsViewModel)AppHost.CurrentPage.BindingContext;
+            chart.IsNightSleepLabelsVisible = true;
+            chart.IsNightSleepVisible = false;
+            Assert.False(chart.IsNightSleepForLastPeriodVisible || chart.IsNightSleepLabelsVisible);
+            Shell.Current.GoToAsync("..").Wait();
+
+            main.GoToSleepListSettingsCommand.Execute(null);
+            var listSettings = (SleepListSettingsViewModel)AppHost.CurrentPage.BindingContext;
+            Run(listSettings, null);
+            var first = listSettings.Items.First(x => x.IsEnabled);
+            Run(listSettings, first.EnableDisableCommand, first);
+            Assert.False(listSettings.Items.Single(x => x.Header == first.Header).IsEnabled);
+            Shell.Current.GoToAsync("..").Wait();
+
+            main.GoToSleepTableSettingsCommand.Execute(null);
+            var review = (ShortReviewStatsSettingsViewModel)AppHost.CurrentPage.BindingContext;
+            Run(review, review.ResetAllSettingsCommand);
+            Assert.All(review.Items, x => Assert.False(string.IsNullOrEmpty(x.Header)));
+            Shell.Current.GoToAsync("..").Wait();
+
+            Shell.Current.GoToAsync(Routes.RatioDiagramSettingsPage).Wait();
+            ((RatioDiagramSettingsViewModel)AppHost.CurrentPage.BindingContext).RemoveEmptyDays = true;
+
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = FastContainer.Resolve<IChildRepository>().GetAll()[0].Id, StartTime = DateTime.Today, EndTime = DateTime.Today.AddMinutes(1) });
+            AppHost.Restart();
+            Assert.False(ChartSettings.IsNightSleepVisible || ChartSettings.IsNightSleepLabelsVisible);
+            Assert.True(RatioDiagramSettings.RatioDiagramRemoveEmptyDays);
+            Assert.False(FastContainer.Resolve<ISleepListSettingsRepository>().GetAll().Single(x => x.Id == first.InnerItem.Id).IsEnabled);
+            var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            Run(list, null);
+            Assert.DoesNotContain(first.Header, list.SleepListItems.OfType<ISleepStatistic>().Select(x => x.Text));
+            Assert.NotEmpty(list.SleepListItems.OfType<ISleepStatistic>());
+        }
+
         private static void SaveInDialog<TViewModel>(System.Windows.Input.ICommand open, Action<TViewModel> edit, object parameter = null)
         {
             open.Execute(parameter);
@@ -220,12 +261,12 @@ namespace GallaNix.Tests
         }
 
         /// <summary>Waits until the view model is idle, executes the command and waits until it is done.</summary>
-        private static void Run(XamarinForms.Core.ViewModels.ViewModelBase vm, System.Windows.Input.ICommand command)
+        private static void Run(XamarinForms.Core.ViewModels.ViewModelBase vm, System.Windows.Input.ICommand command, object parameter = null)
         {
             bool Busy() => vm.InputTransparent || vm.IsAnimationVisible || !vm.IsInitCompleted;
             for (var i = 0; i < 100 && Busy(); i++)
                 AppHost.Settle(50);
-            command?.Execute(null);
+            command?.Execute(parameter);
             for (var i = 0; i < 100 && Busy(); i++)
                 AppHost.Settle(50);
         }
