@@ -94,6 +94,7 @@ namespace Android.StandIn
         /// <summary>Starts an activity as the launcher does (new task) and returns the resumed one.</summary>
         public static Activity Launch(Type activityType)
         {
+            MainLooper.Prepare();
             var intent = new Intent(Application.Context, activityType).SetAction(Intent.ActionMain);
             intent.SetFlags(ActivityFlags.NewTask);
             Application.Context.StartActivity(intent);

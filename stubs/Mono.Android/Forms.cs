@@ -117,7 +117,7 @@ namespace Android.StandIn
     /// <summary>The host's IPlatformServices: everything runs on the calling thread.</summary>
     internal sealed class HostPlatformServices : IPlatformServices
     {
-        public bool IsInvokeRequired => false;
+        public bool IsInvokeRequired => !Android.StandIn.MainLooper.IsMainThread;
 
         public Xamarin.Forms.OSAppTheme RequestedTheme => FormsHost.RequestedTheme;
 
@@ -125,7 +125,10 @@ namespace Android.StandIn
 
         public void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (Android.StandIn.MainLooper.IsMainThread)
+                action();
+            else
+                Android.StandIn.MainLooper.Post(action);
         }
 
         public Ticker CreateTicker()

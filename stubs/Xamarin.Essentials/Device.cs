@@ -163,35 +163,53 @@ namespace Xamarin.Essentials
         }
     }
 
-    /// <summary>The host thread is the main thread: everything runs inline.</summary>
+    /// <summary>The device's main thread (Android.StandIn.MainLooper).</summary>
     public static class MainThread
     {
-        public static bool IsMainThread => true;
+        public static bool IsMainThread => Android.StandIn.MainLooper.IsMainThread;
 
         public static void BeginInvokeOnMainThread(Action action)
         {
-            action();
+            if (IsMainThread)
+                action();
+            else
+                Android.StandIn.MainLooper.Post(action);
         }
 
         public static Task InvokeOnMainThreadAsync(Action action)
         {
-            action();
-            return Task.CompletedTask;
+            return InvokeOnMainThreadAsync(() => { action(); return Task.FromResult(true); });
         }
 
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)
         {
-            return Task.FromResult(func());
+            return InvokeOnMainThreadAsync(() => Task.FromResult(func()));
         }
 
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
         {
-            return funcTask();
+            return InvokeOnMainThreadAsync(async () => { await funcTask(); return true; });
         }
 
+        /// <summary>Runs at once on the main thread; from another thread, when the main thread gets to it.</summary>
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
         {
-            return funcTask();
+            if (IsMainThread)
+                return funcTask();
+
+            var result = new TaskCompletionSource<T>();
+            Android.StandIn.MainLooper.Post(async () =>
+            {
+                try
+                {
+                    result.SetResult(await funcTask());
+                }
+                catch (Exception e)
+                {
+                    result.SetException(e);
+                }
+            });
+            return result.Task;
         }
     }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Android.StandIn;
 using Xamarin.Forms;
+using Xunit;
 
 namespace GallaNix.Tests
 {
@@ -48,11 +49,29 @@ namespace GallaNix.Tests
         }
 
         /// <summary>
-        /// Lets queued work of the app (fire-and-forget tasks, async handlers) finish.
+        /// Lets the app's queued work run on the main thread for a while (fire-and-forget tasks,
+        /// async handlers).
         /// </summary>
         public static void Settle(int milliseconds = 200)
         {
-            Task.Delay(milliseconds).Wait();
+            MainLooper.RunUntil(() => false, TimeSpan.FromMilliseconds(milliseconds));
+        }
+
+        /// <summary>
+        /// Runs the main thread until the condition holds; false when it did not within the time.
+        /// </summary>
+        public static bool Until(Func<bool> condition, int milliseconds = 10000)
+        {
+            return MainLooper.RunUntil(condition, TimeSpan.FromMilliseconds(milliseconds));
+        }
+
+        /// <summary>
+        /// Runs the main thread until the app's task ends, then gives its result or exception.
+        /// </summary>
+        public static void Wait(Task task)
+        {
+            Assert.True(Until(() => task.IsCompleted), "The app's task did not end.");
+            task.GetAwaiter().GetResult();
         }
 
         private static App Launch()

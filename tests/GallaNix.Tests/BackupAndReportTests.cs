@@ -188,7 +188,7 @@ namespace GallaNix.Tests
 
         private static BackupViewModel OpenBackup()
         {
-            Shell.Current.GoToAsync("//profiles").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
             Until(() => misc.IsInitCompleted);
             Run(misc.GoToBackupCommand);
@@ -206,7 +206,7 @@ namespace GallaNix.Tests
         private static void Run(ICommand command)
         {
             if (command is AsyncCommand async)
-                async.ExecuteAsync().Wait();
+                AppHost.Wait(async.ExecuteAsync());
             else
                 command.Execute(null);
             AppHost.Settle();

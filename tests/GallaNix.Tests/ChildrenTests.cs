@@ -177,9 +177,9 @@ namespace GallaNix.Tests
         {
             StartWith("Anna", "Boris");
             Assert.True(((ChildItemViewModel)SettingsRows()[0].BindingContext).IsSelected);
-            Shell.Current.GoToAsync("//tab_list/list").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//tab_list/list"));
             var list = Vm<SleepListViewModel>();
-            Assert.True(SpinWait.SpinUntil(() => !list.InputTransparent, 10000));
+            Assert.True(AppHost.Until(() => !list.InputTransparent, 10000));
 
             FormsHost.ActionSheetAnswers.Enqueue("Boris");
             Run(list.ShowChildrenDialogCommand);
@@ -209,9 +209,9 @@ namespace GallaNix.Tests
         private static void Run(ICommand command, object parameter = null)
         {
             if (command is AsyncCommand async)
-                async.ExecuteAsync().Wait();
+                AppHost.Wait(async.ExecuteAsync());
             else if (command is AsyncCommand<ChildItemViewModel> asyncItem)
-                asyncItem.ExecuteAsync((ChildItemViewModel)parameter).Wait();
+                AppHost.Wait(asyncItem.ExecuteAsync((ChildItemViewModel)parameter));
             else
                 command.Execute(parameter);
             AppHost.Settle();
@@ -220,9 +220,9 @@ namespace GallaNix.Tests
         /// <summary>The rows of the Settings tab's child list.</summary>
         private static View[] SettingsRows()
         {
-            Shell.Current.GoToAsync("//profiles").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = Vm<ViewModelBase>();
-            Assert.True(SpinWait.SpinUntil(() => misc.IsInitCompleted && !misc.InputTransparent, 10000));
+            Assert.True(AppHost.Until(() => misc.IsInitCompleted && !misc.InputTransparent, 10000));
             return AppHost.CurrentPage.FindByName<StackLayout>("stkChildren").Children.ToArray();
         }
 

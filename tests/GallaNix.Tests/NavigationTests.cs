@@ -20,7 +20,7 @@ namespace GallaNix.Tests
 
             foreach (var tab in new[] { "//list", "//table", "//profiles" })
             {
-                Shell.Current.GoToAsync(tab).Wait();
+                AppHost.Wait(Shell.Current.GoToAsync(tab));
                 Assert.NotNull(AppHost.CurrentPage.BindingContext);
             }
 

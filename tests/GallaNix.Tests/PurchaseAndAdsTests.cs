@@ -26,11 +26,11 @@ namespace GallaNix.Tests
     public class PurchaseAndAdsTests
     {
         [Fact]
-        public async Task BillingPageListsTheProductsAndARestoredPurchaseMakesTheAppFull()
+        public void BillingPageListsTheProductsAndARestoredPurchaseMakesTheAppFull()
         {
             StartWithChild();
             var banner = FindBanner(AppHost.CurrentPage);
-            var billing = await Open(Routes.BillingPage) as BillingViewModel;
+            var billing = Open(Routes.BillingPage) as BillingViewModel;
 
             Assert.Equal(BillingNames.SleepTrackerFullVersionNew, Assert.Single(billing.Purchases).ProductId);
             Assert.Equal(BillingNames.SubscriptionMonth1, Assert.Single(billing.Subscriptions).ProductId);
@@ -44,14 +44,14 @@ namespace GallaNix.Tests
             Assert.True(App.IsFullVersion);
             Assert.Equal(BillingViewModel.StateEnum.LifetimeLicense, billing.CurrentState);
             Assert.False(banner.IsVisible);
-            Assert.False(((SleepStatsViewModel)await Open("//table")).IsTrialActive);
+            Assert.False(((SleepStatsViewModel)Open("//table")).IsTrialActive);
         }
 
         [Fact]
-        public async Task APurchaseTheStoreDoesNotCompleteChangesNothing()
+        public void APurchaseTheStoreDoesNotCompleteChangesNothing()
         {
             StartWithChild();
-            var billing = await Open(Routes.BillingPage) as BillingViewModel;
+            var billing = Open(Routes.BillingPage) as BillingViewModel;
 
             FormsHost.AlertAnswers.Enqueue(true);
             billing.Purchases[0].TapCommand.Execute(billing.Purchases[0]);
@@ -63,28 +63,28 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task AMonthSubscriptionOpensTheStatisticsAndKeepsBuyOffered()
+        public void AMonthSubscriptionOpensTheStatisticsAndKeepsBuyOffered()
         {
             StartWithChild();
             BillingStandIn.AddPurchase(BillingNames.SubscriptionMonth1, ItemType.Subscription);
-            var billing = await Open(Routes.BillingPage) as BillingViewModel;
+            var billing = Open(Routes.BillingPage) as BillingViewModel;
             billing.RestoreCommand.Execute(null);
             Eventually(() => billing.Subscriptions.Any(s => s.IsActive));
 
             Assert.True(App.IsRewardedAdsDisabled);
-            Assert.False(((SleepStatsViewModel)await Open("//table")).IsTrialActive);
-            var misc = (MiscViewModel)await Open("//profiles");
+            Assert.False(((SleepStatsViewModel)Open("//table")).IsTrialActive);
+            var misc = (MiscViewModel)Open("//profiles");
             Eventually(() => misc.IsBillingVisible);
         }
 
         [Theory]
         [InlineData(2, false)]
         [InlineData(1, true)]
-        public async Task TheDailyCheckAtStartDropsAPurchaseTheStoreNoLongerHas(int daysSinceCheck, bool stillFull)
+        public void TheDailyCheckAtStartDropsAPurchaseTheStoreNoLongerHas(int daysSinceCheck, bool stillFull)
         {
             StartWithChild();
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
-            await FastContainer.Resolve<IBillingFacade>().RestoreAsync();
+            AppHost.Wait(FastContainer.Resolve<IBillingFacade>().RestoreAsync());
             BillingStandIn.Clear();
             InAppSettings.LastInAppCheckDate = DateTime.Today.AddDays(-daysSinceCheck);
 
@@ -94,26 +94,26 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task APendingPurchaseUnlocksOnlyOnceTheCheckFindsItPaid()
+        public void APendingPurchaseUnlocksOnlyOnceTheCheckFindsItPaid()
         {
             StartWithChild();
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase, PurchaseState.Pending);
             var facade = FastContainer.Resolve<IBillingFacade>();
-            await facade.RestoreAsync();
+            AppHost.Wait(facade.RestoreAsync());
             Assert.False(App.IsFullVersion);
 
             BillingStandIn.Clear();
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
-            await facade.CheckPurchasesAsync();
+            AppHost.Wait(facade.CheckPurchasesAsync());
 
             Assert.True(App.IsFullVersion);
         }
 
         [Fact]
-        public async Task AnEarnedRewardUnlocksTheStatisticsForAnHour()
+        public void AnEarnedRewardUnlocksTheStatisticsForAnHour()
         {
             StartWithChild();
-            var stats = (SleepStatsViewModel)await Open("//table");
+            var stats = (SleepStatsViewModel)Open("//table");
             Assert.True(stats.IsTrialActive);
 
             AdsHost.Rewarded = RewardedScript.EarnThenDismiss;
@@ -135,10 +135,10 @@ namespace GallaNix.Tests
         [InlineData(RewardedScript.LoadNull)]
         [InlineData(RewardedScript.FailToShow)]
         [InlineData(RewardedScript.DismissWithoutReward)]
-        public async Task AnAdWithoutARewardUnlocksNothing(RewardedScript script)
+        public void AnAdWithoutARewardUnlocksNothing(RewardedScript script)
         {
             StartWithChild();
-            var stats = (SleepStatsViewModel)await Open("//table");
+            var stats = (SleepStatsViewModel)Open("//table");
 
             AdsHost.Rewarded = script;
             stats.ShowAdvCommand.Execute(null);
@@ -153,7 +153,7 @@ namespace GallaNix.Tests
         [Theory]
         [InlineData(30, true)]
         [InlineData(61, false)]
-        public async Task ARewardCountsForOneHourAfterARestart(int minutesAgo, bool unlocked)
+        public void ARewardCountsForOneHourAfterARestart(int minutesAgo, bool unlocked)
         {
             StartWithChild();
             AppSettings.LastAdvDate = DateTime.Now.AddMinutes(-minutesAgo);
@@ -161,11 +161,11 @@ namespace GallaNix.Tests
             AppHost.Restart();
 
             Assert.Equal(unlocked, App.IsRewardedAdsDisabled);
-            Assert.Equal(!unlocked, ((SleepStatsViewModel)await Open("//table")).IsTrialActive);
+            Assert.Equal(!unlocked, ((SleepStatsViewModel)Open("//table")).IsTrialActive);
         }
 
         [Fact]
-        public async Task BannersFollowTheConnectionAndHideWhenAPurchaseArrives()
+        public void BannersFollowTheConnectionAndHideWhenAPurchaseArrives()
         {
             StartWithChild();
             var banner = FindBanner(AppHost.CurrentPage);
@@ -177,7 +177,7 @@ namespace GallaNix.Tests
             Assert.True(banner.IsVisible);
 
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
-            await FastContainer.Resolve<IBillingFacade>().RestoreAsync();
+            AppHost.Wait(FastContainer.Resolve<IBillingFacade>().RestoreAsync());
             Assert.False(banner.IsVisible);
 
             AppHost.Restart();
@@ -211,9 +211,9 @@ namespace GallaNix.Tests
             AppHost.Settle();
         }
 
-        private static async Task<object> Open(string route)
+        private static object Open(string route)
         {
-            await Shell.Current.GoToAsync(route);
+            AppHost.Wait(Shell.Current.GoToAsync(route));
             AppHost.Settle();
             return AppHost.CurrentPage.BindingContext;
         }

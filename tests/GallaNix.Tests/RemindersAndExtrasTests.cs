@@ -160,7 +160,7 @@ namespace GallaNix.Tests
         public void AdvisersShowOnlyInRussianAndTheAdviserPageOpensItsContact()
         {
             StartWithChild();
-            Shell.Current.GoToAsync("//profiles").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             Assert.False(((MiscViewModel)AppHost.CurrentPage.BindingContext).IsSupportVisible);
 
             LanguageSettings.SelectedLanguage = "ru";
@@ -190,7 +190,7 @@ namespace GallaNix.Tests
         {
             StartWithChild();
             NotificationCenter.Current.CancelAll();
-            Shell.Current.GoToAsync(Routes.NotificationListPage).Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(Routes.NotificationListPage));
             var list = (NotificationListViewModel)AppHost.CurrentPage.BindingContext;
             Until(() => list.IsInitCompleted);
             return list;
@@ -209,7 +209,7 @@ namespace GallaNix.Tests
 
         private static T OpenFromSettings<T>(Func<MiscViewModel, ICommand> command)
         {
-            Shell.Current.GoToAsync("//profiles").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
             Until(() => misc.IsInitCompleted);
             Run(command(misc));
@@ -247,7 +247,7 @@ namespace GallaNix.Tests
         private static void Run(ICommand command)
         {
             if (command is AsyncCommand async)
-                async.ExecuteAsync().Wait();
+                AppHost.Wait(async.ExecuteAsync());
             else
                 command.Execute(null);
             AppHost.Settle();

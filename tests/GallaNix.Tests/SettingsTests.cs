@@ -126,7 +126,7 @@ namespace GallaNix.Tests
             main.ShowSleepPlaces = false;
             main.ShowTags = false;
             main.AutoDayEnd = TimeSpan.Zero;
-            Shell.Current.GoToAsync("//tab_list/list").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//tab_list/list"));
             Run(list, null);
             Assert.False(list.SleepListItems.OfType<SleepItemViewModel>().Single().IsSleepPlaceVisible);
 
@@ -134,13 +134,13 @@ namespace GallaNix.Tests
             Run(list, list.AddSleepToolbarCommand);
             var editor = (SleepEditorViewModel)AppHost.CurrentPage.BindingContext;
             Assert.False(editor.IsSleepPlacesVisible || editor.IsTagsVisible);
-            Shell.Current.GoToAsync("..").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
 
             Run(list, list.StartStopSleepCommand);
             Run(list, list.StartStopSleepCommand);
             main.AutoDayEnd = TimeSpan.FromDays(1) - TimeSpan.FromTicks(1);
             main.AutoDayStart = TimeSpan.Zero;
-            Shell.Current.GoToAsync("//tab_list/list").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//tab_list/list"));
             Run(list, null);
             Run(list, list.StartStopSleepCommand);
             var sleeps = FastContainer.Resolve<ISleepRepository>().GetAll().OrderBy(x => x.Id).ToArray();
@@ -160,7 +160,7 @@ namespace GallaNix.Tests
             Assert.Equal("Grandma", kb.SleepPlaces[0].Header);
             SaveInDialog<SleepPlaceEditorDialogViewModel>(kb.AddCommand, vm => vm.Comment = "grandma");
             Assert.IsType<MessageDialog>(PopupNavigation.Instance.PopupStack.Single());
-            PopupNavigation.Instance.PopAllAsync().Wait();
+            AppHost.Wait(PopupNavigation.Instance.PopAllAsync());
             SaveInDialog<SleepPlaceEditorDialogViewModel>(kb.SleepPlaces[0].EditCommand, vm => vm.Comment = "Granny", kb.SleepPlaces[0]);
             Assert.Equal(4, kb.SleepPlaces.Count);
 
@@ -178,7 +178,7 @@ namespace GallaNix.Tests
             Assert.Equal("Teeth", kb.SleepTags[0].Header);
             SaveInDialog<TagEditorDialogViewModel>(kb.AddCommand, vm => vm.Header = "teeth");
             Assert.Equal(3, FastContainer.Resolve<ISleepTagRepository>().GetAll().Length);
-            PopupNavigation.Instance.PopAllAsync().Wait();
+            AppHost.Wait(PopupNavigation.Instance.PopAllAsync());
 
             // A tag used by a sleep is deleted after the user confirms, with its relations and no other.
             var sleeps = FastContainer.Resolve<ISleepRepository>();
@@ -220,7 +220,7 @@ namespace GallaNix.Tests
             chart.IsNightSleepLabelsVisible = true;
             chart.IsNightSleepVisible = false;
             Assert.False(chart.IsNightSleepForLastPeriodVisible || chart.IsNightSleepLabelsVisible);
-            Shell.Current.GoToAsync("..").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
 
             main.GoToSleepListSettingsCommand.Execute(null);
             var listSettings = (SleepListSettingsViewModel)AppHost.CurrentPage.BindingContext;
@@ -228,15 +228,15 @@ namespace GallaNix.Tests
             var first = listSettings.Items.First(x => x.IsEnabled);
             Run(listSettings, first.EnableDisableCommand, first);
             Assert.False(listSettings.Items.Single(x => x.Header == first.Header).IsEnabled);
-            Shell.Current.GoToAsync("..").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
 
             main.GoToSleepTableSettingsCommand.Execute(null);
             var review = (ShortReviewStatsSettingsViewModel)AppHost.CurrentPage.BindingContext;
             Run(review, review.ResetAllSettingsCommand);
             Assert.All(review.Items, x => Assert.False(string.IsNullOrEmpty(x.Header)));
-            Shell.Current.GoToAsync("..").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
 
-            Shell.Current.GoToAsync(Routes.RatioDiagramSettingsPage).Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(Routes.RatioDiagramSettingsPage));
             ((RatioDiagramSettingsViewModel)AppHost.CurrentPage.BindingContext).RemoveEmptyDays = true;
 
             FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = FastContainer.Resolve<IChildRepository>().GetAll()[0].Id, StartTime = DateTime.Today, EndTime = DateTime.Today.AddMinutes(1) });
@@ -297,7 +297,7 @@ namespace GallaNix.Tests
         {
             if (start)
                 StartWithChild();
-            Shell.Current.GoToAsync("//profiles").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             AppHost.Settle();
             ((MiscViewModel)AppHost.CurrentPage.BindingContext).GoToSettingsCommand.Execute(null);
             AppHost.Settle();

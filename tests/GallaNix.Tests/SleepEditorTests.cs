@@ -228,10 +228,10 @@ namespace GallaNix.Tests
             switch (command)
             {
                 case AsyncCommand asyncCommand:
-                    asyncCommand.ExecuteAsync().Wait();
+                    AppHost.Wait(asyncCommand.ExecuteAsync());
                     break;
                 case var generic when generic.GetType().IsGenericType && generic.GetType().GetGenericTypeDefinition() == typeof(AsyncCommand<>):
-                    ((Task)generic.GetType().GetMethod("ExecuteAsync").Invoke(generic, new[] { parameter })).Wait();
+                    AppHost.Wait(((Task)generic.GetType().GetMethod("ExecuteAsync").Invoke(generic, new[] { parameter })));
                     break;
                 default:
                     command.Execute(parameter);

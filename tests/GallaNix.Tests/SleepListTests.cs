@@ -185,7 +185,7 @@ namespace GallaNix.Tests
             Until(() => Nap(vm, 9)?.Tags.Length == 1);
             tagsVm = OpenTags(vm);
             tagsVm.SelectTagCommand.Execute(tagsVm.Tags[0]);
-            PopupNavigation.Instance.PopAsync().Wait();
+            AppHost.Wait(PopupNavigation.Instance.PopAsync());
             AppHost.Settle();
             Assert.Equal(new[] { tagsVm.Tags[1].Id }, FastContainer.Resolve<ITagsFacade>().GetRelationsForSleep(2).Select(x => x.TagId));
         }

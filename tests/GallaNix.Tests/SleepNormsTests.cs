@@ -39,7 +39,7 @@ namespace GallaNix.Tests
             Choose(list, six, LocalizedResources.Edit_Verb);
             Assert.IsType<SleepNormsEditorViewModel>(AppHost.CurrentPage.BindingContext);
             Assert.Equal(6, ((SleepNormsEditorViewModel)AppHost.CurrentPage.BindingContext).MonthMin);
-            Shell.Current.GoToAsync("..").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
 
             Choose(list, six, LocalizedResources.Common_Remove);
             Assert.Equal(12, FastContainer.Resolve<ISleepNormRepository>().GetAll().Length);
@@ -102,7 +102,7 @@ namespace GallaNix.Tests
         private static string PopupMessage()
         {
             var message = Descendants(PopupNavigation.Instance.PopupStack.Single()).OfType<Label>().Last().Text;
-            PopupNavigation.Instance.PopAllAsync().Wait();
+            AppHost.Wait(PopupNavigation.Instance.PopAllAsync());
             return message;
         }
 
@@ -125,7 +125,7 @@ namespace GallaNix.Tests
             AppHost.Start();
             FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true, Birthday = DateTime.Today.AddMonths(-months) });
             AppHost.Restart();
-            Shell.Current.GoToAsync("//profiles").Wait();
+            AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
             Run(misc, misc.GoToIndicatorsCommand);
             return (SleepNormsListViewModel)AppHost.CurrentPage.BindingContext;

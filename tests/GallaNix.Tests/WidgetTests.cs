@@ -34,9 +34,9 @@ namespace GallaNix.Tests
     public class WidgetTests
     {
         [Fact]
-        public async Task SmallWidgetStartsAndStopsASleepAndRedraws()
+        public void SmallWidgetStartsAndStopsASleepAndRedraws()
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
             Assert.Equal("Awake", Text(id, Id.messageTitleTextView));
             Assert.Equal("No data yet", Text(id, Id.messageDescriptionTextView));
@@ -62,13 +62,13 @@ namespace GallaNix.Tests
         [Theory]
         [InlineData(false, true, Id.trialMessageLayout, "The widget is available in the full version")]
         [InlineData(true, false, Id.childMessageTextView, "Add a child profile in the app")]
-        public async Task SmallWidgetShowsTheTrialOrTheNoChildText(bool full, bool child, int viewId, string text)
+        public void SmallWidgetShowsTheTrialOrTheNoChildText(bool full, bool child, int viewId, string text)
         {
             AppHost.Start();
             if (child)
                 AddChild();
             if (full)
-                await BuyFullVersion();
+                BuyFullVersion();
 
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
 
@@ -78,9 +78,9 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task TheMinuteAlarmRedrawsARunningSleepWithItsDuration()
+        public void TheMinuteAlarmRedrawsARunningSleepWithItsDuration()
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
             Views(id).Click(Id.beginButton);
             var sleep = OpenSleep();
@@ -98,9 +98,9 @@ namespace GallaNix.Tests
         [Theory]
         [InlineData("en", "Awake", "Fell asleep")]
         [InlineData("ru", "Бодрствует", "Уснул")]
-        public async Task WidgetTextsFollowTheAppLanguage(string language, string title, string button)
+        public void WidgetTextsFollowTheAppLanguage(string language, string title, string button)
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             LanguageSettings.SelectedLanguage = language;
 
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
@@ -110,9 +110,9 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task EachSmallWidgetsButtonRedrawsThatWidget()
+        public void EachSmallWidgetsButtonRedrawsThatWidget()
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
             var second = AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
 
@@ -122,9 +122,9 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task WideWidgetListsTheEventsItCreatesOnTheRunningSleep()
+        public void WideWidgetListsTheEventsItCreatesOnTheRunningSleep()
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetWide));
             Views(id).Click(Id.beginButton);
             Assert.Equal("Events", Text(id, Id.eventsTextView));
@@ -141,9 +141,9 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task CreateWithoutARunningSleepAddsNoEvent()
+        public void CreateWithoutARunningSleepAddsNoEvent()
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetWide));
 
             Views(id).Click(Id.createButton);
@@ -153,12 +153,12 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task ChoosingTheDarkThemeRedrawsTheWidgetsDarkWhenTheAppSleeps()
+        public void ChoosingTheDarkThemeRedrawsTheWidgetsDarkWhenTheAppSleeps()
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             var id = AppWidgetManager.Current.AddWidget(typeof(WidgetSmall));
             Assert.Equal(Resource.Layout.small_widget, Views(id).LayoutId);
-            var settings = await OpenWidgetSettings();
+            var settings = OpenWidgetSettings();
 
             settings.SelectItemCommand.Execute(settings.Items.Single(i => i.Id == (int)ThemeEnum.Dark));
             Assert.Equal(ThemeEnum.Dark, WidgetSettings.WidgetTheme);
@@ -177,9 +177,9 @@ namespace GallaNix.Tests
         [InlineData(ThemeEnum.Manual, false, true)]
         [InlineData(ThemeEnum.Auto, false, false)]
         [InlineData(ThemeEnum.Auto, true, true)]
-        public async Task TheWidgetThemeChoosesTheLayout(ThemeEnum theme, bool systemDark, bool dark)
+        public void TheWidgetThemeChoosesTheLayout(ThemeEnum theme, bool systemDark, bool dark)
         {
-            await StartFullWithChild();
+            StartFullWithChild();
             WidgetSettings.WidgetTheme = theme;
             WidgetSettings.WidgetDarkModeStart = "00:00:00";
             FormsHost.RequestedTheme = systemDark ? OSAppTheme.Dark : OSAppTheme.Light;
@@ -190,10 +190,10 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task PinningAsksTheLauncherForTheChosenWidget()
+        public void PinningAsksTheLauncherForTheChosenWidget()
         {
-            await StartFullWithChild();
-            var settings = await OpenWidgetSettings();
+            StartFullWithChild();
+            var settings = OpenWidgetSettings();
             Assert.True(settings.IsWidgetPinningSupported);
 
             settings.PinSmallWidgetCommand.Execute(null);
@@ -203,10 +203,10 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public async Task TheBatteryCheckReadsTheExemptionAndOpensItsSettings()
+        public void TheBatteryCheckReadsTheExemptionAndOpensItsSettings()
         {
-            await StartFullWithChild();
-            var settings = await OpenWidgetSettings();
+            StartFullWithChild();
+            var settings = OpenWidgetSettings();
             Assert.True(settings.IsGoToSettingsVisible);
             var notIgnored = settings.BatteryText;
 
@@ -218,13 +218,13 @@ namespace GallaNix.Tests
             Assert.NotEqual(notIgnored, settings.BatteryText);
         }
 
-        private static async Task StartFullWithChild()
+        private static void StartFullWithChild()
         {
             AppHost.Start();
             AddChild();
             AppHost.Restart();
             AppHost.Settle();
-            await BuyFullVersion();
+            BuyFullVersion();
         }
 
         private static void AddChild()
@@ -232,16 +232,16 @@ namespace GallaNix.Tests
             FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true });
         }
 
-        private static async Task BuyFullVersion()
+        private static void BuyFullVersion()
         {
             BillingStandIn.Clear();
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
-            await FastContainer.Resolve<IBillingFacade>().RestoreAsync();
+            AppHost.Wait(FastContainer.Resolve<IBillingFacade>().RestoreAsync());
         }
 
-        private static async Task<WidgetSettingsViewModel> OpenWidgetSettings()
+        private static WidgetSettingsViewModel OpenWidgetSettings()
         {
-            await Shell.Current.GoToAsync(Routes.WidgetSettingsPage);
+            AppHost.Wait(Shell.Current.GoToAsync(Routes.WidgetSettingsPage));
             AppHost.Settle();
             return (WidgetSettingsViewModel)AppHost.CurrentPage.BindingContext;
         }
