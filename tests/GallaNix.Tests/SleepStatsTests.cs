@@ -8,6 +8,9 @@ using GallaNix.Areas.SleepStats.Controls;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepStats.Controls.Diagram;
 using GallaNix.Areas.SleepStats.Controls.Table;
+using GallaNix.Areas.SleepStats.Controls.WeekReviewText;
+using GallaNix.Infrastructure.Controls.Pickers;
+using Acr.UserDialogs;
 using GallaNix.Areas.SleepStats.Models.Diagram;
 using GallaNix.Areas.SleepStats.Views.Dialogs;
 using GallaNix.Infrastructure.Controls;
@@ -98,6 +101,33 @@ namespace GallaNix.Tests
         }
 
         [Fact]
+        public void WeekReviewTextShowsTheSevenDaysEndingOnTheChosenDateWithTheirValuesAndMedian()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-10).AddHours(10), 30);
+            AddSleep(today.AddDays(-9).AddHours(10), 20);
+            AddSleep(today.AddDays(-8).AddHours(10), 40);
+            AddSleep(today.AddDays(-6).AddHours(10), 45);
+            AddSleep(today.AddDays(-2).AddHours(10), 50);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 6);
+            var text = Views<WeekReviewTextRoot>().Single();
+            UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-3)));
+            All(text).OfType<DatePickerControl>().Single().OpenPickerCommand.Execute(null);
+            WaitFor(() => text.FindByName<DiagramDateHeaderControl>("ctrlHeader7").Date == today.AddDays(-3));
+
+            Assert.Equal(Enumerable.Range(1, 7).Select(i => today.AddDays(i - 10)),
+                Enumerable.Range(1, 7).Select(i => text.FindByName<DiagramDateHeaderControl>("ctrlHeader" + i).Date));
+            var rows = (IList<StatsShortReviewRow>)text.FindByName<CollectionView>("collection").ItemsSource;
+            var row = (TableRowControl)text.FindByName<CollectionView>("collection").ItemTemplate.CreateContent();
+            row.BindingContext = rows.Single(x => x.Header == LocalizedResources.DaySleep);
+            Assert.Equal(new[] { 20, 40, 0, 45, 0, 0, 0 }.Select(x => x == 0 ? "-" : $"{x} {StringHelper.GetMinutesDurationNominative(x)}"),
+                Enumerable.Range(0, 7).Select(i => Text(row.FindByName<TableRowCellControl>("ctrl" + i))));
+            Assert.Equal("40 " + StringHelper.GetMinutesDurationNominative(40), Text(row.FindByName<StatisticValueView>("ctrlMedian")));
+        }
+
+        [Fact]
         public void DiagramSplitsANightSleepAtMidnightAndATapShowsItsDetailsAndTheHeaderJumpsToTheList()
         {
             var night = DateTime.Today.AddDays(-3).AddHours(22.5);
@@ -175,6 +205,11 @@ namespace GallaNix.Tests
             Assert.Equal(new int?[] { 100, null, null, null, null, null, null }, points.Select(x => x.TotalSleepMinutes));
             Assert.Equal(new int?[] { null, null, null, 500, null, null, null }, points.Select(x => x.TotalSleepMinutesPrev));
             Assert.Equal(560d, ((NumericalAxis)chart.SecondaryAxis).Maximum);
+        }
+
+        private static string Text(View view)
+        {
+            return string.Join(" ", All(view).OfType<Label>().Select(x => x.Text ?? x.FormattedText?.ToString()).Where(x => !string.IsNullOrEmpty(x)));
         }
 
         private static double Minutes(StatisticValueBase value)
