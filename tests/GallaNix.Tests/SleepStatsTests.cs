@@ -8,6 +8,8 @@ using GallaNix.Areas.SleepStats.Controls;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepStats.Controls.Diagram;
 using GallaNix.Areas.SleepStats.Controls.Table;
+using GallaNix.Areas.SleepStats.Controls.DiagramWithEvents;
+using GallaNix.DAL.Models.Events;
 using GallaNix.Areas.SleepStats.Controls.WeekReviewText;
 using GallaNix.Infrastructure.Controls.Pickers;
 using Acr.UserDialogs;
@@ -171,6 +173,42 @@ namespace GallaNix.Tests
             var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
             WaitFor(() => list.CurrentDate == night.Date.AddDays(1));
             Assert.Equal(night.Date.AddDays(1), list.CurrentDate);
+        }
+
+        [Fact]
+        public void DiagramWithEventsDrawsAFeedingAsADotAtItsTimeOnItsDay()
+        {
+            var night = DateTime.Today.AddDays(-3).AddHours(22.5);
+            StartWithChild();
+            var sleep = AddSleep(night, 460, isNight: true);
+            FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = sleep.Id, StartDate = night.Date.AddDays(1).AddHours(2.25), Type = 1 });
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 3);
+            var diagram = Views<DiagramWithEventsRootControl>().Single();
+            WaitFor(() => Days(diagram).Length == 7);
+
+            // A day is laid out 1440 high, a minute to a point; a dot is 8 across (a fifth of the width).
+            Assert.Equal(night.Date, diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader4").Date);
+            Assert.Equal(new[] { (1350d, 90d) }, Bounds<DiagramSegmentControl>(Days(diagram)[3]).Select(x => (x.Y, Math.Round(x.Height))));
+            Assert.Empty(Bounds<Frame>(Days(diagram)[3]));
+            Assert.Equal(new[] { (0d, 370d) }, Bounds<DiagramSegmentControl>(Days(diagram)[4]).Select(x => (x.Y, x.Height)));
+            Assert.Equal(new[] { new Rectangle(16, 135 - 4, 8, 8) }, Bounds<Frame>(Days(diagram)[4]));
+        }
+
+        private static DiagramWithEventsDayControl[] Days(DiagramWithEventsRootControl diagram)
+        {
+            var days = diagram.FindByName<Grid>("grdContent").Children.OfType<Frame>().Select(x => (DiagramWithEventsDayControl)x.Content).ToArray();
+            foreach (var day in days)
+            {
+                day.Layout(new Rectangle(0, 0, 40, 1440));
+            }
+
+            return days;
+        }
+
+        private static Rectangle[] Bounds<T>(DiagramWithEventsDayControl day)
+        {
+            return day.Children.OfType<T>().Select(x => AbsoluteLayout.GetLayoutBounds((View)(object)x)).ToArray();
         }
 
         /// <summary>The hour's cell, laid out 60 high as the renderer would.</summary>
