@@ -8,6 +8,8 @@ using GallaNix.Areas.SleepStats.Controls;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepStats.Controls.Diagram;
 using GallaNix.Areas.SleepStats.Controls.Table;
+using GallaNix.Areas.SleepStats.Controls.SleepWakeRelation;
+using GallaNix.Areas.Settings.ViewModels;
 using GallaNix.Areas.SleepStats.Controls.DiagramWithEvents;
 using GallaNix.DAL.Models.Events;
 using GallaNix.Areas.SleepStats.Controls.WeekReviewText;
@@ -209,6 +211,38 @@ namespace GallaNix.Tests
         private static Rectangle[] Bounds<T>(DiagramWithEventsDayControl day)
         {
             return day.Children.OfType<T>().Select(x => AbsoluteLayout.GetLayoutBounds((View)(object)x)).ToArray();
+        }
+
+        [Fact]
+        public void MonthDiagramHasARowPerDayNewestFirstAndDropsEmptyDaysOnceTheSettingIsOn()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-6).AddHours(21), 540, isNight: true);
+            AddSleep(today.AddDays(-5).AddHours(10), 90);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 4);
+            var month = Views<SleepWakeRelationRoot>().Single();
+            WaitFor(() => Days(month).Length == 31);
+
+            var days = Days(month);
+            Assert.Equal(Enumerable.Range(0, 31).Select(i => today.AddDays(-i)), days.Select(x => x.Data.Date));
+            Assert.Equal(new[] { $"{today.AddDays(-5):dd.MM} 01:30", $"{today.AddDays(-6):dd.MM} 09:00", $"{today.AddDays(-7):dd.MM} 00:00" }, days.Skip(5).Take(3).Select(Text));
+
+            // The bar's parts (night sleep, day sleep, wake) are as wide as their minutes.
+            Assert.Equal(new[] { 0d, 90, 240 }, days[5].Children.OfType<Grid>().Single().ColumnDefinitions.Select(x => x.Width.Value));
+            ((ToolbarItem)((Page)AppHost.CurrentPage).ToolbarItems.Last()).Command.Execute(null);
+            WaitFor(() => AppHost.CurrentPage.BindingContext is RatioDiagramSettingsViewModel);
+            ((RatioDiagramSettingsViewModel)AppHost.CurrentPage.BindingContext).RemoveEmptyDays = true;
+            var back = Shell.Current.GoToAsync("..");
+            WaitFor(() => back.IsCompleted && Days(month).Length < 31);
+
+            Assert.Equal(new[] { today.AddDays(-5), today.AddDays(-6) }, Days(month).Select(x => x.Data.Date));
+        }
+
+        private static SleepWakeRelationDay[] Days(SleepWakeRelationRoot month)
+        {
+            return All(month).OfType<SleepWakeRelationDay>().ToArray();
         }
 
         /// <summary>The hour's cell, laid out 60 high as the renderer would.</summary>
