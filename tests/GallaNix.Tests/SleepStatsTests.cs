@@ -178,6 +178,31 @@ namespace GallaNix.Tests
         }
 
         [Fact]
+        public void WeekReviewTextPickedWhileTheFirstLoadWaitsShowsWholeWeeks()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            var vm = OpenStats(unlock: true);
+            using (var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(Android.App.Application.Context.FilesDir.AbsolutePath, "gallanix.db3")))
+            {
+                // The database is busy (as with a backup being written): the first week's load waits.
+                db.Execute("BEGIN EXCLUSIVE");
+                ChooseView(vm, 6);
+                UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-3)));
+                All(Views<WeekReviewTextRoot>().Single()).OfType<DatePickerControl>().Single().OpenPickerCommand.Execute(null);
+                db.Execute("COMMIT");
+            }
+
+            // Each load keeps the week it began with (whichever ends last is shown); none is cut short.
+            var text = Views<WeekReviewTextRoot>().Single();
+            WaitFor(() => !text.FindByName<LoadingControl>("ctrlLoading").IsRunning);
+            var first = text.FindByName<DiagramDateHeaderControl>("ctrlHeader1").Date;
+            Assert.Contains(first, new[] { today.AddDays(-6), today.AddDays(-9) });
+            Assert.Equal(Enumerable.Range(1, 7).Select(i => first.AddDays(i - 1)),
+                Enumerable.Range(1, 7).Select(i => text.FindByName<DiagramDateHeaderControl>("ctrlHeader" + i).Date));
+        }
+
+        [Fact]
         public void DiagramWithEventsDrawsAFeedingAsADotAtItsTimeOnItsDay()
         {
             var night = DateTime.Today.AddDays(-3).AddHours(22.5);
@@ -277,6 +302,67 @@ namespace GallaNix.Tests
             Assert.Equal(new int?[] { 100, null, null, null, null, null, null }, points.Select(x => x.TotalSleepMinutes));
             Assert.Equal(new int?[] { null, null, null, 500, null, null, null }, points.Select(x => x.TotalSleepMinutesPrev));
             Assert.Equal(560d, ((NumericalAxis)chart.SecondaryAxis).Maximum);
+        }
+
+        [Fact]
+        public void ChartCardsShowTheMediansOfBothPeriodsAndATapTogglesAndKeepsItsSeries()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-6).AddHours(10), 100);
+            AddSleep(today.AddDays(-4).AddHours(10), 60);
+            AddSleep(today.AddDays(-4).AddHours(14), 20);
+            AddSleep(today.AddDays(-3).AddHours(21), 540, isNight: true);
+            AddSleep(today.AddDays(-2).AddHours(10), 30);
+            AddSleep(today.AddDays(-10).AddHours(9), 500);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 5);
+            var cards = Views<ChartMedianCardView>().ToArray();
+            WaitFor(() => cards[0].Value is StatisticTimeSpanValue x && x.Value > TimeSpan.Zero);
+
+            Assert.Equal(new[] { 90, 540, 80, 210, 500, 0, 500, 0 }.Select(x => StatisticValueView.GetText(new StatisticTimeSpanValue(TimeSpan.FromMinutes(x), default))),
+                cards.Select(x => All(x).OfType<StatisticValueView>().Single().Text));
+            Assert.Equal($"{LocalizedResources.SleepStats_Table_Median} ({StringHelper.GetDatePeriodHeader(today.AddDays(-13), today.AddDays(-7))})", Views<SettingsLabel>().Last().Text);
+
+            TouchEffect.GetCommand(cards[1]).Execute(null);
+            TouchEffect.GetCommand(cards[4]).Execute(null);
+            Assert.Equal(Color.Transparent, cards[1].BorderColor);
+            Assert.Equal(new[] { true, true, false, false, true, false, true, false }, SeriesVisibility());
+
+            vm = OpenStats();
+            Assert.True(vm.IsChartActive);
+            Assert.Equal(new[] { true, true, false, false, true, false, true, false }, SeriesVisibility());
+            Assert.Equal(Color.Transparent, Views<ChartMedianCardView>().ElementAt(1).BorderColor);
+        }
+
+        [Fact]
+        public void ChartRangeChosenWithTheStartPickerIsLimitedToThirtyDaysBackAndKeptAfterRestart()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 5);
+            var picker = All(Views<ChartRootControl>().Single()).OfType<DatePickerControl>().First();
+            UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-13)));
+            picker.OpenPickerCommand.Execute(null);
+            WaitFor(() => Points().Length == 14);
+
+            Assert.Equal(today.AddDays(-30), UserDialogs.Instance.DatePromptsShown.Last().MinimumDate);
+            Assert.Equal(today.AddDays(-13), Points()[0].Date);
+            OpenStats();
+            WaitFor(() => Points().Length == 14);
+            Assert.Equal(today.AddDays(-13), Points()[0].Date);
+        }
+
+        private static ChartRootControl.ChartDataItem[] Points()
+        {
+            return Views<ChartRootControl>().Single().ChartData.ToArray();
+        }
+
+        /// <summary>The chart's lines: total, its previous period, night, its previous, day, ..., wake.</summary>
+        private static bool[] SeriesVisibility()
+        {
+            return All(Views<ChartRootControl>().Single()).OfType<SfChart>().Single().Series.Select(x => x.IsVisible).ToArray();
         }
 
         private static string Text(View view)

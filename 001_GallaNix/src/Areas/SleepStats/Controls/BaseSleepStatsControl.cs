@@ -318,16 +318,17 @@ namespace GallaNix.Areas.SleepStats.Controls
         {
             var result = new Dictionary<DateTime, IDurationItem[]>();
 
-            // The day-by-day repository reads run off the UI thread. EndDate is read from inside
-            // that background work, so the loop uses whatever value it holds while running. If
+            // The day-by-day repository reads run off the UI thread. EndDate is read once before
+            // that background work, so a date picked meanwhile does not cut this period short. If
             // StartDate is after EndDate, the result is empty.
+            var endDate = EndDate;
             await Task.Run(() =>
             {
                 var day = startDate;
                 var shortReviewSettings = 
                     _shortReviewSettingsRepository.GetAll().FirstOrDefault(x => x.Type == 17);
 
-                while (day <= EndDate)
+                while (day <= endDate)
                 {
                     // The selected child is read again for each day, not captured once.
                     int childId = CacheService.SelectedChild.Id;
