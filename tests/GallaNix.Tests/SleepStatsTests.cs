@@ -203,12 +203,13 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public void DiagramWithEventsDrawsAFeedingAsADotAtItsTimeOnItsDay()
+        public void DiagramWithEventsDrawsEachFeedingAsADotAtItsTimeOnItsDay()
         {
             var night = DateTime.Today.AddDays(-3).AddHours(22.5);
             StartWithChild();
             var sleep = AddSleep(night, 460, isNight: true);
             FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = sleep.Id, StartDate = night.Date.AddDays(1).AddHours(2.25), Type = 1 });
+            FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = sleep.Id, StartDate = night.AddMinutes(60), Type = 1 });
             var vm = OpenStats(unlock: true);
             ChooseView(vm, 3);
             var diagram = Views<DiagramWithEventsRootControl>().Single();
@@ -217,7 +218,7 @@ namespace GallaNix.Tests
             // A day is laid out 1440 high, a minute to a point; a dot is 8 across (a fifth of the width).
             Assert.Equal(night.Date, diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader4").Date);
             Assert.Equal(new[] { (1350d, 90d) }, Bounds<DiagramSegmentControl>(Days(diagram)[3]).Select(x => (x.Y, Math.Round(x.Height))));
-            Assert.Empty(Bounds<Frame>(Days(diagram)[3]));
+            Assert.Equal(new[] { new Rectangle(16, 1410 - 4, 8, 8) }, Bounds<Frame>(Days(diagram)[3]));
             Assert.Equal(new[] { (0d, 370d) }, Bounds<DiagramSegmentControl>(Days(diagram)[4]).Select(x => (x.Y, x.Height)));
             Assert.Equal(new[] { new Rectangle(16, 135 - 4, 8, 8) }, Bounds<Frame>(Days(diagram)[4]));
         }
