@@ -185,7 +185,7 @@ namespace GallaNix.Tests
             var vm = OpenStats(unlock: true);
             using (var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(Android.App.Application.Context.FilesDir.AbsolutePath, "gallanix.db3")))
             {
-                // The database is busy (as with a backup being written): the first week's load waits.
+                // Another connection holds the database, so the first week's loads wait while a date is picked.
                 db.Execute("BEGIN EXCLUSIVE");
                 ChooseView(vm, 6);
                 UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-3)));
