@@ -404,7 +404,7 @@ namespace GallaNix.Tests
         {
             AppHost.Restart();
             var shown = Shell.Current.GoToAsync("//table");
-            WaitFor(() => shown.IsCompleted);
+            WaitFor(() => shown.IsCompleted && AppHost.CurrentPage.BindingContext is SleepStatsViewModel { IsInitCompleted: true });
             var vm = (SleepStatsViewModel)AppHost.CurrentPage.BindingContext;
             if (unlock)
             {
