@@ -8,6 +8,13 @@ using GallaNix.Areas.SleepStats.Controls;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.Areas.SleepStats.Controls.Diagram;
 using GallaNix.Areas.SleepStats.Controls.Table;
+using GallaNix.Areas.SleepStats.Controls.SleepWakeRelation;
+using GallaNix.Areas.Settings.ViewModels;
+using GallaNix.Areas.SleepStats.Controls.DiagramWithEvents;
+using GallaNix.DAL.Models.Events;
+using GallaNix.Areas.SleepStats.Controls.WeekReviewText;
+using GallaNix.Infrastructure.Controls.Pickers;
+using Acr.UserDialogs;
 using GallaNix.Areas.SleepStats.Models.Diagram;
 using GallaNix.Areas.SleepStats.Views.Dialogs;
 using GallaNix.Infrastructure.Controls;
@@ -98,6 +105,33 @@ namespace GallaNix.Tests
         }
 
         [Fact]
+        public void WeekReviewTextShowsTheSevenDaysEndingOnTheChosenDateWithTheirValuesAndMedian()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-10).AddHours(10), 30);
+            AddSleep(today.AddDays(-9).AddHours(10), 20);
+            AddSleep(today.AddDays(-8).AddHours(10), 40);
+            AddSleep(today.AddDays(-6).AddHours(10), 45);
+            AddSleep(today.AddDays(-2).AddHours(10), 50);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 6);
+            var text = Views<WeekReviewTextRoot>().Single();
+            UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-3)));
+            All(text).OfType<DatePickerControl>().Single().OpenPickerCommand.Execute(null);
+            WaitFor(() => text.FindByName<DiagramDateHeaderControl>("ctrlHeader7").Date == today.AddDays(-3));
+
+            Assert.Equal(Enumerable.Range(1, 7).Select(i => today.AddDays(i - 10)),
+                Enumerable.Range(1, 7).Select(i => text.FindByName<DiagramDateHeaderControl>("ctrlHeader" + i).Date));
+            var rows = (IList<StatsShortReviewRow>)text.FindByName<CollectionView>("collection").ItemsSource;
+            var row = (TableRowControl)text.FindByName<CollectionView>("collection").ItemTemplate.CreateContent();
+            row.BindingContext = rows.Single(x => x.Header == LocalizedResources.DaySleep);
+            Assert.Equal(new[] { 20, 40, 0, 45, 0, 0, 0 }.Select(x => x == 0 ? "-" : $"{x} {StringHelper.GetMinutesDurationNominative(x)}"),
+                Enumerable.Range(0, 7).Select(i => Text(row.FindByName<TableRowCellControl>("ctrl" + i))));
+            Assert.Equal("40 " + StringHelper.GetMinutesDurationNominative(40), Text(row.FindByName<StatisticValueView>("ctrlMedian")));
+        }
+
+        [Fact]
         public void DiagramSplitsANightSleepAtMidnightAndATapShowsItsDetailsAndTheHeaderJumpsToTheList()
         {
             var night = DateTime.Today.AddDays(-3).AddHours(22.5);
@@ -143,6 +177,100 @@ namespace GallaNix.Tests
             Assert.Equal(night.Date.AddDays(1), list.CurrentDate);
         }
 
+        [Fact]
+        public void WeekReviewTextPickedWhileTheFirstLoadWaitsShowsWholeWeeks()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            var vm = OpenStats(unlock: true);
+            using (var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(Android.App.Application.Context.FilesDir.AbsolutePath, "gallanix.db3")))
+            {
+                // Another connection holds the database, so the first week's loads wait while a date is picked.
+                db.Execute("BEGIN EXCLUSIVE");
+                ChooseView(vm, 6);
+                UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-3)));
+                All(Views<WeekReviewTextRoot>().Single()).OfType<DatePickerControl>().Single().OpenPickerCommand.Execute(null);
+                db.Execute("COMMIT");
+            }
+
+            // Each load keeps the week it began with (whichever ends last is shown); none is cut short.
+            var text = Views<WeekReviewTextRoot>().Single();
+            WaitFor(() => !text.FindByName<LoadingControl>("ctrlLoading").IsRunning);
+            var first = text.FindByName<DiagramDateHeaderControl>("ctrlHeader1").Date;
+            Assert.Contains(first, new[] { today.AddDays(-6), today.AddDays(-9) });
+            Assert.Equal(Enumerable.Range(1, 7).Select(i => first.AddDays(i - 1)),
+                Enumerable.Range(1, 7).Select(i => text.FindByName<DiagramDateHeaderControl>("ctrlHeader" + i).Date));
+        }
+
+        [Fact]
+        public void DiagramWithEventsDrawsEachFeedingAsADotAtItsTimeOnItsDay()
+        {
+            var night = DateTime.Today.AddDays(-3).AddHours(22.5);
+            StartWithChild();
+            var sleep = AddSleep(night, 460, isNight: true);
+            FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = sleep.Id, StartDate = night.Date.AddDays(1).AddHours(2.25), Type = 1 });
+            FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = sleep.Id, StartDate = night.AddMinutes(60), Type = 1 });
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 3);
+            var diagram = Views<DiagramWithEventsRootControl>().Single();
+            WaitFor(() => Days(diagram).Length == 7);
+
+            // A day is laid out 1440 high, a minute to a point; a dot is 8 across (a fifth of the width).
+            Assert.Equal(night.Date, diagram.FindByName<DiagramDateHeaderControl>("ctrlHeader4").Date);
+            Assert.Equal(new[] { (1350d, 90d) }, Bounds<DiagramSegmentControl>(Days(diagram)[3]).Select(x => (x.Y, Math.Round(x.Height))));
+            Assert.Equal(new[] { new Rectangle(16, 1410 - 4, 8, 8) }, Bounds<Frame>(Days(diagram)[3]));
+            Assert.Equal(new[] { (0d, 370d) }, Bounds<DiagramSegmentControl>(Days(diagram)[4]).Select(x => (x.Y, x.Height)));
+            Assert.Equal(new[] { new Rectangle(16, 135 - 4, 8, 8) }, Bounds<Frame>(Days(diagram)[4]));
+        }
+
+        private static DiagramWithEventsDayControl[] Days(DiagramWithEventsRootControl diagram)
+        {
+            var days = diagram.FindByName<Grid>("grdContent").Children.OfType<Frame>().Select(x => (DiagramWithEventsDayControl)x.Content).ToArray();
+            foreach (var day in days)
+            {
+                day.Layout(new Rectangle(0, 0, 40, 1440));
+            }
+
+            return days;
+        }
+
+        private static Rectangle[] Bounds<T>(DiagramWithEventsDayControl day)
+        {
+            return day.Children.OfType<T>().Select(x => AbsoluteLayout.GetLayoutBounds((View)(object)x)).ToArray();
+        }
+
+        [Fact]
+        public void MonthDiagramHasARowPerDayNewestFirstAndDropsEmptyDaysOnceTheSettingIsOn()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-6).AddHours(21), 540, isNight: true);
+            AddSleep(today.AddDays(-5).AddHours(10), 90);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 4);
+            var month = Views<SleepWakeRelationRoot>().Single();
+            WaitFor(() => Days(month).Length == 31);
+
+            var days = Days(month);
+            Assert.Equal(Enumerable.Range(0, 31).Select(i => today.AddDays(-i)), days.Select(x => x.Data.Date));
+            Assert.Equal(new[] { $"{today.AddDays(-5):dd.MM} 01:30", $"{today.AddDays(-6):dd.MM} 09:00", $"{today.AddDays(-7):dd.MM} 00:00" }, days.Skip(5).Take(3).Select(Text));
+
+            // The bar's parts (night sleep, day sleep, wake) are as wide as their minutes.
+            Assert.Equal(new[] { 0d, 90, 240 }, days[5].Children.OfType<Grid>().Single().ColumnDefinitions.Select(x => x.Width.Value));
+            ((ToolbarItem)((Page)AppHost.CurrentPage).ToolbarItems.Last()).Command.Execute(null);
+            WaitFor(() => AppHost.CurrentPage.BindingContext is RatioDiagramSettingsViewModel);
+            ((RatioDiagramSettingsViewModel)AppHost.CurrentPage.BindingContext).RemoveEmptyDays = true;
+            var back = Shell.Current.GoToAsync("..");
+            WaitFor(() => back.IsCompleted && Days(month).Length < 31);
+
+            Assert.Equal(new[] { today.AddDays(-5), today.AddDays(-6) }, Days(month).Select(x => x.Data.Date));
+        }
+
+        private static SleepWakeRelationDay[] Days(SleepWakeRelationRoot month)
+        {
+            return All(month).OfType<SleepWakeRelationDay>().ToArray();
+        }
+
         /// <summary>The hour's cell, laid out 60 high as the renderer would.</summary>
         private static DiagramHourControl Hour(DiagramRootControl diagram, int column, int hour)
         {
@@ -175,6 +303,72 @@ namespace GallaNix.Tests
             Assert.Equal(new int?[] { 100, null, null, null, null, null, null }, points.Select(x => x.TotalSleepMinutes));
             Assert.Equal(new int?[] { null, null, null, 500, null, null, null }, points.Select(x => x.TotalSleepMinutesPrev));
             Assert.Equal(560d, ((NumericalAxis)chart.SecondaryAxis).Maximum);
+        }
+
+        [Fact]
+        public void ChartCardsShowTheMediansOfBothPeriodsAndATapTogglesAndKeepsItsSeries()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-6).AddHours(10), 100);
+            AddSleep(today.AddDays(-4).AddHours(10), 60);
+            AddSleep(today.AddDays(-4).AddHours(14), 20);
+            AddSleep(today.AddDays(-3).AddHours(21), 540, isNight: true);
+            AddSleep(today.AddDays(-2).AddHours(10), 30);
+            AddSleep(today.AddDays(-10).AddHours(9), 500);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 5);
+            var cards = Views<ChartMedianCardView>().ToArray();
+            WaitFor(() => cards[0].Value is StatisticTimeSpanValue x && x.Value > TimeSpan.Zero);
+
+            Assert.Equal(new[] { 90, 540, 80, 210, 500, 0, 500, 0 }.Select(x => StatisticValueView.GetText(new StatisticTimeSpanValue(TimeSpan.FromMinutes(x), default))),
+                cards.Select(x => All(x).OfType<StatisticValueView>().Single().Text));
+            Assert.Equal($"{LocalizedResources.SleepStats_Table_Median} ({StringHelper.GetDatePeriodHeader(today.AddDays(-13), today.AddDays(-7))})", Views<SettingsLabel>().Last().Text);
+
+            TouchEffect.GetCommand(cards[1]).Execute(null);
+            TouchEffect.GetCommand(cards[4]).Execute(null);
+            Assert.Equal(Color.Transparent, cards[1].BorderColor);
+            Assert.Equal(new[] { true, true, false, false, true, false, true, false }, SeriesVisibility());
+
+            vm = OpenStats();
+            Assert.True(vm.IsChartActive);
+            Assert.Equal(new[] { true, true, false, false, true, false, true, false }, SeriesVisibility());
+            Assert.Equal(Color.Transparent, Views<ChartMedianCardView>().ElementAt(1).BorderColor);
+        }
+
+        [Fact]
+        public void ChartRangeChosenWithTheStartPickerIsLimitedToThirtyDaysBackAndKeptAfterRestart()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 5);
+            var picker = All(Views<ChartRootControl>().Single()).OfType<DatePickerControl>().First();
+            UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, today.AddDays(-13)));
+            picker.OpenPickerCommand.Execute(null);
+            WaitFor(() => Points().Length == 14);
+
+            Assert.Equal(today.AddDays(-30), UserDialogs.Instance.DatePromptsShown.Last().MinimumDate);
+            Assert.Equal(today.AddDays(-13), Points()[0].Date);
+            OpenStats();
+            WaitFor(() => Points().Length == 14);
+            Assert.Equal(today.AddDays(-13), Points()[0].Date);
+        }
+
+        private static ChartRootControl.ChartDataItem[] Points()
+        {
+            return Views<ChartRootControl>().Single().ChartData.ToArray();
+        }
+
+        /// <summary>The chart's lines: total, its previous period, night, its previous, day, ..., wake.</summary>
+        private static bool[] SeriesVisibility()
+        {
+            return All(Views<ChartRootControl>().Single()).OfType<SfChart>().Single().Series.Select(x => x.IsVisible).ToArray();
+        }
+
+        private static string Text(View view)
+        {
+            return string.Join(" ", All(view).OfType<Label>().Select(x => x.Text ?? x.FormattedText?.ToString()).Where(x => !string.IsNullOrEmpty(x)));
         }
 
         private static double Minutes(StatisticValueBase value)
@@ -210,7 +404,7 @@ namespace GallaNix.Tests
         {
             AppHost.Restart();
             var shown = Shell.Current.GoToAsync("//table");
-            WaitFor(() => shown.IsCompleted);
+            WaitFor(() => shown.IsCompleted && AppHost.CurrentPage.BindingContext is SleepStatsViewModel { IsInitCompleted: true });
             var vm = (SleepStatsViewModel)AppHost.CurrentPage.BindingContext;
             if (unlock)
             {
