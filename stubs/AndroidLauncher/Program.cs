@@ -22,6 +22,8 @@ namespace AndroidLauncher
             }
 
             AndroidHost.Launch(activityType);
+            // The main thread runs what the opening page queued (its data loads) for a second.
+            MainLooper.RunUntil(() => false, TimeSpan.FromSeconds(1));
             var page = CurrentPage(Application.Current?.MainPage);
             if (page == null)
             {

@@ -391,7 +391,6 @@ namespace GallaNix.Tests
         private static void StartWithChild()
         {
             BillingStandIn.Clear();
-            MainLoop.Install();
             AppHost.Start();
             FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb
             {
@@ -437,54 +436,11 @@ namespace GallaNix.Tests
             WaitFor(() => vm.SelectedStatsType == view && !PopupNavigation.Instance.PopupStack.Any());
         }
 
-        /// <summary>Runs the app's queued continuations on the test thread until the condition holds.</summary>
+        /// <summary>Runs the app's main thread until the condition holds.</summary>
         private static void WaitFor(Func<bool> condition)
         {
-            for (var i = 0; i < 200 && !condition(); i++)
-            {
-                MainLoop.Pump();
-            }
-
-            MainLoop.Pump();
-        }
-
-        /// <summary>
-        /// The device's one UI thread: awaits in the app resume here, one at a time, as on a phone.
-        /// </summary>
-        private sealed class MainLoop : SynchronizationContext
-        {
-            private static readonly MainLoop Current = new MainLoop();
-            private readonly Queue<(SendOrPostCallback, object)> _queue = new Queue<(SendOrPostCallback, object)>();
-
-            public static void Install() => SetSynchronizationContext(Current);
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                lock (_queue)
-                {
-                    _queue.Enqueue((d, state));
-                }
-            }
-
-            public static void Pump()
-            {
-                Thread.Sleep(10);
-                while (true)
-                {
-                    (SendOrPostCallback Callback, object State) item;
-                    lock (Current._queue)
-                    {
-                        if (Current._queue.Count == 0)
-                        {
-                            return;
-                        }
-
-                        item = Current._queue.Dequeue();
-                    }
-
-                    item.Callback(item.State);
-                }
-            }
+            AppHost.Until(condition, 2000);
+            AppHost.Settle(10);
         }
 
         private static IEnumerable<T> Views<T>()
