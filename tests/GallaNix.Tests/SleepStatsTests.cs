@@ -13,6 +13,8 @@ using GallaNix.Areas.Settings.ViewModels;
 using GallaNix.Areas.SleepStats.Controls.DiagramWithEvents;
 using GallaNix.DAL.Models.Events;
 using GallaNix.Areas.SleepStats.Controls.WeekReviewText;
+using GallaNix.Areas.SleepStats.Controls.WeekReview;
+using GallaNix.Areas.SleepStats.Models.Stats.Base;
 using GallaNix.Infrastructure.Controls.Pickers;
 using Acr.UserDialogs;
 using GallaNix.Areas.SleepStats.Models.Diagram;
@@ -105,6 +107,28 @@ namespace GallaNix.Tests
         }
 
         [Fact]
+        public void WeekReviewColoursEachDaysBarByTheChildsNorm()
+        {
+            // Anna is 7-8 months old over the week: day sleep norm 3 h - 3 h 30 min.
+            var today = DateTime.Today;
+            StartWithChild();
+            AddSleep(today.AddDays(-5).AddHours(10), 120);
+            AddSleep(today.AddDays(-3).AddHours(10), 190);
+            AddSleep(today.AddDays(-2).AddHours(10), 240);
+            OpenStats(unlock: true);
+
+            WaitFor(() => Views<WeekReviewRowControl>().Any());
+            var row = Views<WeekReviewRowControl>().Single(x => x.Header == LocalizedResources.DaySleep);
+            var model = row.FindByName<ColumnSeries>("primarySeries").ColorModel;
+
+            Assert.Equal(ChartColorPalette.Custom, model.Palette);
+            Assert.Equal(new[] { ColorsNew.NegativeBorderLight, ColorsNew.PositiveBorderLight, ColorsNew.NeutralBorderLight },
+                new[] { 1, 3, 4 }.Select(i => model.CustomBrushes[i]));
+            Assert.Equal(new[] { IndicatorColorType.LessNorm, IndicatorColorType.Norm, IndicatorColorType.GreatNorm },
+                new[] { 1, 3, 4 }.Select(i => row.Data[i].ColorType));
+        }
+
+        [Fact]
         public void WeekReviewTextShowsTheSevenDaysEndingOnTheChosenDateWithTheirValuesAndMedian()
         {
             var today = DateTime.Today;
@@ -175,6 +199,26 @@ namespace GallaNix.Tests
             var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
             WaitFor(() => list.CurrentDate == night.Date.AddDays(1));
             Assert.Equal(night.Date.AddDays(1), list.CurrentDate);
+        }
+
+        [Fact]
+        public void DiagramTapOnAWakeShowsItsInterval()
+        {
+            var day = DateTime.Today.AddDays(-3);
+            StartWithChild();
+            AddSleep(day.AddHours(10), 60);
+            AddSleep(day.AddHours(13.5), 60);
+            var vm = OpenStats(unlock: true);
+            ChooseView(vm, 2);
+            var diagram = Views<DiagramRootControl>().Single();
+            WaitFor(() => Bars(diagram, 4, 12).Any());
+
+            Assert.Equal(new[] { (0d, 60d, DiagramSegmentType.Wake) }, Bars(diagram, 4, 12));
+            TouchEffect.GetCommand(Hour(diagram, 4, 12).Children.OfType<DiagramSegmentControl>().Single()).Execute(null);
+            WaitFor(() => PopupNavigation.Instance.PopupStack.Any());
+            var dialog = Assert.IsType<SleepDiagramWakeInfoDialog>(PopupNavigation.Instance.PopupStack.Single());
+            Assert.Equal("11:00 - 13:30", dialog.FindByName<Label>("lblInterval").Text);
+            Assert.Equal($"({StringHelper.GetDurationString(TimeSpan.FromMinutes(150))})", dialog.FindByName<Label>("lblDuration").Text);
         }
 
         [Fact]
