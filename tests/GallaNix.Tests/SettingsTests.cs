@@ -3,6 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.StandIn;
 using GallaNix.Areas.Additional.ViewModels;
+using GallaNix.Areas.Billing.ViewModels;
+using GallaNix.Areas.SleepStats.ViewModels;
+using Plugin.InAppBilling;
+using GallaNix.Areas.SleepStats.Controls.Chart;
+using Syncfusion.SfChart.XForms;
+using XamarinForms.Core.Controls.BottomSheets.Models;
 using GallaNix.Areas.Settings.ViewModels;
 using GallaNix.Areas.SleepEditor.ViewModels;
 using GallaNix.Areas.SleepList.ViewModels;
@@ -248,6 +254,40 @@ namespace GallaNix.Tests
             Run(list, null);
             Assert.DoesNotContain(first.Header, list.SleepListItems.OfType<ISleepStatistic>().Select(x => x.Text));
             Assert.NotEmpty(list.SleepListItems.OfType<ISleepStatistic>());
+        }
+
+        [Fact]
+        public void ASeriesSwitchedOffInChartSettingsIsHiddenOnTheStatsChart()
+        {
+            StartWithChild();
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = 1, StartTime = DateTime.Today.AddDays(-2).AddHours(10), EndTime = DateTime.Today.AddDays(-2).AddHours(11) });
+            var shown = Shell.Current.GoToAsync("//table");
+            AppHost.Until(() => shown.IsCompleted && AppHost.CurrentPage.BindingContext is SleepStatsViewModel { IsInitCompleted: true });
+            var stats = (SleepStatsViewModel)AppHost.CurrentPage.BindingContext;
+            BillingStandIn.AddPurchase("babysleeptracker_fullversion", ItemType.InAppPurchase);
+            stats.BuyCommand.Execute(null);
+            AppHost.Until(() => AppHost.CurrentPage.BindingContext is BillingViewModel);
+            ((BillingViewModel)AppHost.CurrentPage.BindingContext).RestoreCommand.Execute(null);
+            AppHost.Until(() => App.IsFullVersion);
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
+            stats.ShowChangeModeMenuCommand.Execute(null);
+            AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count > 0);
+            var item = Descendants(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext).OfType<BottomSheetItem>().First(x => (int)x.CommandParameter == 5);
+            item.Command.Execute(item.CommandParameter);
+            AppHost.Until(() => stats.IsChartActive && !PopupNavigation.Instance.PopupStack.Any());
+            var chart = Descendants(Descendants(AppHost.CurrentPage).OfType<ChartRootControl>().Single()).OfType<SfChart>().Single();
+            Assert.True(chart.Series[2].IsVisible && chart.Series[0].DataMarker.ShowLabel);
+
+            var main = OpenMainSettings(start: false);
+            main.GoToChartSettingsCommand.Execute(null);
+            AppHost.Settle();
+            var settings = (ChartSettingsViewModel)AppHost.CurrentPage.BindingContext;
+            settings.IsNightSleepVisible = false;
+            settings.IsTotalSleepLabelsVisible = false;
+            AppHost.Wait(Shell.Current.GoToAsync("//table"));
+            AppHost.Settle();
+            Assert.Equal(new[] { true, false, false, false, true, false, true, false }, chart.Series.Select(x => x.IsVisible));
+            Assert.False(chart.Series[0].DataMarker.ShowLabel);
         }
 
         private static void SaveInDialog<TViewModel>(System.Windows.Input.ICommand open, Action<TViewModel> edit, object parameter = null)
