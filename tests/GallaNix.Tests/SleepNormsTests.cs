@@ -7,6 +7,11 @@ using GallaNix.Areas.SleepNorms.ViewModels;
 using GallaNix.Areas.SleepNorms.ViewModels.Items;
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Models.Norms;
+using GallaNix.DAL.Models.Sleeps;
+using GallaNix.Areas.SleepList.ViewModels;
+using GallaNix.Areas.SleepStats.Models.Stats;
+using GallaNix.Areas.SleepStats.Models.Stats.Base;
+using GallaNix.Models;
 using GallaNix.Infrastructure.Services;
 using GallaNix.DAL.Repositories;
 using GallaNix.Resources;
@@ -49,6 +54,28 @@ namespace GallaNix.Tests
             Run(list, list.ResetNormsCommand);
             Assert.Equal(13, FastContainer.Resolve<ISleepNormRepository>().GetAll().Length);
             Assert.Equal(13, list.Items.Count);
+        }
+
+        [Fact]
+        public void ADisabledNormGivesTheSleepListNoBadges()
+        {
+            var day = DateTime.Today.AddDays(-1);
+            StartWithChild(6, new SleepItemDb { ChildId = 1, StartTime = day.AddHours(9), EndTime = day.AddHours(10) });
+            Assert.Equal(IndicatorColorType.LessNorm, DaySleepBadge(day));
+            var list = ShowNorms();
+            // The norm for the child's age on that day (five or six months, by the calendar) is the one disabled.
+            var norm = FastContainer.Resolve<ISleepNormsFacade>().GetNormForDate(day);
+            Choose(list, list.Items.Single(x => x.Id == norm.Id), LocalizedResources.Disable_Verb);
+            Assert.Equal(IndicatorColorType.NoIndicator, DaySleepBadge(day));
+        }
+
+        /// <summary>The badge of the day sleep figure in the sleep list's statistics for that day.</summary>
+        private static IndicatorColorType DaySleepBadge(DateTime day)
+        {
+            AppHost.Wait(Shell.Current.GoToAsync("//tab_list/list"));
+            var vm = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            Run(vm, vm.CurrentDate == day ? null : vm.PreviousDayCommand);
+            return ((StatisticTimeSpanValue)vm.SleepListItems.OfType<DaySleepStatistic>().Single().Value).ColorType;
         }
 
         [Fact]
@@ -122,9 +149,21 @@ namespace GallaNix.Tests
 
         private static SleepNormsListViewModel OpenNorms(int months)
         {
+            StartWithChild(months);
+            return ShowNorms();
+        }
+
+        private static void StartWithChild(int months, params SleepItemDb[] sleeps)
+        {
             AppHost.Start();
             FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Anna", IsSelected = true, Birthday = DateTime.Today.AddMonths(-months) });
+            foreach (var sleep in sleeps)
+                FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
             AppHost.Restart();
+        }
+
+        private static SleepNormsListViewModel ShowNorms()
+        {
             AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
             Run(misc, misc.GoToIndicatorsCommand);
