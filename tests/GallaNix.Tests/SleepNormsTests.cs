@@ -61,21 +61,22 @@ namespace GallaNix.Tests
         {
             var day = DateTime.Today.AddDays(-1);
             StartWithChild(6, new SleepItemDb { ChildId = 1, StartTime = day.AddHours(9), EndTime = day.AddHours(10) });
-            Assert.Equal(IndicatorColorType.LessNorm, DaySleepBadge(day));
+            Assert.True(AppHost.Until(() => DaySleepBadge(day) == IndicatorColorType.LessNorm));
             var list = ShowNorms();
             // The norm for the child's age on that day (five or six months, by the calendar) is the one disabled.
             var norm = FastContainer.Resolve<ISleepNormsFacade>().GetNormForDate(day);
             Choose(list, list.Items.Single(x => x.Id == norm.Id), LocalizedResources.Disable_Verb);
-            Assert.Equal(IndicatorColorType.NoIndicator, DaySleepBadge(day));
+            // The list reloads its figures when it appears again.
+            Assert.True(AppHost.Until(() => DaySleepBadge(day) == IndicatorColorType.NoIndicator));
         }
 
-        /// <summary>The badge of the day sleep figure in the sleep list's statistics for that day.</summary>
-        private static IndicatorColorType DaySleepBadge(DateTime day)
+        /// <summary>The badge of the day sleep figure in the sleep list's statistics for that day, if shown.</summary>
+        private static IndicatorColorType? DaySleepBadge(DateTime day)
         {
             AppHost.Wait(Shell.Current.GoToAsync("//tab_list/list"));
             var vm = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
             Run(vm, vm.CurrentDate == day ? null : vm.PreviousDayCommand);
-            return ((StatisticTimeSpanValue)vm.SleepListItems.OfType<DaySleepStatistic>().Single().Value).ColorType;
+            return (vm.SleepListItems.OfType<DaySleepStatistic>().SingleOrDefault()?.Value as StatisticTimeSpanValue)?.ColorType;
         }
 
         [Fact]
