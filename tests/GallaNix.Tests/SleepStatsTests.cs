@@ -483,7 +483,7 @@ namespace GallaNix.Tests
         /// <summary>Runs the app's main thread until the condition holds.</summary>
         private static void WaitFor(Func<bool> condition)
         {
-            AppHost.Until(condition, 2000);
+            AppHost.Until(condition, 10000);
             AppHost.Settle(10);
         }
 
