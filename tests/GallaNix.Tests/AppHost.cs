@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.StandIn;
@@ -72,6 +73,21 @@ namespace GallaNix.Tests
         {
             Assert.True(Until(() => task.IsCompleted), "The app's task did not end.");
             task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Every element under the given one, in tree order.
+        /// </summary>
+        public static IEnumerable<Element> Descendants(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var descendant in Descendants(child))
+                {
+                    yield return descendant;
+                }
+            }
         }
 
         private static App Launch()

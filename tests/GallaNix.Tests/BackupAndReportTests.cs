@@ -190,16 +190,9 @@ namespace GallaNix.Tests
         {
             AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
-            Until(() => misc.IsInitCompleted);
+            AppHost.Until(() => misc.IsInitCompleted, 5000);
             Run(misc.GoToBackupCommand);
             return (BackupViewModel)AppHost.CurrentPage.BindingContext;
-        }
-
-        /// <summary>Waits (up to 5 s) for the page's own loading, which blocks taps until it ends.</summary>
-        private static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 50 && !done(); i++)
-                AppHost.Settle(100);
         }
 
         /// <summary>Runs a bound command to its end (an AsyncCommand's task), then lets queued work finish.</summary>

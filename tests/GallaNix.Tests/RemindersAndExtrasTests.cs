@@ -63,13 +63,13 @@ namespace GallaNix.Tests
             var intervalPicker = Tree(dialog).OfType<TimePickerControl>().First();
             Assert.Equal("01:30", ((Label)intervalPicker.ContentView).FormattedText.ToString());
             Run(((NotificationEditorDialogViewModel)dialog.BindingContext).SaveCommand);
-            Until(() => list.Notifications.Count == 2);
+            AppHost.Until(() => list.Notifications.Count == 2, 6000);
 
             var first = list.Notifications.First();
             first.Command.Execute(first);
             AppHost.Settle();
             TapSheetItem();
-            Until(() => list.Notifications.Count == 1);
+            AppHost.Until(() => list.Notifications.Count == 1, 6000);
             Assert.DoesNotContain(list.Notifications, x => x.NotificationId == first.NotificationId);
         }
 
@@ -84,7 +84,7 @@ namespace GallaNix.Tests
             editor.Date = DateTime.Today.AddDays(1);
             editor.Time = new TimeSpan(10, 15, 30);
             Run(editor.SaveCommand);
-            Until(() => list.Notifications.Count == 1);
+            AppHost.Until(() => list.Notifications.Count == 1, 6000);
 
             Assert.Equal(DateTime.Today.AddDays(1).AddHours(10.25), NotificationCenter.Current.GetPendingNotificationList().Result.Single().Schedule.NotifyTime);
             Assert.Equal($"10:15, {DateTime.Today.AddDays(1):dd MMM}", list.Notifications.Single().DateString);
@@ -169,7 +169,7 @@ namespace GallaNix.Tests
             var advisers = OpenFromSettings<AdvisersViewModel>(m => m.GoToAdvisersCommand);
             var adviser = advisers.Items.Single();
             adviser.TapCommand.Execute(adviser);
-            Until(() => AppHost.CurrentPage.BindingContext is AdviserDetailsViewModel);
+            AppHost.Until(() => AppHost.CurrentPage.BindingContext is AdviserDetailsViewModel, 6000);
 
             var details = (AdviserDetailsViewModel)AppHost.CurrentPage.BindingContext;
             Assert.Equal(adviser.Name, details.PageTitle);
@@ -192,7 +192,7 @@ namespace GallaNix.Tests
             NotificationCenter.Current.CancelAll();
             AppHost.Wait(Shell.Current.GoToAsync(Routes.NotificationListPage));
             var list = (NotificationListViewModel)AppHost.CurrentPage.BindingContext;
-            Until(() => list.IsInitCompleted);
+            AppHost.Until(() => list.IsInitCompleted, 6000);
             return list;
         }
 
@@ -204,16 +204,16 @@ namespace GallaNix.Tests
             var editor = (NotificationEditorDialogViewModel)PopupNavigation.Instance.PopupStack.OfType<NotificationEditorDialogView>().Single().BindingContext;
             editor.Interval = interval;
             Run(editor.SaveCommand);
-            Until(() => list.Notifications.Count > count);
+            AppHost.Until(() => list.Notifications.Count > count, 6000);
         }
 
         private static T OpenFromSettings<T>(Func<MiscViewModel, ICommand> command)
         {
             AppHost.Wait(Shell.Current.GoToAsync("//profiles"));
             var misc = (MiscViewModel)AppHost.CurrentPage.BindingContext;
-            Until(() => misc.IsInitCompleted);
+            AppHost.Until(() => misc.IsInitCompleted, 6000);
             Run(command(misc));
-            Until(() => AppHost.CurrentPage.BindingContext is T);
+            AppHost.Until(() => AppHost.CurrentPage.BindingContext is T, 6000);
             return (T)AppHost.CurrentPage.BindingContext;
         }
 
@@ -236,12 +236,6 @@ namespace GallaNix.Tests
         private static IEnumerable<Element> Tree(Element root)
         {
             return new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Tree));
-        }
-
-        private static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 60 && !done(); i++)
-                AppHost.Settle(100);
         }
 
         private static void Run(ICommand command)

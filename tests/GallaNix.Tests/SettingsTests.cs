@@ -272,10 +272,10 @@ namespace GallaNix.Tests
             AppHost.Wait(Shell.Current.GoToAsync(".."));
             stats.ShowChangeModeMenuCommand.Execute(null);
             AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count > 0);
-            var item = Descendants(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext).OfType<BottomSheetItem>().First(x => (int)x.CommandParameter == 5);
+            var item = AppHost.Descendants(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext).OfType<BottomSheetItem>().First(x => (int)x.CommandParameter == 5);
             item.Command.Execute(item.CommandParameter);
             AppHost.Until(() => stats.IsChartActive && !PopupNavigation.Instance.PopupStack.Any());
-            var chart = Descendants(Descendants(AppHost.CurrentPage).OfType<ChartRootControl>().Single()).OfType<SfChart>().Single();
+            var chart = AppHost.Descendants(AppHost.Descendants(AppHost.CurrentPage).OfType<ChartRootControl>().Single()).OfType<SfChart>().Single();
             Assert.True(chart.Series[2].IsVisible && chart.Series[0].DataMarker.ShowLabel);
 
             var main = OpenMainSettings(start: false);
@@ -314,16 +314,11 @@ namespace GallaNix.Tests
         /// <summary>Taps the settings row with this text on the current page.</summary>
         private static void Tap(string text)
         {
-            var row = Descendants(AppHost.CurrentPage).OfType<SettingsSelectableView>().Single(r => r.Text == text);
+            var row = AppHost.Descendants(AppHost.CurrentPage).OfType<SettingsSelectableView>().Single(r => r.Text == text);
             var command = TouchEffect.GetCommand(row);
             Assert.NotNull(command);
             command.Execute(TouchEffect.GetCommandParameter(row));
             AppHost.Settle();
-        }
-
-        private static IEnumerable<Element> Descendants(Element element)
-        {
-            return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
 
         private static void StartWithChild(int months = 6)

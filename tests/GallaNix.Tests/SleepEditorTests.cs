@@ -40,9 +40,9 @@ namespace GallaNix.Tests
 
             Run(list.AddSleepToolbarCommand);
             var editor = Editor();
-            var common = Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
-            var timePickers = Descendants(common).OfType<TimePickerControl>().ToArray();
-            var datePickers = Descendants(common).OfType<DatePickerControl>().ToArray();
+            var common = AppHost.Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
+            var timePickers = AppHost.Descendants(common).OfType<TimePickerControl>().ToArray();
+            var datePickers = AppHost.Descendants(common).OfType<DatePickerControl>().ToArray();
             Pick(datePickers[0], day);
             Pick(timePickers[0], new TimeSpan(23, 0, 0));
             Pick(timePickers[1], new TimeSpan(1, 0, 0));
@@ -53,25 +53,25 @@ namespace GallaNix.Tests
             var placeDialog = (SleepPlaceEditorDialog)PopupNavigation.Instance.PopupStack.Single();
             ((SleepPlaceEditorDialogViewModel)placeDialog.BindingContext).Comment = "Pram";
             Run(((SleepPlaceEditorDialogViewModel)placeDialog.BindingContext).SaveCommand);
-            Until(() => editor.SleepPlaces.Count == 4);
-            var pram = Descendants(common).OfType<FlatCheckBox>().Single(x => x.Text == "Pram");
+            Assert.True(AppHost.Until(() => editor.SleepPlaces.Count == 4, 5000));
+            var pram = AppHost.Descendants(common).OfType<FlatCheckBox>().Single(x => x.Text == "Pram");
             pram.IsChecked = true;
 
             Run(editor.AddTagCommand);
             var tagDialog = (TagEditorDialog)PopupNavigation.Instance.PopupStack.Single();
             ((TagEditorDialogViewModel)tagDialog.BindingContext).Header = "Teething";
             Run(((TagEditorDialogViewModel)tagDialog.BindingContext).SaveCommand);
-            Until(() => editor.SelectedTags.Count == 1);
+            Assert.True(AppHost.Until(() => editor.SelectedTags.Count == 1, 5000));
             editor.Comment = "calm";
             Run(editor.SaveCommand);
-            Until(() => AppHost.CurrentPage != null && AppHost.CurrentPage.BindingContext == list);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage != null && AppHost.CurrentPage.BindingContext == list, 5000));
 
             var stored = FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single();
             Assert.Equal((day.AddHours(23), day.AddHours(25), true, "calm"), (stored.StartTime, stored.EndTime.Value, stored.IsNight, stored.Comment));
             Assert.Equal("Pram", FastContainer.Resolve<ISleepPlacesFacade>().GetById(stored.Place.Value).Header);
 
             Run(list.PreviousDayCommand);
-            Until(() => !list.InputTransparent);
+            Assert.True(AppHost.Until(() => !list.InputTransparent, 5000));
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
             editor = Editor();
             Assert.Equal(("calm", "Pram", "Teething"), (editor.Comment, editor.SleepPlaces.Single(x => x.IsSelected).Header, editor.SelectedTags.Single().Header));
@@ -81,11 +81,11 @@ namespace GallaNix.Tests
             var seededTag = tagPicker.Tags.First(x => !x.IsSelected);
             Run(tagPicker.SelectTagCommand, seededTag);
             Run(tagPicker.SaveCommand);
-            Until(() => editor.SelectedTags.Count == 2);
-            var chipDelete = Descendants(AppHost.CurrentPage).OfType<ImageButton>().Single(x => x.BindingContext == editor.SelectedTags.Single(t => t.Id == seededTag.Id));
+            Assert.True(AppHost.Until(() => editor.SelectedTags.Count == 2, 5000));
+            var chipDelete = AppHost.Descendants(AppHost.CurrentPage).OfType<ImageButton>().Single(x => x.BindingContext == editor.SelectedTags.Single(t => t.Id == seededTag.Id));
             Run(chipDelete.Command, chipDelete.CommandParameter);
             Run(editor.SaveCommand);
-            Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent, 5000));
             Assert.Equal("woke once", FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Comment);
             Assert.Equal(3, FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id).Single().TagId);
 
@@ -93,7 +93,7 @@ namespace GallaNix.Tests
             Editor();
             FormsHost.AlertAnswers.Enqueue(true);
             Run(AppHost.CurrentPage.ToolbarItems.Single().Command);
-            Until(() => AppHost.CurrentPage.BindingContext == list);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list, 5000));
             Assert.Null(FastContainer.Resolve<ISleepRepository>().GetById(stored.Id));
             Assert.Empty(FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id));
         }
@@ -113,7 +113,7 @@ namespace GallaNix.Tests
                 new SleepItemDb { ChildId = 1, StartTime = day.AddHours(7), EndTime = day.AddHours(9) });
             FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = 1, SleepId = 1, StartDate = day.AddHours(10.5), Type = 1 });
             Run(list.PreviousDayCommand);
-            Until(() => !list.InputTransparent);
+            Assert.True(AppHost.Until(() => !list.InputTransparent, 5000));
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(x => x.Id == 1), LocalizedResources.Edit_Verb);
             var editor = Editor();
 
@@ -140,8 +140,8 @@ namespace GallaNix.Tests
             TapMenu(row, LocalizedResources.SleepEventsEditor_Add);
             var dialog = (EventEditorDialog)PopupNavigation.Instance.PopupStack.Single();
             var dialogModel = (EventEditorDialogViewModel)dialog.BindingContext;
-            var timePicker = Descendants(dialog).OfType<TimePickerControl>().Single();
-            var datePicker = Descendants(dialog).OfType<DatePickerControl>().Single();
+            var timePicker = AppHost.Descendants(dialog).OfType<TimePickerControl>().Single();
+            var datePicker = AppHost.Descendants(dialog).OfType<DatePickerControl>().Single();
             Assert.Equal((start, DateTime.Today), (datePicker.MinimumDate.Value, datePicker.MaximumDate.Value));
             Pick(datePicker, start.Date);
             Assert.Equal((new TimeSpan(22, 0, 0), new TimeSpan(23, 59, 0)), (timePicker.MinimumTime.Value, timePicker.MaximumTime.Value));
@@ -149,14 +149,14 @@ namespace GallaNix.Tests
             Pick(timePicker, new TimeSpan(2, 15, 0));
             var now = DateTime.Now;
             var feedingTime = DateTime.Today.AddHours(2.25) < now ? DateTime.Today.AddHours(2.25) : now.AddSeconds(-now.Second).AddMilliseconds(-now.Millisecond);
-            Descendants(dialog).OfType<FlatCheckBox>().Single(x => x.Text == LocalizedResources.Food).IsChecked = true;
+            AppHost.Descendants(dialog).OfType<FlatCheckBox>().Single(x => x.Text == LocalizedResources.Food).IsChecked = true;
             Run(dialogModel.SaveCommand);
 
             var events = FastContainer.Resolve<IEventsRepository>();
             var feeding = events.GetEventsBySleep(1).Single();
             Assert.Equal((feedingTime, 1, 1), (feeding.StartDate, feeding.Type.Value, feeding.ChildId));
 
-            Until(() => !list.InputTransparent);
+            Assert.True(AppHost.Until(() => !list.InputTransparent, 5000));
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
             var editor = Editor();
             Run(editor.AddEventCommand);
@@ -170,7 +170,7 @@ namespace GallaNix.Tests
             dialogModel.Comment = "bottle";
             Run(dialogModel.SaveCommand);
             Run(editor.SaveCommand);
-            Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent, 5000));
             var stored = events.GetEventsBySleep(1).OrderBy(x => x.Id).ToArray();
             Assert.Equal(new[] { (1, "bottle"), (0, null) }, stored.Select(x => (x.Type.Value, x.Comment)));
 
@@ -179,7 +179,7 @@ namespace GallaNix.Tests
             Tap(AppHost.CurrentPage, editor.Events.Single(x => x.InnerItem.Id == feeding.Id));
             TapSheet(LocalizedResources.Common_Remove);
             Run(editor.SaveCommand);
-            Until(() => AppHost.CurrentPage.BindingContext == list);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list, 5000));
             Assert.Equal(0, events.GetEventsBySleep(1).Single().Type);
         }
 
@@ -194,7 +194,7 @@ namespace GallaNix.Tests
 
             AppHost.Restart();
             var list = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
-            Until(() => list.IsInitCompleted && !list.InputTransparent);
+            Assert.True(AppHost.Until(() => list.IsInitCompleted && !list.InputTransparent, 5000));
             return list;
         }
 
@@ -207,19 +207,19 @@ namespace GallaNix.Tests
         private static void TapSheet(string action)
         {
             var sheet = PopupNavigation.Instance.PopupStack.Last();
-            Tap(sheet, Descendants(sheet).Select(x => x.BindingContext).OfType<BottomSheetItem>().First(x => x.Text == action));
+            Tap(sheet, AppHost.Descendants(sheet).Select(x => x.BindingContext).OfType<BottomSheetItem>().First(x => x.Text == action));
         }
 
         /// <summary>Taps the view that shows the given item, as a finger on its touch effect.</summary>
         private static void Tap(Element root, object item)
         {
-            var view = Descendants(root).OfType<View>().First(x => x.BindingContext == item && TouchEffect.GetCommand(x) != null);
+            var view = AppHost.Descendants(root).OfType<View>().First(x => x.BindingContext == item && TouchEffect.GetCommand(x) != null);
             Run(TouchEffect.GetCommand(view), TouchEffect.GetCommandParameter(view));
         }
 
         private static SleepEditorViewModel Editor()
         {
-            Until(() => AppHost.CurrentPage is SleepEditorPage page && ((SleepEditorViewModel)page.BindingContext).IsInitCompleted);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage is SleepEditorPage page && ((SleepEditorViewModel)page.BindingContext).IsInitCompleted, 5000));
             return (SleepEditorViewModel)AppHost.CurrentPage.BindingContext;
         }
 
@@ -253,28 +253,6 @@ namespace GallaNix.Tests
             UserDialogs.Instance.DatePromptAnswers.Enqueue(new DatePromptResult(true, date));
             picker.OpenPickerCommand.Execute(null);
             AppHost.Settle(50);
-        }
-
-        private static void Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-            {
-                AppHost.Settle(50);
-            }
-
-            Assert.True(condition());
-        }
-
-        private static System.Collections.Generic.IEnumerable<Element> Descendants(Element root)
-        {
-            foreach (var child in ((IElementController)root).LogicalChildren)
-            {
-                yield return child;
-                foreach (var descendant in Descendants(child))
-                {
-                    yield return descendant;
-                }
-            }
         }
     }
 }

@@ -75,7 +75,7 @@ namespace GallaNix.Tests
             FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = 1, StartTime = DateTime.Now.AddSeconds(-1) });
             FormsHost.FireTimers();
 
-            Until(() => vm.SleepListItems.First() is SleepItemViewModel { EndTime: null });
+            Assert.True(AppHost.Until(() => vm.SleepListItems.First() is SleepItemViewModel { EndTime: null }, 5000));
             Assert.Equal(LocalizedResources.SleepList_StopSleep, vm.FastActionHeader);
         }
 
@@ -119,13 +119,13 @@ namespace GallaNix.Tests
             Assert.Equal(LocalizedResources.SleepList_StartSleep, vm.FastActionHeader);
 
             Execute(vm.StartStopSleepCommand);
-            Until(() => vm.FastActionHeader == LocalizedResources.SleepList_StopSleep);
+            Assert.True(AppHost.Until(() => vm.FastActionHeader == LocalizedResources.SleepList_StopSleep, 5000));
             var started = sleeps.GetById(3);
             Assert.True(DateTime.Now - started.StartTime < TimeSpan.FromMinutes(1));
             Assert.Equal((isNight, place, (DateTime?)null), (started.IsNight, started.Place, started.EndTime));
 
             Execute(vm.StartStopSleepCommand);
-            Until(() => vm.FastActionHeader == LocalizedResources.SleepList_StartSleep);
+            Assert.True(AppHost.Until(() => vm.FastActionHeader == LocalizedResources.SleepList_StartSleep, 5000));
             Assert.True(sleeps.GetById(3).EndTime >= started.StartTime);
         }
 
@@ -139,7 +139,7 @@ namespace GallaNix.Tests
             Execute(vm.PreviousDayCommand);
             Assert.True(vm.IsFastButtonVisible);
             Execute(vm.StartStopSleepCommand);
-            Until(() => !vm.IsFastButtonVisible);
+            Assert.True(AppHost.Until(() => !vm.IsFastButtonVisible, 5000));
             Assert.NotNull(FastContainer.Resolve<ISleepRepository>().GetById(1).EndTime);
         }
 
@@ -152,10 +152,10 @@ namespace GallaNix.Tests
             Assert.Equal(new[] { LocalizedResources.DreamsViewModel_StopNow, LocalizedResources.DreamsViewModel_EditNow, LocalizedResources.DreamsViewModel_AddNow },
                 SheetItems().Select(x => x.Text));
             TapSheet(LocalizedResources.DreamsViewModel_StopNow);
-            Until(() => FastContainer.Resolve<ISleepRepository>().GetById(1).EndTime != null);
+            Assert.True(AppHost.Until(() => FastContainer.Resolve<ISleepRepository>().GetById(1).EndTime != null, 5000));
 
             Execute(vm.AddSleepToolbarCommand);
-            Until(() => AppHost.CurrentPage is SleepEditorPage);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage is SleepEditorPage, 5000));
         }
 
         [Fact]
@@ -168,21 +168,21 @@ namespace GallaNix.Tests
             var comment = (CommentDialogViewModel)Popup<CommentDialog>().BindingContext;
             comment.Comment = "teething";
             Execute(comment.SaveCommand);
-            Until(() => Nap(vm, 9)?.Comment == "teething");
+            Assert.True(AppHost.Until(() => Nap(vm, 9)?.Comment == "teething", 5000));
             Assert.Equal("teething", FastContainer.Resolve<ISleepRepository>().GetById(2).Comment);
 
             var tagsVm = OpenTags(vm);
             foreach (var tag in tagsVm.Tags)
                 tagsVm.SelectTagCommand.Execute(tag);
             Execute(tagsVm.SaveCommand);
-            Until(() => Nap(vm, 9)?.Tags.Length == 2);
+            Assert.True(AppHost.Until(() => Nap(vm, 9)?.Tags.Length == 2, 5000));
             Assert.Equal(2, FastContainer.Resolve<ITagsFacade>().GetRelationsForSleep(2).Length);
 
             // Choosing again replaces the relations; closing without saving keeps them.
             tagsVm = OpenTags(vm);
             tagsVm.SelectTagCommand.Execute(tagsVm.Tags[0]);
             Execute(tagsVm.SaveCommand);
-            Until(() => Nap(vm, 9)?.Tags.Length == 1);
+            Assert.True(AppHost.Until(() => Nap(vm, 9)?.Tags.Length == 1, 5000));
             tagsVm = OpenTags(vm);
             tagsVm.SelectTagCommand.Execute(tagsVm.Tags[0]);
             AppHost.Wait(PopupNavigation.Instance.PopAsync());
@@ -218,10 +218,10 @@ namespace GallaNix.Tests
             Execute(figure.Command, figure);
             Assert.Contains(LocalizedResources.Common_BuyFullVersion, FormsHost.Alerts.Last().Buttons);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
-            Until(() => App.IsRewardedAdsDisabled);
+            Assert.True(AppHost.Until(() => App.IsRewardedAdsDisabled, 5000));
 
             Execute(figure.Command, figure);
-            var cells = Descendants(Popup<SleepListStatsInfoDialog>()).OfType<SleepListStatsInfoDialogCellControl>().Select(x => x.Data).ToArray();
+            var cells = AppHost.Descendants(Popup<SleepListStatsInfoDialog>()).OfType<SleepListStatsInfoDialogCellControl>().Select(x => x.Data).ToArray();
             Assert.Equal(new[] { Day.AddDays(-1), Day }, cells.Select(x => x.Date));
             Assert.Equal(TimeSpan.FromMinutes(60), ((StatisticTimeSpanValue)cells[0].Value).Value);
             Assert.Equal(TimeSpan.FromMinutes(90), ((StatisticTimeSpanValue)cells[0].Comparsion).Value);
@@ -241,7 +241,7 @@ namespace GallaNix.Tests
 
             EnableRows();
             vm.ForceRefresh();
-            Until(() => !vm.SleepListItems.OfType<StatsHeaderItemViewModel>().Any());
+            Assert.True(AppHost.Until(() => !vm.SleepListItems.OfType<StatsHeaderItemViewModel>().Any(), 5000));
             Assert.Empty(vm.SleepListItems.OfType<DoubleSleepStatisticContainer>());
         }
 
@@ -268,7 +268,7 @@ namespace GallaNix.Tests
             settings?.Invoke();
             AppHost.Restart();
             SleepListViewModel vm = null;
-            Until(() => (vm = AppHost.CurrentPage?.BindingContext as SleepListViewModel) != null && vm.IsInitCompleted);
+            Assert.True(AppHost.Until(() => (vm = AppHost.CurrentPage?.BindingContext as SleepListViewModel) != null && vm.IsInitCompleted, 5000));
             return vm;
         }
 
@@ -280,14 +280,7 @@ namespace GallaNix.Tests
         {
             command.Execute(parameter);
             AppHost.Settle();
-            Until(() => AppHost.CurrentPage?.BindingContext is not ViewModelBase { InputTransparent: true });
-        }
-
-        private static void Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++)
-                AppHost.Settle(50);
-            Assert.True(condition());
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage?.BindingContext is not ViewModelBase { InputTransparent: true }, 5000));
         }
 
         private static void EnableRows(params SleepListSettingsTypeEnum[] types)
@@ -299,12 +292,9 @@ namespace GallaNix.Tests
             rows.AddOrUpdate(all);
         }
 
-        private static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(x => new[] { x }.Concat(Descendants(x)));
-
         private static T Popup<T>()
         {
-            Until(() => PopupNavigation.Instance.PopupStack.OfType<T>().Any());
+            Assert.True(AppHost.Until(() => PopupNavigation.Instance.PopupStack.OfType<T>().Any(), 5000));
             return PopupNavigation.Instance.PopupStack.OfType<T>().Last();
         }
 

@@ -129,7 +129,7 @@ namespace GallaNix.Tests
 
         private static string PopupMessage()
         {
-            var message = Descendants(PopupNavigation.Instance.PopupStack.Single()).OfType<Label>().Last().Text;
+            var message = AppHost.Descendants(PopupNavigation.Instance.PopupStack.Single()).OfType<Label>().Last().Text;
             AppHost.Wait(PopupNavigation.Instance.PopAllAsync());
             return message;
         }
@@ -144,7 +144,7 @@ namespace GallaNix.Tests
         {
             row.Command.Execute(row);
             AppHost.Settle();
-            var item = Descendants(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext).OfType<BottomSheetItem>().Distinct().Single(x => x.Text == action);
+            var item = AppHost.Descendants(PopupNavigation.Instance.PopupStack.Last()).Select(x => x.BindingContext).OfType<BottomSheetItem>().Distinct().Single(x => x.Text == action);
             Run(list, item.Command, item.CommandParameter);
         }
 
@@ -180,11 +180,6 @@ namespace GallaNix.Tests
             command?.Execute(parameter);
             for (var i = 0; i < 100 && (i == 0 || Busy()); i++)
                 AppHost.Settle(50);
-        }
-
-        private static IEnumerable<Element> Descendants(Element element)
-        {
-            return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
         }
     }
 }

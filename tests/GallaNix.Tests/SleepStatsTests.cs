@@ -492,16 +492,6 @@ namespace GallaNix.Tests
             return All(AppHost.CurrentPage).OfType<T>();
         }
 
-        private static IEnumerable<Element> All(Element e)
-        {
-            yield return e;
-            foreach (var c in ((IElementController)e).LogicalChildren)
-            {
-                foreach (var d in All(c))
-                {
-                    yield return d;
-                }
-            }
-        }
+        private static IEnumerable<Element> All(Element e) => new[] { e }.Concat(AppHost.Descendants(e));
     }
 }
