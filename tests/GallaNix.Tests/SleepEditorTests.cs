@@ -98,6 +98,47 @@ namespace GallaNix.Tests
             Assert.Empty(FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id));
         }
 
+        [Fact]
+        public void NightFlagIsSetAndClearedOnTheEditorPage()
+        {
+            var list = StartWithChild();
+            var day = DateTime.Today.AddDays(-1);
+
+            // 22:05-23:15 is switched to a night sleep: an unanswered mismatch warning would cancel the save.
+            Run(list.AddSleepToolbarCommand);
+            var editor = Editor();
+            var common = AppHost.Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
+            var timePickers = AppHost.Descendants(common).OfType<TimePickerControl>().ToArray();
+            var datePickers = AppHost.Descendants(common).OfType<DatePickerControl>().ToArray();
+            var night = AppHost.Descendants(common).OfType<SettingsSwitchControl>().Single(x => x.Text == LocalizedResources.NightSleep);
+            Pick(datePickers[0], day);
+            Pick(timePickers[0], new TimeSpan(22, 5, 0));
+            Pick(timePickers[1], new TimeSpan(23, 15, 0));
+            Assert.False(night.IsToggled);
+            AppHost.Descendants(night).OfType<Switch>().Single().IsToggled = true;
+            Run(editor.SaveCommand);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent, 5000));
+            Assert.True(FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single(x => x.StartTime == day.AddHours(22).AddMinutes(5)).IsNight);
+
+            // An end before the start guesses a night; the corrected day sleep is switched back.
+            Run(list.AddSleepToolbarCommand);
+            editor = Editor();
+            common = AppHost.Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
+            timePickers = AppHost.Descendants(common).OfType<TimePickerControl>().ToArray();
+            datePickers = AppHost.Descendants(common).OfType<DatePickerControl>().ToArray();
+            night = AppHost.Descendants(common).OfType<SettingsSwitchControl>().Single(x => x.Text == LocalizedResources.NightSleep);
+            Pick(datePickers[0], day);
+            Pick(timePickers[0], new TimeSpan(13, 0, 0));
+            Pick(timePickers[1], new TimeSpan(12, 0, 0));
+            Assert.True(night.IsToggled);
+            Pick(datePickers[1], day);
+            Pick(timePickers[1], new TimeSpan(14, 0, 0));
+            AppHost.Descendants(night).OfType<Switch>().Single().IsToggled = false;
+            Run(editor.SaveCommand);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list, 5000));
+            Assert.False(FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single(x => x.StartTime == day.AddHours(13)).IsNight);
+        }
+
         [Theory]
         [InlineData(-1, "10:45", -1, "11:00", false, "SleepEditor_Validation_Events_Error1")]
         [InlineData(-1, "10:00", -1, "10:00", false, "SleepEditor_Validation_Sleep_Error2")]
