@@ -63,6 +63,7 @@ namespace GallaNix.Tests
 
             ChooseView(vm, 5);
             Assert.True(vm.IsChartActive);
+            Assert.IsType<ChartRootControl>(Views<BaseSleepStatsControl>().Single(x => x.IsActive));
 
             vm = OpenStats();
             Assert.True(vm.IsChartActive);
@@ -104,6 +105,24 @@ namespace GallaNix.Tests
             Assert.Equal(today.AddDays(-6), row.ChartData[0].Date);
             Assert.Equal(new double[] { 0, 60, 0, 90, 150, 0, 0 }, row.ChartData.Select(Minutes));
             Assert.Equal(90, Minutes(row.MedianValue));
+        }
+
+        [Fact]
+        public void AChildPickedFromTheTitleGetsItsOwnFigures()
+        {
+            var today = DateTime.Today;
+            StartWithChild();
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(new ChildItemDb { Name = "Boris", Birthday = today.AddMonths(-3) });
+            AddSleep(today.AddDays(-2).AddHours(10), 60);
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = 2, StartTime = today.AddDays(-2).AddHours(10), EndTime = today.AddDays(-2).AddHours(12) });
+            var vm = OpenStats(unlock: true);
+            WaitFor(() => Views<WeekReviewRootControl>().Any(x => Rows(x) != null));
+
+            FormsHost.ActionSheetAnswers.Enqueue("Boris");
+            vm.ShowChildrenDialogCommand.Execute(null);
+            WaitFor(() => vm.SelectedChildName == "Boris" && Minutes(DaySleep().ChartData[4]) == 120);
+
+            Assert.Equal(120, Minutes(DaySleep().ChartData[4]));
         }
 
         [Fact]
@@ -418,6 +437,11 @@ namespace GallaNix.Tests
         private static double Minutes(StatisticValueBase value)
         {
             return value is StatisticTimeSpanValue time ? time.Value.TotalMinutes : 0;
+        }
+
+        private static StatsShortReviewRow DaySleep()
+        {
+            return Rows(Views<WeekReviewRootControl>().Single()).Single(x => x.Header == LocalizedResources.DaySleep);
         }
 
         private static IList<StatsShortReviewRow> Rows(WeekReviewRootControl control)

@@ -169,7 +169,7 @@ namespace GallaNix.Areas.SleepStats.ViewModels
 
                     InputTransparent = false;
 
-                    InputTransparent = false;
+                    NeedRefreshControlsEvent?.Invoke(this, EventArgs.Empty);
                 }
             }
 
@@ -227,6 +227,13 @@ namespace GallaNix.Areas.SleepStats.ViewModels
             await PopupHelper.ClosePopupsAsync();
 
             SelectedStatsType = index;
+            OnPropertyChanged(nameof(IsTrialActive));
+            OnPropertyChanged(nameof(IsWeekReviewActive));
+            OnPropertyChanged(nameof(IsDiagramActive));
+            OnPropertyChanged(nameof(IsDiagramWithEventsActive));
+            OnPropertyChanged(nameof(IsMonthDiagramActive));
+            OnPropertyChanged(nameof(IsChartActive));
+            OnPropertyChanged(nameof(IsWeekReviewTextActive));
 
             // Persisted so the same view is restored on the next visit.
             AppSettings.LastSelectedComparerScreen = SelectedStatsType;
