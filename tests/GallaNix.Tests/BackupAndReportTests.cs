@@ -11,6 +11,7 @@ using GallaNix.Areas.Dialogs;
 using GallaNix.Areas.SleepList.ViewModels;
 using GallaNix.DAL.Models.Children;
 using GallaNix.DAL.Models.Events;
+using GallaNix.DAL.Models.Norms;
 using GallaNix.DAL.Models.Sleeps;
 using GallaNix.DAL.Repositories;
 using GallaNix.Infrastructure.Settings;
@@ -61,6 +62,51 @@ namespace GallaNix.Tests
             Assert.Equal("teething", tags.GetById(relations.GetRelationsForSleep(back.Id).Single().TagId).Header);
             Assert.Equal(back.ChildId, events.GetEventsBySleep(back.Id).Single().ChildId);
             Assert.Equal(showTags, AppSettings.ShowTags);
+        }
+
+        [Fact]
+        public void BackupLoadedOnANewInstallBringsBackEveryRowWithItsRelations()
+        {
+            var anna = StartWithChild();
+            var boris = new ChildItemDb { Name = "Boris", Birthday = DateTime.Today.AddMonths(-2) };
+            FastContainer.Resolve<IChildRepository>().AddOrUpdate(boris);
+            var tag = new SleepTagDb { Header = "teething" };
+            FastContainer.Resolve<ISleepTagRepository>().AddOrUpdate(tag);
+            var pram = new SleepPlaceDb { Header = "Pram" };
+            FastContainer.Resolve<ISleepPlaceRepository>().AddOrUpdate(pram, false);
+            FastContainer.Resolve<ISleepNormRepository>().AddOrUpdate(new SleepNormDb { MonthMin = 36, MonthMax = 48 });
+            FastContainer.Resolve<ISleepNormRepository>().Delete(1);
+            string PlacesAndNorms() => string.Join(",", FastContainer.Resolve<ISleepPlaceRepository>().GetAll().Select(x => x.Header).OrderBy(x => x))
+                + string.Join(",", FastContainer.Resolve<ISleepNormRepository>().GetAll().Select(x => $"{x.MonthMin}-{x.MonthMax}").OrderBy(x => x));
+            var placesAndNorms = PlacesAndNorms();
+            foreach (var (child, hour) in new[] { (anna, 10), (boris.Id, 13) })
+            {
+                var sleep = new SleepItemDb { ChildId = child, StartTime = DateTime.Today.AddHours(hour - 24), EndTime = DateTime.Today.AddHours(hour - 23), Place = pram.Id };
+                FastContainer.Resolve<ISleepRepository>().AddOrUpdate(sleep);
+                FastContainer.Resolve<IEventsRepository>().AddOrUpdate(new SleepFoodDb { ChildId = child, SleepId = sleep.Id, Type = 1, StartDate = sleep.StartTime.AddMinutes(30) });
+                FastContainer.Resolve<ISleepRelationsRepository>().Add(new SleepToSleepTagRelationDb { SleepId = sleep.Id, TagId = tag.Id });
+            }
+
+            Run(OpenBackup().ShareBackupCommand);
+            var file = EssentialsHost.Shares.Single().File.FullPath;
+            StartWithChild();
+            EssentialsHost.FilesToPick.Enqueue(file);
+            FormsHost.AlertAnswers.Enqueue(true);
+            Run(OpenBackup().LoadFromFileCommand);
+
+            var tags = FastContainer.Resolve<ISleepTagRepository>().GetAll();
+            Assert.Equal(placesAndNorms, PlacesAndNorms());
+            Assert.Equal(3, tags.Length);
+            Assert.Contains(tags, x => x.Header == "teething");
+            var restored = FastContainer.Resolve<IChildRepository>().GetAll().Select(child =>
+            {
+                var sleep = FastContainer.Resolve<ISleepRepository>().GetAll().Single(x => x.ChildId == child.Id);
+                var feeding = FastContainer.Resolve<IEventsRepository>().GetEventsBySleep(sleep.Id).Single();
+                var tagId = FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(sleep.Id).Single().TagId;
+                var place = FastContainer.Resolve<ISleepPlaceRepository>().GetById(sleep.Place.Value).Header;
+                return (child.Name, sleep.StartTime.Hour, place, feeding.ChildId == child.Id, tags.Single(x => x.Id == tagId).Header);
+            });
+            Assert.Equal(new[] { ("Anna", 10, "Pram", true, "teething"), ("Boris", 13, "Pram", true, "teething") }, restored.OrderBy(x => x.Name));
         }
 
         [Theory]
@@ -148,6 +194,22 @@ namespace GallaNix.Tests
             using var book = new XLWorkbook(EssentialsHost.Shares.Single().File.FullPath);
             var rows = book.Worksheets.Single().RowsUsed().Select(r => string.Join(" | ", r.Cells(1, 2).Select(Text))).ToArray();
             Assert.Equal(new[] { "Wake | ", "Day sleep 1 | 01:00", "Wake | 02:00", "Day sleep 2 | 02:00" }, rows.Skip(2).Take(4));
+        }
+
+        [Fact]
+        public void ExcelReportsDefaultPeriodRunsFromTheFirstSleepsDayToToday()
+        {
+            var childId = StartWithChild();
+            var first = DateTime.Today.AddDays(-3).AddHours(20.75);
+            FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = childId, StartTime = first, EndTime = first.AddHours(9), IsNight = true });
+            AppHost.Restart();
+
+            Run(((SleepListViewModel)AppHost.CurrentPage.BindingContext).GoToExcelReportCommand);
+            Run(((ExcelReportDialogViewModel)PopupNavigation.Instance.PopupStack.OfType<ExcelReportDialog>().Single().BindingContext).GenerateReportCommand);
+
+            using var book = new XLWorkbook(EssentialsHost.Shares.Single().File.FullPath);
+            var header = book.Worksheets.Single().Row(1).CellsUsed().Skip(1).Select(Text);
+            Assert.Equal(Enumerable.Range(0, 4).Select(i => first.Date.AddDays(i).ToString("dd.MM.yy")), header);
         }
 
         [Fact]

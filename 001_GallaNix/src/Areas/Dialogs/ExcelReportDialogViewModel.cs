@@ -31,7 +31,7 @@ namespace GallaNix.Areas.Dialogs
 			_excelReportService = FastContainer.Resolve<IExcelReportService>();
 			_sleepListFacade = FastContainer.Resolve<ISleepListFacade>();
 			
-			MinimumDate = _sleepListFacade.GetFirstSleepStartDate();
+			MinimumDate = _sleepListFacade.GetFirstSleepStartDate().Date;
 
 			// Reopens with the last exported span ending today, e.g. a stored 14 days gives today
 			// minus 14 days.

@@ -286,6 +286,7 @@ namespace GallaNix.Infrastructure.Services
             // Norms reference nothing remapped here, so they are stored without an id map.
             foreach (var norm in norms)
             {
+                norm.Id = 0;
                 _normRepository.AddOrUpdate(norm);
             }
         }
@@ -304,6 +305,7 @@ namespace GallaNix.Infrastructure.Services
             foreach (var tag in tags)
             {
                 var oldId = tag.Id;
+                tag.Id = 0;
                 _tagRepository.AddOrUpdate(tag);
                 tagMap.Add(oldId, tag.Id);
             }
@@ -337,6 +339,7 @@ namespace GallaNix.Infrastructure.Services
                     feeding.ChildId = childrenMap[feeding.ChildId];
                 }
 
+                feeding.Id = 0;
                 _eventsRepository.AddOrUpdate(feeding);
             }
         }
@@ -372,6 +375,7 @@ namespace GallaNix.Infrastructure.Services
                 // makes Dictionary.Add throw, which aborts the whole Load and triggers the
                 // rollback.
                 var oldId = sleep.Id;
+                sleep.Id = 0;
                 _sleepRepository.AddOrUpdate(sleep);
                 sleepMap.Add(oldId, sleep.Id);
             }
@@ -387,6 +391,7 @@ namespace GallaNix.Infrastructure.Services
                     var oldId = place.Id;
                     // The old id is read before the call for the same reason as with sleeps. A
                     // duplicate place id throws on Add.
+                    place.Id = 0;
                     _placeRepository.AddOrUpdate(place, false);
                     placeMap.Add(oldId, place.Id);
                 }
@@ -412,6 +417,7 @@ namespace GallaNix.Infrastructure.Services
                 foreach (var child in childrenFromBackup)
                 {
                     var oldId = child.Id;
+                    child.Id = 0;
                     _childRepository.AddOrUpdate(child);
                     childrenMap.Add(oldId, child.Id);
                 }
