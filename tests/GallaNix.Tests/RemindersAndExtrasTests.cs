@@ -53,23 +53,29 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public void TheEditorShowsTheLastUsedIntervalAndCancelFromARowRemovesOnlyThatReminder()
+        public void TheEditorOpensAtAnHourThenAtTheLastUsedIntervalAndCancelFromARowRemovesOnlyThatReminder()
         {
             var list = OpenReminders();
-            AddSleepReminder(list, TimeSpan.FromMinutes(90));
+            void SaveAsOffered(string interval)
+            {
+                var count = list.Notifications.Count;
+                Run(list.AddNotificationCommand);
+                var dialog = PopupNavigation.Instance.PopupStack.OfType<NotificationEditorDialogView>().Single();
+                var intervalPicker = Tree(dialog).OfType<TimePickerControl>().First();
+                Assert.Equal(interval, ((Label)intervalPicker.ContentView).FormattedText.ToString());
+                Run(((NotificationEditorDialogViewModel)dialog.BindingContext).SaveCommand);
+                Assert.True(AppHost.Until(() => list.Notifications.Count == count + 1, 6000));
+            }
 
-            Run(list.AddNotificationCommand);
-            var dialog = PopupNavigation.Instance.PopupStack.OfType<NotificationEditorDialogView>().Single();
-            var intervalPicker = Tree(dialog).OfType<TimePickerControl>().First();
-            Assert.Equal("01:30", ((Label)intervalPicker.ContentView).FormattedText.ToString());
-            Run(((NotificationEditorDialogViewModel)dialog.BindingContext).SaveCommand);
-            AppHost.Until(() => list.Notifications.Count == 2, 6000);
+            SaveAsOffered("01:00");
+            AddSleepReminder(list, TimeSpan.FromMinutes(90));
+            SaveAsOffered("01:30");
 
             var first = list.Notifications.First();
             first.Command.Execute(first);
             AppHost.Settle();
             TapSheetItem();
-            AppHost.Until(() => list.Notifications.Count == 1, 6000);
+            AppHost.Until(() => list.Notifications.Count == 2, 6000);
             Assert.DoesNotContain(list.Notifications, x => x.NotificationId == first.NotificationId);
         }
 

@@ -195,7 +195,8 @@ namespace GallaNix.Tests
         [InlineData(false, IndicatorColorType.NoIndicator)]
         public void StatsBlockShowsTheDaysFiguresWithNormBadgesWhenIndicatorsAreOn(bool indicators, IndicatorColorType badge)
         {
-            var vm = StartWith(() => SleepListStatsSettings.ShowSleepIndicators = indicators, NightAndTwoNaps(Day));
+            var evening = new SleepItemDb { ChildId = 1, StartTime = Day.AddHours(20).AddMinutes(40), EndTime = Day.AddHours(30), IsNight = true };
+            var vm = StartWith(() => SleepListStatsSettings.ShowSleepIndicators = indicators, NightAndTwoNaps(Day).Append(evening).ToArray());
             Execute(vm.PreviousDayCommand);
 
             var figures = vm.SleepListItems.OfType<ISleepStatistic>().ToDictionary(x => x.GetType(), x => x.Value);
@@ -204,6 +205,8 @@ namespace GallaNix.Tests
             Assert.Equal(2, ((StatisticIntValue)figures[typeof(DaySleepCountStatistic)]).Value);
             Assert.Equal(TimeSpan.FromMinutes(150), ((StatisticTimeSpanValue)figures[typeof(WakeAfterNightStatisticsModel)]).Value);
             Assert.Equal(TimeSpan.FromMinutes(75), ((StatisticTimeSpanValue)figures[typeof(AverageDaySleepStatisticModel)]).Value);
+            Assert.Equal(new TimeSpan(6, 30, 0), ((StatisticTimeSpanValue)figures[typeof(AwakeningTimeStatisticModel)]).Value);
+            Assert.Equal(new TimeSpan(20, 40, 0), ((StatisticTimeSpanValue)figures[typeof(NightSleepBeginStatisticModel)]).Value);
         }
 
         [Fact]

@@ -96,10 +96,13 @@ namespace GallaNix.Tests
             AddSleep(today.AddDays(-3).AddHours(10), 90);
             AddSleep(today.AddDays(-2).AddHours(10), 100);
             AddSleep(today.AddDays(-2).AddHours(14), 50);
+            AddSleep(today.AddDays(-2).AddHours(20), 600, isNight: true);
             var vm = OpenStats(unlock: true);
 
             WaitFor(() => Views<WeekReviewRootControl>().Any(x => Rows(x) != null));
             var row = Rows(Views<WeekReviewRootControl>().Single()).Single(x => x.Header == LocalizedResources.DaySleep);
+            var nights = Rows(Views<WeekReviewRootControl>().Single()).Single(x => x.Header == LocalizedResources.NightSleepCount);
+            Assert.Equal(1, ((StatisticIntValue)nights.ChartData[4]).Value);
 
             Assert.Equal(7, row.ChartData.Count);
             Assert.Equal(today.AddDays(-6), row.ChartData[0].Date);
@@ -167,6 +170,7 @@ namespace GallaNix.Tests
             Assert.Equal(Enumerable.Range(1, 7).Select(i => today.AddDays(i - 10)),
                 Enumerable.Range(1, 7).Select(i => text.FindByName<DiagramDateHeaderControl>("ctrlHeader" + i).Date));
             var rows = (IList<StatsShortReviewRow>)text.FindByName<CollectionView>("collection").ItemsSource;
+            Assert.Contains(rows, x => x.Header == LocalizedResources.NightSleepCount);
             var row = (TableRowControl)text.FindByName<CollectionView>("collection").ItemTemplate.CreateContent();
             row.BindingContext = rows.Single(x => x.Header == LocalizedResources.DaySleep);
             Assert.Equal(new[] { 20, 40, 0, 45, 0, 0, 0 }.Select(x => x == 0 ? "-" : $"{x} {StringHelper.GetMinutesDurationNominative(x)}"),

@@ -60,6 +60,8 @@ namespace GallaNix.Infrastructure.Helpers
                     (int) SleepListSettingsTypeEnum.WakeBeforeNight => GetWakeBeforeNightStatistics(sleeps),
                     (int) SleepListSettingsTypeEnum.WakeAfterNight => GetWakeAfterNightStatistics(sleeps),
                     (int) SleepListSettingsTypeEnum.DaySleepCount => GetDaySleepCountStatistic(sleeps, ageInMonth, currentNorm, withColorBadges),
+                    (int) SleepListSettingsTypeEnum.AwakeningTime => GetAwakeningTimeStatistics(sleeps),
+                    (int) SleepListSettingsTypeEnum.NightSleepBegin => GetNightSleepBeginStatistic(sleeps),
                     _ => null
                 };
 

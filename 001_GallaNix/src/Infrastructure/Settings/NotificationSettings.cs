@@ -14,17 +14,17 @@ namespace GallaNix.Infrastructure.Settings
         }
 
         /// <summary>
-        /// Last sleep reminder interval (TimeSpanHelper text); empty until one is set.
+        /// Last sleep reminder interval (TimeSpanHelper text); one hour until one is set.
         /// </summary>
         public static string LastSleepNotificationDuration
         {
-            get => Preferences.Get(nameof(LastSleepNotificationDuration), string.Empty);
+            get => Preferences.Get(nameof(LastSleepNotificationDuration), "01:00:00");
             set => Preferences.Set(nameof(LastSleepNotificationDuration), value);
         }
 
         public static string LastWakeNotificationDuration
         {
-            get => Preferences.Get(nameof(LastWakeNotificationDuration), string.Empty);
+            get => Preferences.Get(nameof(LastWakeNotificationDuration), "01:00:00");
             set => Preferences.Set(nameof(LastWakeNotificationDuration), value);
         }
     }

@@ -227,6 +227,9 @@ namespace GallaNix.Areas.SleepStats.Controls.Table
                         case ShortReviewSettingsTypeEnum.WakeBetween2And3Sleep:
                             row = _statisticFacade.GetStatsShortReviewRow(sleepsWithDate, (items, _, _) => SleepListStatsHelper.GetWakeBetween2And3DaySleepStatistic(items), LocalizedResources.WakeBetween2And3DaySleep);
                             break;
+                        case ShortReviewSettingsTypeEnum.NightSleepCount:
+                            row = _statisticFacade.GetStatsShortReviewRow(sleepsWithDate, (items, _, _) => SleepListStatsHelper.GetNightSleepCountStatistic(items), LocalizedResources.NightSleepCount);
+                            break;
                     }
                     if (row != null)
                         rows.Add(row);

@@ -203,6 +203,11 @@ namespace GallaNix.Areas.SleepStats.Controls.WeekReviewText
                             (items, _, _) => items.GetWakeBetween2And3DaySleepStatistic(),
                             LocalizedResources.WakeBetween2And3DaySleep);
                         break;
+                    case ShortReviewSettingsTypeEnum.NightSleepCount:
+                        row = _statisticFacade.GetStatsShortReviewRow(sleepsWithDate,
+                            (items, _, _) => SleepListStatsHelper.GetNightSleepCountStatistic(items),
+                            LocalizedResources.NightSleepCount);
+                        break;
                 }
 
                 if (row != null)
