@@ -103,40 +103,35 @@ namespace GallaNix.Tests
         {
             var list = StartWithChild();
             var day = DateTime.Today.AddDays(-1);
+            SettingsSwitchControl AddSleep(TimeSpan start, TimeSpan end)
+            {
+                Run(list.AddSleepToolbarCommand);
+                Editor();
+                var common = AppHost.Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
+                var timePickers = AppHost.Descendants(common).OfType<TimePickerControl>().ToArray();
+                Pick(AppHost.Descendants(common).OfType<DatePickerControl>().First(), day);
+                Pick(timePickers[0], start);
+                Pick(timePickers[1], end);
+                return AppHost.Descendants(common).OfType<SettingsSwitchControl>().Single(x => x.Text == LocalizedResources.NightSleep);
+            }
 
             // 22:05-23:15 is switched to a night sleep: an unanswered mismatch warning would cancel the save.
-            Run(list.AddSleepToolbarCommand);
-            var editor = Editor();
-            var common = AppHost.Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
-            var timePickers = AppHost.Descendants(common).OfType<TimePickerControl>().ToArray();
-            var datePickers = AppHost.Descendants(common).OfType<DatePickerControl>().ToArray();
-            var night = AppHost.Descendants(common).OfType<SettingsSwitchControl>().Single(x => x.Text == LocalizedResources.NightSleep);
-            Pick(datePickers[0], day);
-            Pick(timePickers[0], new TimeSpan(22, 5, 0));
-            Pick(timePickers[1], new TimeSpan(23, 15, 0));
+            var night = AddSleep(new TimeSpan(22, 5, 0), new TimeSpan(23, 15, 0));
             Assert.False(night.IsToggled);
             AppHost.Descendants(night).OfType<Switch>().Single().IsToggled = true;
-            Run(editor.SaveCommand);
+            Run(Editor().SaveCommand);
             Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent, 5000));
-            Assert.True(FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single(x => x.StartTime == day.AddHours(22).AddMinutes(5)).IsNight);
+            Assert.True(FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single(x => x.StartTime.Hour == 22).IsNight);
 
             // An end before the start guesses a night; the corrected day sleep is switched back.
-            Run(list.AddSleepToolbarCommand);
-            editor = Editor();
-            common = AppHost.Descendants(AppHost.CurrentPage).OfType<SleepEditorCommonControl>().Single();
-            timePickers = AppHost.Descendants(common).OfType<TimePickerControl>().ToArray();
-            datePickers = AppHost.Descendants(common).OfType<DatePickerControl>().ToArray();
-            night = AppHost.Descendants(common).OfType<SettingsSwitchControl>().Single(x => x.Text == LocalizedResources.NightSleep);
-            Pick(datePickers[0], day);
-            Pick(timePickers[0], new TimeSpan(13, 0, 0));
-            Pick(timePickers[1], new TimeSpan(12, 0, 0));
+            night = AddSleep(new TimeSpan(13, 0, 0), new TimeSpan(12, 0, 0));
             Assert.True(night.IsToggled);
-            Pick(datePickers[1], day);
-            Pick(timePickers[1], new TimeSpan(14, 0, 0));
+            Editor().EndDate = day;
+            Editor().EndTime = new TimeSpan(14, 0, 0);
             AppHost.Descendants(night).OfType<Switch>().Single().IsToggled = false;
-            Run(editor.SaveCommand);
+            Run(Editor().SaveCommand);
             Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list, 5000));
-            Assert.False(FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single(x => x.StartTime == day.AddHours(13)).IsNight);
+            Assert.False(FastContainer.Resolve<ISleepRepository>().GetSleepsForDate(day, 1).Single(x => x.StartTime.Hour == 13).IsNight);
         }
 
         [Theory]

@@ -95,13 +95,7 @@ namespace GallaNix.Areas.SleepStats.ViewModels
 
             // The Is...Active flags are computed from SelectedStatsType and raise no change events
             // themselves, so the bindings are notified here.
-            OnPropertyChanged(nameof(IsTrialActive));
-            OnPropertyChanged(nameof(IsWeekReviewActive));
-            OnPropertyChanged(nameof(IsDiagramActive));
-            OnPropertyChanged(nameof(IsDiagramWithEventsActive));
-            OnPropertyChanged(nameof(IsMonthDiagramActive));
-            OnPropertyChanged(nameof(IsChartActive));
-            OnPropertyChanged(nameof(IsWeekReviewTextActive));
+            RaiseIsActiveChanged();
 
             UpdateToolbarSettingsButton();
 
@@ -227,13 +221,7 @@ namespace GallaNix.Areas.SleepStats.ViewModels
             await PopupHelper.ClosePopupsAsync();
 
             SelectedStatsType = index;
-            OnPropertyChanged(nameof(IsTrialActive));
-            OnPropertyChanged(nameof(IsWeekReviewActive));
-            OnPropertyChanged(nameof(IsDiagramActive));
-            OnPropertyChanged(nameof(IsDiagramWithEventsActive));
-            OnPropertyChanged(nameof(IsMonthDiagramActive));
-            OnPropertyChanged(nameof(IsChartActive));
-            OnPropertyChanged(nameof(IsWeekReviewTextActive));
+            RaiseIsActiveChanged();
 
             // Persisted so the same view is restored on the next visit.
             AppSettings.LastSelectedComparerScreen = SelectedStatsType;
@@ -453,6 +441,17 @@ namespace GallaNix.Areas.SleepStats.ViewModels
             {
                 SelectedStatsType = 0;
             }
+        }
+
+        private void RaiseIsActiveChanged()
+        {
+            OnPropertyChanged(nameof(IsTrialActive));
+            OnPropertyChanged(nameof(IsWeekReviewActive));
+            OnPropertyChanged(nameof(IsDiagramActive));
+            OnPropertyChanged(nameof(IsDiagramWithEventsActive));
+            OnPropertyChanged(nameof(IsMonthDiagramActive));
+            OnPropertyChanged(nameof(IsChartActive));
+            OnPropertyChanged(nameof(IsWeekReviewTextActive));
         }
 
         private void UpdateToolbarSettingsButton()
