@@ -39,6 +39,8 @@ namespace GallaNix
     {
         private static bool _isTimerEnabled;
 
+        private static int _timerGeneration;
+
         public App()
         {
             // XAML resources load first. The container is then filled with repositories and
@@ -214,8 +216,8 @@ namespace GallaNix
 
         /// <summary>
         /// Clearing the flag does not cancel the pending callback. If the app resumes before that
-        /// callback runs, EnableTimer sees false and starts a second loop, and the old one also
-        /// keeps going because the flag is true again.
+        /// callback runs, EnableTimer starts a new loop, and the old one ends at its next tick
+        /// because its generation no longer matches.
         /// </summary>
         protected override void OnSleep()
         {
@@ -249,11 +251,17 @@ namespace GallaNix
             }
 
             _isTimerEnabled = true;
+            var generation = ++_timerGeneration;
             // Device.StartTimer keeps calling this callback every minute for as long as it returns
             // true, so returning _isTimerEnabled is what stops it. OnSleep clears the flag, and
             // the loop then ends at the next tick rather than at once.
             Device.StartTimer(TimeSpan.FromMinutes(1), () =>
             {
+                if (generation != _timerGeneration)
+                {
+                    return false;
+                }
+
                 EventAggregator.Current.SendMessage(EventAggregatorKeys.TimerTickKey);
                 // In Manual mode the theme depends on the clock, so the minute tick is what
                 // switches between light and dark during a session. Light, Dark and Auto do not

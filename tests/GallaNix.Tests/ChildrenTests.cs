@@ -104,6 +104,14 @@ namespace GallaNix.Tests
             Assert.Equal(2, AppSettings.AppOpenedCount);
             Assert.Equal(TimeSpan.FromMinutes(1), Assert.Single(FormsHost.Timers).Interval);
             Assert.Equal(1, ticks);
+
+            var activity = AndroidHost.CurrentActivity;
+            activity.PerformPause();
+            activity.PerformStop();
+            activity.PerformStart();
+            activity.PerformResume();
+            FormsHost.FireTimers();
+            Assert.Equal(2, ticks);
         }
 
         [Theory]
