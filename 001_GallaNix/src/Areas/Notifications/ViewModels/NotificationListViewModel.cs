@@ -50,6 +50,7 @@ namespace GallaNix.Areas.Notifications.ViewModels
 			}
 			catch (Exception e)
 			{
+				InputTransparent = false;
 				Crashlytics.TrackError(e);
 			}
 		}
