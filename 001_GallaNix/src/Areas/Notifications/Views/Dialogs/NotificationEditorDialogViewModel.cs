@@ -31,13 +31,15 @@ namespace GallaNix.Areas.Notifications.Views.Dialogs
 			var type = forSleep ?? true;
 			ForSleep = type;
 
-			// This writes the field directly, so only Interval raises a change here. IsValid and
-			// IntervalText are not re-raised.
+			// This writes the field directly, so Interval, IsValid and IntervalText are raised
+			// explicitly below.
 			_interval = TimeSpanHelper.ParseFromString(type
 				? NotificationSettings.LastSleepNotificationDuration
 				: NotificationSettings.LastWakeNotificationDuration);
 
 			OnPropertyChanged(nameof(Interval));
+			OnPropertyChanged(nameof(IsValid));
+			OnPropertyChanged(nameof(IntervalText));
 		}
 
 		#endregion
