@@ -38,6 +38,7 @@ namespace GallaNix.Areas.Screens.Controls
 
         public SelectTimeControl()
         {
+            InitializeComponent();
         }
 
         static void EntryChanged(BindableObject bindable, object oldvalue, object newvalue)
