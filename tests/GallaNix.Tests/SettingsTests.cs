@@ -171,6 +171,7 @@ namespace GallaNix.Tests
             Assert.Equal(4, kb.SleepPlaces.Count);
 
             var last = kb.SleepPlaces.Last();
+            kb.SleepPlaces[0].DropCommand.Execute(kb.SleepPlaces[0]);
             last.DragStartingCommand.Execute(last);
             kb.SleepPlaces[0].DropCommand.Execute(kb.SleepPlaces[0]);
             last.DropCompletedCommand.Execute(null);

@@ -248,6 +248,10 @@ namespace GallaNix.Areas.Settings.ViewModels
             // If the dragged item is null or from the other list, IndexOf returns -1.
             var oldIndex = SleepPlaces.IndexOf(_draggedItem as KbSleepPlaceItemViewModel);
             var newIndex = SleepPlaces.IndexOf(item as KbSleepPlaceItemViewModel);
+            if (oldIndex < 0)
+            {
+                return;
+            }
             SleepPlaces.Move(oldIndex, newIndex);
         }
 
@@ -376,6 +380,10 @@ namespace GallaNix.Areas.Settings.ViewModels
 
             var oldIndex = SleepTags.IndexOf(_draggedItem as KbTagItemViewModel);
             var newIndex = SleepTags.IndexOf(item as KbTagItemViewModel);
+            if (oldIndex < 0)
+            {
+                return;
+            }
             SleepTags.Move(oldIndex, newIndex);
         }
 
