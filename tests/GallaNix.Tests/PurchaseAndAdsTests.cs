@@ -175,6 +175,8 @@ namespace GallaNix.Tests
             Assert.False(banner.IsVisible);
             EssentialsHost.NetworkAccess = NetworkAccess.Internet;
             Assert.True(banner.IsVisible);
+            Open(Routes.SleepEditorPage);
+            Open("..");
 
             BillingStandIn.AddPurchase(BillingNames.SleepTrackerFullVersionNew, ItemType.InAppPurchase);
             AppHost.Wait(FastContainer.Resolve<IBillingFacade>().RestoreAsync());

@@ -18,12 +18,27 @@ namespace GallaNix.Areas.SleepEditor.Views
             // Toolbar updates are received only while the page is shown.
             EventAggregator.Current.Subscribe<bool>(EventAggregatorKeys.UpdateSleepEditorToolbar, OnUpdateToolbar);
 
+            if (_banner != null)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+                EventAggregator.Current.Unsubscribe(EventAggregatorKeys.CheckAdvKey, OnCheckAdv);
+                EventAggregator.Current.Subscribe(EventAggregatorKeys.CheckAdvKey, OnCheckAdv);
+                _banner.CheckBannerVisibility();
+            }
+
             base.OnAppearing();
         }
 
         protected override void OnDisappearing()
         {
             EventAggregator.Current.Unsubscribe<bool>(EventAggregatorKeys.UpdateSleepEditorToolbar);
+
+            if (_banner != null)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                EventAggregator.Current.Unsubscribe(EventAggregatorKeys.CheckAdvKey, OnCheckAdv);
+            }
 
             base.OnDisappearing();
         }

@@ -40,6 +40,20 @@ namespace XamarinForms.Core.Helpers
         }
 
         /// <summary>
+        /// Removes one handler of the key, equal by target and method.
+        /// </summary>
+        public void Unsubscribe(string key, Action handler)
+        {
+            lock (_handlers)
+            {
+                if (_handlers.TryGetValue(key, out var list))
+                {
+                    list.Remove(handler);
+                }
+            }
+        }
+
+        /// <summary>
         /// Removes every handler of the key that takes a T payload.
         /// </summary>
         public void Unsubscribe<T>(string key)
