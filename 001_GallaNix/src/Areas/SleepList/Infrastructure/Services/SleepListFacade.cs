@@ -137,6 +137,7 @@ namespace GallaNix.Areas.SleepList.Infrastructure.Services
                 {
                     message.Append($"-{tag.Header} ");
                 }
+                message.AppendLine();
             }
         }
 
@@ -155,7 +156,7 @@ namespace GallaNix.Areas.SleepList.Infrastructure.Services
                 ? $"{wake.StartTime.ToString("HH:mm", CultureInfo.CurrentCulture)} - {wake.EndTime.Value.ToString("HH:mm", CultureInfo.CurrentCulture)}"
                 : $"{wake.StartTime.ToString("HH:mm", CultureInfo.CurrentCulture)} - *";
 
-            message.Append($"{LocalizedResources.Wake} | {durationString} | {startEndTimeString}");
+            message.AppendLine($"{LocalizedResources.Wake} | {durationString} | {startEndTimeString}");
         }
 
         private static void GetStatsMessage(ISleepStatistic stat, StringBuilder parentMessage)
@@ -183,7 +184,7 @@ namespace GallaNix.Areas.SleepList.Infrastructure.Services
                     parentMessage.AppendLine("——————————————————————");
                 }
                 
-                parentMessage.Append($"{stat.Text}: {statValue}");
+                parentMessage.AppendLine($"{stat.Text}: {statValue}");
             }
         }
         
