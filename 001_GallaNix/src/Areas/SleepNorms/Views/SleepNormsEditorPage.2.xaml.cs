@@ -24,8 +24,8 @@ namespace GallaNix.Areas.SleepNorms.Views
         {
             grdRoot.Scale = e.Scale;
             // PositionX is a fraction of the display width, so 0.5 on a 1080-wide display shifts
-            // the root grid by 540.
-            grdRoot.TranslationX = e.PositionX * DeviceDisplay.MainDisplayInfo.Width;
+            // the root grid by 540 pixels.
+            grdRoot.TranslationX = e.PositionX * DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
         }
     }
 }
