@@ -11,13 +11,14 @@ namespace GallaNix.Areas.SleepStats.Models.Stats
 {
     /// <summary>
     /// Total sleep checked against a range built from the day and night norms together; the tap
-    /// command passed in is not stored.
+    /// command passed in is kept in Command.
     /// </summary>
     public sealed class TotalSleepStatistic : TimeSpanSleepWithNormStatisticBase
     {
         public TotalSleepStatistic(string text, TimeSpan innerValue, int currentAge, bool withColorBadges = false, ICommand tapCommand = null, SleepNormDb currentNorm = null) : base(
             text, innerValue, currentAge, currentNorm, withColorBadges)
         {
+            Command = tapCommand;
         }
 
         protected override double? MinimumDurationInMinutes
