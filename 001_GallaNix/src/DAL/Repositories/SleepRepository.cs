@@ -101,7 +101,7 @@ namespace GallaNix.DAL.Repositories
             
             // The first non-night sleep of each day marks where that day begins; these anchors
             // choose the window below.
-            var firstDaySleepInToday = searchResult.FirstOrDefault(x => (x.StartTime.Date == date && !x.IsNight));
+            var firstDaySleepInToday = searchResult.FirstOrDefault(x => (x.StartTime.Date == date.Date && !x.IsNight));
             var firstDaySleepInTomorrow = searchResult.FirstOrDefault(x => x.StartTime.Date == nextDate.Date && !x.IsNight);
 
             var result = new List<SleepItemDb>();
