@@ -25,14 +25,15 @@ namespace GallaNix.DAL.Repositories
             var tags = Db.Tags.ToArray();
             
             // Duplicate Order values make the sort ambiguous, so all tags are renumbered 1..n in
-            // the order they were read and saved back.
+            // their current Order (ties keep read order) and saved back.
             var isNotUnique = tags.GroupBy(x => x.Order).Any(x => x.Count() > 1);
 
             if (isNotUnique)
             {
-                for (var i = 0; i < tags.Length; i++)
+                var ordered = tags.OrderBy(x => x.Order).ToArray();
+                for (var i = 0; i < ordered.Length; i++)
                 {
-                    var tag = tags[i];
+                    var tag = ordered[i];
                     tag.Order = i + 1;
                     Db.Connection.Update(tag);
                 }
@@ -118,13 +119,16 @@ namespace GallaNix.DAL.Repositories
             {
                 // Dropping and recreating the table clears every row in one step before the given
                 // tags are inserted. A null array leaves the table empty.
-                Db.Connection.DropTable<SleepTagDb>();
-                Db.Connection.CreateTable<SleepTagDb>();
-
-                if (tags != null)
+                Db.Connection.RunInTransaction(() =>
                 {
-                    Db.Connection.InsertAll(tags);
-                }
+                    Db.Connection.DropTable<SleepTagDb>();
+                    Db.Connection.CreateTable<SleepTagDb>();
+
+                    if (tags != null)
+                    {
+                        Db.Connection.InsertAll(tags);
+                    }
+                });
                 
                 Db.OnDataChanged();
             }
