@@ -132,11 +132,11 @@ namespace GallaNix.Infrastructure.Controls
                 frame.Width = request.Request.Width;
                 frame.Height = request.Request.Height;
 
-                // X only ever grows by the spacing and never by the child's width, so items can
-                // overlap.
+                // X grows by the spacing before each child and by the child's width after it.
                 frame.X += this.Grid.ColumnSpacing;
 
                 LayoutChildIntoBoundingRegion(child, frame);
+                frame.X += frame.Width;
             }
         }
     }
