@@ -23,7 +23,7 @@ namespace GallaNix.Infrastructure.Controls
                 {
                     TouchEffect.SetNativeAnimation(this, true);
                     TouchEffect.SetPulseCount(this, 1);
-                    this.SetAppThemeColor(TouchEffect.NativeAnimationProperty, Colors.RippleColorLight, Colors.RippleColorDark); 
+                    this.SetAppThemeColor(TouchEffect.NativeAnimationColorProperty, Colors.RippleColorLight, Colors.RippleColorDark); 
                 });
             BackgroundColor = Color.Transparent;
             TouchEffect.SetCommand(this, TapCommand);
