@@ -28,6 +28,8 @@ namespace GallaNix.Infrastructure.Controls
                 // A null Start shows 00:00:00. The hh format wraps after 24 hours, so 25 h 3 min
                 // reads 01:03:00.
                 var text = (now - Start.GetValueOrDefault(now)).ToTimeSpan().ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture);
+                ElapsedTime.Text = text;
+                ElapsedTimeMini.Text = text;
                 if (ElapsedTime.IsVisible)
                     ElapsedTime.Element().Show();
 
