@@ -46,9 +46,9 @@ namespace GallaNix.Infrastructure.Controls
             view.Element().Height = 36;
             view.SetDynamicResource(Button.StyleProperty, "MediumButton");
             view.Element().Text = $"{item.Key}";
-            // The reported index is number minus count, so with 3 items the buttons give -2, -1
-            // and 0.
-            view.Clicked += delegate { _task.TrySetResult(new SelectedItem<KeyValuePair<string, object>>(item, number - amount)); };
+            // The reported index is number minus one, so with 3 items the buttons give 0, 1
+            // and 2.
+            view.Clicked += delegate { _task.TrySetResult(new SelectedItem<KeyValuePair<string, object>>(item, number - 1)); };
             return view;
         }
 
