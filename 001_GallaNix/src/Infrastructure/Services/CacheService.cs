@@ -17,7 +17,11 @@ namespace GallaNix.Infrastructure.Services
         public ChildItemDb? SelectedChild
         {
             get => _currentProfile ?? (_currentProfile = _childRepository.FindSelected());
-            set => _currentProfile = value;
+            set
+            {
+                _currentProfile = value;
+                _normForCurrentAge = null!;
+            }
         }
 
         public SleepNormDb[] Norms
