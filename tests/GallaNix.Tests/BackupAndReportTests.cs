@@ -197,7 +197,7 @@ namespace GallaNix.Tests
         }
 
         [Fact]
-        public void ExcelReportsDefaultPeriodRunsFromTheFirstSleepsDayToToday()
+        public void ExcelReportsDefaultPeriodRunsFromTheFirstSleepsDayToTodayAndANightWithoutNapsGetsItsOwnRow()
         {
             var childId = StartWithChild();
             var first = DateTime.Today.AddDays(-3).AddHours(20.75);
@@ -210,6 +210,8 @@ namespace GallaNix.Tests
             using var book = new XLWorkbook(EssentialsHost.Shares.Single().File.FullPath);
             var header = book.Worksheets.Single().Row(1).CellsUsed().Skip(1).Select(Text);
             Assert.Equal(Enumerable.Range(0, 4).Select(i => first.Date.AddDays(i).ToString("dd.MM.yy")), header);
+            var rows = book.Worksheets.Single().RowsUsed().Select(r => string.Join(" | ", r.Cells(1, 3).Select(Text)));
+            Assert.Equal(new[] { "Wake-up time |  | 05:45", "Wake |  | ", "Night sleep 1 | 09:00 | " }, rows.Skip(1).Take(3));
         }
 
         [Fact]

@@ -249,15 +249,15 @@ namespace GallaNix.Infrastructure.Services
 			{
 				dayIndexes.Add(4 + i * 2);
 			}
-			int num = 0;
+			int num = 2;
 			if (dayIndexes.Any())
 			{
 				num = dayIndexes.Last();
 			}
 			for (int j = 0; j < maxNightSleepCount; j++)
 			{
-				// Night rows start 2 below the last day row, or at row 2 when there are no day
-				// sleeps. In that case the first night slot sits on the wake-up row.
+				// Night rows start 2 below the last day row, or at row 4 when there are no day
+				// sleeps, so the first night slot follows the first wake row.
 				nightIndexes.Add(num + 1 + 1 + j * 2);
 			}
 			for (int k = 0; k < maxDaySleepCount + maxNightSleepCount; k++)
