@@ -116,7 +116,7 @@ namespace GallaNix.Infrastructure.Services {
       if(DateHelper.IsDateIntersected(DateTime.MinValue, DateTime.MaxValue, currentDate) == true) {
         var source = _sleepRepository.GetAllSleepsBetweenTodayAndTomorrow(currentDate, childId);
         var nextDate = currentDate.AddDays(1);
-        var todayStartItem = source.FirstOrDefault(x => x.StartTime.Date == currentDate && x.IsNight == false);
+        var todayStartItem = source.FirstOrDefault(x => x.StartTime.Date == currentDate.Date && x.IsNight == false);
         var nextDayStartItem = source.FirstOrDefault(x => x.StartTime.Date == nextDate.Date && x.IsNight == false);
         var list = new List<SleepItemDb>();
         // Both day starts are known, so the day is the slice of the source between them, by index;
