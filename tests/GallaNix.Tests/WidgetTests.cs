@@ -77,6 +77,21 @@ namespace GallaNix.Tests
             Assert.Equal(ViewStates.Gone, Views(id).Visibility[Id.messageLayout]);
         }
 
+        [Theory]
+        [InlineData(typeof(WidgetSmall))]
+        [InlineData(typeof(WidgetWide))]
+        public void ATapAfterTheChildWasRemovedStartsNoSleepAndThrowsNothing(Type widget)
+        {
+            StartFullWithChild();
+            var id = AppWidgetManager.Current.AddWidget(widget);
+            var children = FastContainer.Resolve<IChildRepository>();
+            children.Remove(children.FindSelected().Id);
+
+            Views(id).Click(Id.beginButton);
+
+            Assert.False(FastContainer.Resolve<ISleepRepository>().HasSleeps());
+        }
+
         [Fact]
         public void TheMinuteAlarmRedrawsARunningSleepWithItsDuration()
         {

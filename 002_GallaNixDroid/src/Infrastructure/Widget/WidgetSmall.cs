@@ -132,16 +132,16 @@ namespace GallaNix.Droid.Infrastructure.Widget
 
                 // The data change is made before rendering, so the redraw below already reflects
                 // the new sleep or wake state.
-                if ("BeginSleepClickTag".Equals(intent.Action))
+                if (child != null && "BeginSleepClickTag".Equals(intent.Action))
                 {
-                    // child is dereferenced without a null check here, unlike the render path. Any
-                    // exception goes to the catch block below.
+                    // With no selected child the data change is skipped and only the redraw runs.
+                    // Any exception goes to the catch block below.
                     WidgetCommon.StartNewSleep(
                         sleepFacade,
                         placesRepository,
                         child.Id);
                 }
-                else if ("StopSleepClickTag".Equals(intent.Action))
+                else if (child != null && "StopSleepClickTag".Equals(intent.Action))
                 {
                     WidgetCommon.StopSleep(
                         sleepFacade,
