@@ -174,11 +174,10 @@ namespace GallaNix.Droid.Infrastructure.Widget
             }
             catch (Exception e)
             {
-                // The exception is logged and rethrown; the finally block still reschedules the
+                // The exception is logged and swallowed; the finally block still reschedules the
                 // tick.
                 System.Console.WriteLine(e);
-
-                throw;
+                FastContainer.TryResolve<ICrashlytics>()?.TrackError(e);
             }
             finally
             {
