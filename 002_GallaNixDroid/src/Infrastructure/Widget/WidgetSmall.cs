@@ -168,11 +168,10 @@ namespace GallaNix.Droid.Infrastructure.Widget
             }
             catch (Exception e)
             {
-                // Unlike OnUpdate, the exception is rethrown after logging. The finally block
-                // still reschedules the tick.
+                // As in OnUpdate, the exception is logged and swallowed. The finally block still
+                // reschedules the tick.
                 System.Console.WriteLine(e);
-
-                throw;
+                FastContainer.TryResolve<ICrashlytics>()?.TrackError(e);
             }
             finally
             {
