@@ -74,9 +74,12 @@ namespace GallaNix.DAL.Repositories
         {
             try
             {
-                Db.Connection.DropTable<ChildItemDb>();
-                Db.Connection.CreateTable<ChildItemDb>();
-                Db.Connection.InsertAll(children);
+                Db.Connection.RunInTransaction(() =>
+                {
+                    Db.Connection.DropTable<ChildItemDb>();
+                    Db.Connection.CreateTable<ChildItemDb>();
+                    Db.Connection.InsertAll(children);
+                });
                 Db.OnDataChanged();
             }
             catch(Exception ex)

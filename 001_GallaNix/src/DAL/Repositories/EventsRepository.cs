@@ -93,13 +93,16 @@ namespace GallaNix.DAL.Repositories
         {
             try
             {
-                Db.Connection.DropTable<SleepFoodDb>();
-                Db.Connection.CreateTable<SleepFoodDb>();
-                
-                if (foods != null)
+                Db.Connection.RunInTransaction(() =>
                 {
-                    Db.Connection.InsertAll(foods);
-                }
+                    Db.Connection.DropTable<SleepFoodDb>();
+                    Db.Connection.CreateTable<SleepFoodDb>();
+
+                    if (foods != null)
+                    {
+                        Db.Connection.InsertAll(foods);
+                    }
+                });
                 
                 Db.OnDataChanged();
             }

@@ -39,13 +39,16 @@ namespace GallaNix.DAL.Repositories
         {
             try
             {
-                Db.Connection.DropTable<SleepNormDb>();
-                Db.Connection.CreateTable<SleepNormDb>();
-
-                if (norms != null)
+                Db.Connection.RunInTransaction(() =>
                 {
-                    Db.Connection.InsertAll(norms);
-                }
+                    Db.Connection.DropTable<SleepNormDb>();
+                    Db.Connection.CreateTable<SleepNormDb>();
+
+                    if (norms != null)
+                    {
+                        Db.Connection.InsertAll(norms);
+                    }
+                });
                 
                 Db.OnDataChanged();
             }

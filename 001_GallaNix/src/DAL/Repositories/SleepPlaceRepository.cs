@@ -115,10 +115,13 @@ namespace GallaNix.DAL.Repositories
         {
             try
             {
-                Db.Connection.DropTable<SleepPlaceDb>();
-                Db.Connection.CreateTable<SleepPlaceDb>();
-                if (places != null)
-                    Db.Connection.InsertAll(places);
+                Db.Connection.RunInTransaction(() =>
+                {
+                    Db.Connection.DropTable<SleepPlaceDb>();
+                    Db.Connection.CreateTable<SleepPlaceDb>();
+                    if (places != null)
+                        Db.Connection.InsertAll(places);
+                });
                 Db.OnDataChanged();
             }
             catch (Exception e)

@@ -72,11 +72,14 @@ namespace GallaNix.DAL.Repositories
         /// </summary>
         public void RewriteAll(SleepToSleepTagRelationDb[] relations)
         {
-            Db.Connection.DropTable<SleepToSleepTagRelationDb>();
-            Db.Connection.CreateTable<SleepToSleepTagRelationDb>();
+            Db.Connection.RunInTransaction(() =>
+            {
+                Db.Connection.DropTable<SleepToSleepTagRelationDb>();
+                Db.Connection.CreateTable<SleepToSleepTagRelationDb>();
 
-            if (relations != null)
-                Db.Connection.InsertAll(relations);
+                if (relations != null)
+                    Db.Connection.InsertAll(relations);
+            });
             Db.OnDataChanged();
         }
 

@@ -236,9 +236,12 @@ namespace GallaNix.DAL.Repositories
         {
             try
             {
-                Db.Connection.DropTable<SleepItemDb>();
-                Db.Connection.CreateTable<SleepItemDb>();
-                Db.Connection.InsertAll(items);
+                Db.Connection.RunInTransaction(() =>
+                {
+                    Db.Connection.DropTable<SleepItemDb>();
+                    Db.Connection.CreateTable<SleepItemDb>();
+                    Db.Connection.InsertAll(items);
+                });
                 Db.OnDataChanged();
             }
             catch (Exception e)
