@@ -25,7 +25,7 @@ using Xunit;
 
 namespace GallaNix.Tests
 {
-    /// <summary>Issue 14: local backup [28], cloud backup [29] (iOS handlers only), Excel report [35].</summary>
+    /// <summary>Local backup, cloud backup (iOS handlers only) and the Excel report.</summary>
     public class BackupAndReportTests
     {
         [Fact]

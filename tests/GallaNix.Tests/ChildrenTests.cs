@@ -28,7 +28,7 @@ using Xunit;
 
 namespace GallaNix.Tests
 {
-    /// <summary>Issue 8: start and first page, onboarding, child profile, child list.</summary>
+    /// <summary>Start and first page, onboarding, child profile, child list.</summary>
     public class ChildrenTests
     {
         [Fact]

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace GallaNix.Tests
 {
-    /// <summary>Issue 15: purchases [30], the rewarded ad [31] and banners [32].</summary>
+    /// <summary>Purchases, the rewarded ad and banners.</summary>
     public class PurchaseAndAdsTests
     {
         [Fact]

@@ -28,7 +28,7 @@ using Xunit;
 
 namespace GallaNix.Tests
 {
-    /// <summary>Issue 16: reminders [33], time calculator [34], about [36], advisers [37].</summary>
+    /// <summary>Reminders, the time calculator, about and advisers.</summary>
     public class RemindersAndExtrasTests
     {
         [Fact]

@@ -34,7 +34,7 @@ using Xunit;
 namespace GallaNix.Tests
 {
     /// <summary>
-    /// Issue 9: the sleep list of a day, starting and stopping a sleep, comment and tags from the
+    /// The sleep list of a day, starting and stopping a sleep, comment and tags from the
     /// list, and the list's statistics block.
     /// </summary>
     public class SleepListTests

@@ -26,7 +26,7 @@ using Id = GallaNix.Droid.Resource.Id;
 namespace GallaNix.Tests
 {
     /// <summary>
-    /// Issue 17: the small widget [38], the wide widget [39], widget settings and pinning [40].
+    /// The small widget, the wide widget, widget settings and pinning.
     /// A sleep begun from the widget starts now; tests that need an older start move it back,
     /// so near midnight such a sleep may belong to yesterday's night (the widget then finds it
     /// through yesterday's list, as it does on a phone).
