@@ -163,14 +163,14 @@ namespace GallaNix.DAL.Repositories
         {            
             var list = Db.Tags.OrderBy(x => x.Order).ToList();
             
-            var newTagExpense = list.First(x => x.Order == newPriority);
-            var newTagExpenseIndex = list.IndexOf(newTagExpense);
+            var newPriorityTag = list.First(x => x.Order == newPriority);
+            var newPriorityTagIndex = list.IndexOf(newPriorityTag);
             
-            var tagExpenseForChange = list.First(x => x.Order == oldPriority);
-            var tagExpenseForChangeIndex = list.IndexOf(tagExpenseForChange);
+            var tagForChange = list.First(x => x.Order == oldPriority);
+            var tagForChangeIndex = list.IndexOf(tagForChange);
             
-            list[newTagExpenseIndex] = tagExpenseForChange;
-            list[tagExpenseForChangeIndex] = newTagExpense;
+            list[newPriorityTagIndex] = tagForChange;
+            list[tagForChangeIndex] = newPriorityTag;
 
             for (var i = 0; i < list.Count; i++)
             {
