@@ -20,7 +20,7 @@ namespace GallaNix.Infrastructure.Services
             set
             {
                 _currentProfile = value;
-                _normForCurrentAge = null!;
+                _normForCurrentAge = null;
             }
         }
 
