@@ -184,7 +184,7 @@ namespace GallaNix.Tests
             Pick(datePicker, DateTime.Today);
             Pick(timePicker, new TimeSpan(2, 15, 0));
             var now = DateTime.Now;
-            var feedingTime = DateTime.Today.AddHours(2.25) < now ? DateTime.Today.AddHours(2.25) : now.AddSeconds(-now.Second).AddMilliseconds(-now.Millisecond);
+            var feedingTime = DateTime.Today.AddHours(2.25) < now ? DateTime.Today.AddHours(2.25) : new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
             AppHost.Descendants(dialog).OfType<FlatCheckBox>().Single(x => x.Text == LocalizedResources.Food).IsChecked = true;
             Run(dialogModel.SaveCommand);
 

@@ -66,10 +66,12 @@ namespace GallaNix.Tests
         [Fact]
         public void TodayEndsInTheRunningWakeAndTheMinuteTickBringsInANewSleep()
         {
-            // A nap in today's first second, so any later hour has a running wake after it.
-            var vm = StartWith(new SleepItemDb { ChildId = 1, StartTime = DateTime.Today, EndTime = DateTime.Today.AddSeconds(1) });
+            // A one-second nap halfway through today so far: a running wake follows it at any hour,
+            // and it is shorter than the 23 hours past which the list draws none.
+            var napStart = DateTime.Today.AddSeconds((int)(DateTime.Now - DateTime.Today).TotalSeconds / 2);
+            var vm = StartWith(new SleepItemDb { ChildId = 1, StartTime = napStart, EndTime = napStart.AddSeconds(1) });
             var wake = Assert.IsType<WakeItemViewModel>(vm.SleepListItems.First());
-            Assert.Equal(DateTime.Today.AddSeconds(1), wake.StartTime);
+            Assert.Equal(napStart.AddSeconds(1), wake.StartTime);
             Assert.True(DateTime.Now - wake.EndTime < TimeSpan.FromMinutes(1));
 
             FastContainer.Resolve<ISleepRepository>().AddOrUpdate(new SleepItemDb { ChildId = 1, StartTime = DateTime.Now.AddSeconds(-1) });
