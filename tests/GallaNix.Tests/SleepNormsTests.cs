@@ -75,6 +75,8 @@ namespace GallaNix.Tests
         {
             AppHost.Wait(Shell.Current.GoToAsync("//tab_list/list"));
             var vm = (SleepListViewModel)AppHost.CurrentPage.BindingContext;
+            // The first load shows no busy state: a day change before it ends is overwritten by today's rows.
+            Assert.True(AppHost.Until(() => vm.IsInitCompleted));
             Run(vm, vm.CurrentDate == day ? null : vm.PreviousDayCommand);
             return (vm.SleepListItems.OfType<DaySleepStatistic>().SingleOrDefault()?.Value as StatisticTimeSpanValue)?.ColorType;
         }
