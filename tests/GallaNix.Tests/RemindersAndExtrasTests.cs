@@ -50,6 +50,14 @@ namespace GallaNix.Tests
             Android.StandIn.FormsHost.AlertAnswers.Enqueue(true);
             Run(list.CancelAllNotificationsCommand);
             Assert.Empty(list.Notifications);
+
+            // Once closed, the list page is let go: its banner's handlers no longer hold it.
+            var page = new Func<WeakReference>(() => new WeakReference(AppHost.CurrentPage))();
+            AppHost.Wait(Shell.Current.GoToAsync(".."));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(page.IsAlive);
         }
 
         [Fact]

@@ -18,6 +18,7 @@ using GallaNix.Infrastructure.Controls;
 using GallaNix.Infrastructure.Controls.Dialogs;
 using GallaNix.Infrastructure.Controls.Pickers;
 using GallaNix.Infrastructure.Services;
+using GallaNix.Infrastructure.Settings;
 using GallaNix.Resources;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.Effects;
@@ -75,6 +76,13 @@ namespace GallaNix.Tests
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
             editor = Editor();
             Assert.Equal(("calm", "Pram", "Teething"), (editor.Comment, editor.SleepPlaces.Single(x => x.IsSelected).Header, editor.SelectedTags.Single().Header));
+            // After another tab and back, picking a place still clears the one picked before.
+            var tabs = Shell.Current.CurrentItem;
+            tabs.CurrentItem = tabs.Items[1];
+            tabs.CurrentItem = tabs.Items[0];
+            var cot = AppHost.Descendants(AppHost.CurrentPage).OfType<FlatCheckBox>().First(x => x.Text != "Pram");
+            cot.IsChecked = true;
+            Assert.Equal(cot.Text, editor.SleepPlaces.Single(x => x.IsSelected).Header);
             editor.Comment = "woke once";
             Run(editor.ShowTagsDialogCommand);
             var tagPicker = (TagSelectionDialogViewModel)PopupNavigation.Instance.PopupStack.Single().BindingContext;
@@ -88,6 +96,14 @@ namespace GallaNix.Tests
             Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent, 5000));
             Assert.Equal("woke once", FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Comment);
             Assert.Equal(3, FastContainer.Resolve<ISleepRelationsRepository>().GetRelationsForSleep(stored.Id).Single().TagId);
+
+            // With places hidden, saving the sleep keeps its stored place.
+            var placeId = FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Place;
+            AppSettings.ShowSleepPlaces = false;
+            TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
+            Run(Editor().SaveCommand);
+            Assert.True(AppHost.Until(() => AppHost.CurrentPage.BindingContext == list && !list.InputTransparent, 5000));
+            Assert.Equal(placeId, FastContainer.Resolve<ISleepRepository>().GetById(stored.Id).Place);
 
             TapMenu(list.SleepListItems.OfType<SleepItemViewModel>().Single(), LocalizedResources.Edit_Verb);
             Editor();

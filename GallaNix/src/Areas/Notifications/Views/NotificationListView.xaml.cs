@@ -36,6 +36,30 @@ namespace GallaNix.Areas.Notifications.Views
             }
         }
 
+        protected override void OnAppearing()
+        {
+            if (_banner != null)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+                EventAggregator.Current.Unsubscribe(EventAggregatorKeys.CheckAdvKey, OnCheckAdv);
+                EventAggregator.Current.Subscribe(EventAggregatorKeys.CheckAdvKey, OnCheckAdv);
+            }
+
+            base.OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            if (_banner != null)
+            {
+                Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+                EventAggregator.Current.Unsubscribe(EventAggregatorKeys.CheckAdvKey, OnCheckAdv);
+            }
+
+            base.OnDisappearing();
+        }
+
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             _banner.CheckBannerVisibility();

@@ -55,6 +55,13 @@ namespace GallaNix.Areas.SleepEditor.ViewModels
                 await OnNewNavigationAsync(navigationParameters);
                 IsInitCompleted = true;
             }
+            else
+            {
+                foreach (var sleepPlaceItemViewModel in SleepPlaces)
+                {
+                    sleepPlaceItemViewModel.PropertyChanged += OnSleepPlacePropertyChanged;
+                }
+            }
 
             // Results from the event editor dialog arrive through the aggregator rather than
             // through a return value, because the dialog is pushed without waiting for a result.
@@ -68,8 +75,8 @@ namespace GallaNix.Areas.SleepEditor.ViewModels
 
         /// <summary>
         /// Handlers are detached here so that place items and aggregator keys no longer call into
-        /// this page once it is hidden. OnAppearingAsync re-adds only the aggregator subscriptions,
-        /// because InitPlacesAsync runs only once.
+        /// this page once it is hidden. OnAppearingAsync re-adds them; on the first appearance
+        /// InitPlacesAsync adds the place handlers.
         /// </summary>
         public override void OnDisappearing()
         {
@@ -813,6 +820,11 @@ namespace GallaNix.Areas.SleepEditor.ViewModels
                 {
                     itemToSave.Place = selectedPlace.Id;
                 }
+            }
+            else if (_sleepId != 0)
+            {
+                // Hidden places leave an edited sleep's stored place as it was.
+                itemToSave.Place = _placeId;
             }
 
             // Old tag relations are deleted and the current selection is written again after the
